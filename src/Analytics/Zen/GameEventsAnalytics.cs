@@ -1,0 +1,26 @@
+using BRIREVAN.Events;
+
+namespace BRIREVAN.Analytics.Zen {
+	/// <summary>
+	/// Sends information to the analytics provider.
+	/// <para>Handlers inheriting from this, or just using custom implementations, have the ability to interface
+	/// with the underlying analyics implementation and send anaylytics categories for GameState, ScreenId, Actions and so on.
+	/// This allows you to customize how data is sent without changing the underlying
+	/// implementation provider (i.e. Google Analytics), or provide another provider parallel to <c>GoogleUniversalAnalytics</c>.</para>
+	/// </summary>
+	public class GameEventsAnalytics: BRIREVAN.Analytics.GameEventsAnalytics {
+		//===========================================
+		// 	Functions
+		//===========================================
+
+		/// <summary>
+		/// Overrides the base game stats to send custom information.
+		/// </summary>
+		/// <param name="category">AnalyticsCategory enumeration.</param>
+		protected override void SendGameStats( AnalyticsCategory category ) {
+			base.SendGameStats( category );
+			Analytics.SendEventHit( category, "Matches", Game.Campaign.Player.Matches.ToString(), Game.Campaign.Player.Matches );
+			Analytics.SendEventHit( category, "Seed", Game.Campaign.Level.Seed );
+		}
+	}
+}
