@@ -430,7 +430,7 @@ namespace BRIREVAN
 
             CloudManager = go.AddComponent<BRIREVAN.Cloud.Local.CloudManager>();
 
-            ShareManager = new ShareManager(this.gameObject);
+            ShareManager = new SocialPlatforms.Local.ShareManager(this.gameObject);
             
             // This starting value is compared against the result of SetupPlatform. On a screen
             // below the density threshold, the switch to "1x" counts as a change, and on desktop

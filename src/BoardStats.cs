@@ -19,7 +19,7 @@ namespace BRIREVAN {
   /// <remarks>
   /// Only when the Stats debug flag is set.
   /// </remarks>
-  public class BoardStats : EventHandler {
+  public class BoardStats : BRIREVAN.Events.EventHandler {
     /// <summary>
     /// Set in inspector
     /// </summary>

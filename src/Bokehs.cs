@@ -90,22 +90,22 @@ namespace BRIREVAN
             float yMax = 4.5f;
 
             // Set inital position, alpha and scale.
-            var scale = Random.Range(scaleMin, scaleMax);
+            var scale = UnityEngine.Random.Range(scaleMin, scaleMax);
             var scaleVector = new Vector3(scale, scale, scale);
             prefab.transform.localScale = scaleVector;
 
-            var x = Random.Range(xMin, xMax);
-            var y = Random.Range(yMin, yMax);
+            var x = UnityEngine.Random.Range(xMin, xMax);
+            var y = UnityEngine.Random.Range(yMin, yMax);
             prefab.transform.position = new Vector3(x, y, 0f);
 
             if (sprite != null)
             {
                 // A zero duration applies the starting alpha at once.
-                yield return StartCoroutine(sprite.FadeTo(Random.Range(alphaMin, alphaMax), 0f, easeType));
+                yield return StartCoroutine(sprite.FadeTo(UnityEngine.Random.Range(alphaMin, alphaMax), 0f, easeType));
             }
             else
             {
-                yield return StartCoroutine(prefab.transform.FadeTo(Random.Range(alphaMin, alphaMax), 0f, easeType));
+                yield return StartCoroutine(prefab.transform.FadeTo(UnityEngine.Random.Range(alphaMin, alphaMax), 0f, easeType));
             }
 
             // IsRunning is checked only between cycles, so a stop takes effect after the current
@@ -113,25 +113,25 @@ namespace BRIREVAN
             while (IsRunning)
             {
                 // Small wait time between moves.
-                yield return WaitFor.Seconds(Random.Range(2, 6));
+                yield return WaitFor.Seconds(UnityEngine.Random.Range(2, 6));
 
                 // Start animating scaling, alpha and position.
-                scale = Random.Range(scaleMin, scaleMax);
+                scale = UnityEngine.Random.Range(scaleMin, scaleMax);
                 var scaler = StartCoroutine(Auto.ScaleTo(prefab.transform, new Vector3(scale, scale, scale), duration, easeType));
 
                 Coroutine fader;
 
                 if (sprite != null)
                 {
-                    fader = StartCoroutine(sprite.FadeTo(Random.Range(alphaMin, alphaMax), duration, easeType));
+                    fader = StartCoroutine(sprite.FadeTo(UnityEngine.Random.Range(alphaMin, alphaMax), duration, easeType));
                 }
                 else
                 {
-                    fader = StartCoroutine(prefab.transform.FadeTo(Random.Range(alphaMin, alphaMax), duration, easeType));
+                    fader = StartCoroutine(prefab.transform.FadeTo(UnityEngine.Random.Range(alphaMin, alphaMax), duration, easeType));
                 }
 
-                x = Random.Range(xMin, xMax);
-                y = Random.Range(yMin, yMax);
+                x = UnityEngine.Random.Range(xMin, xMax);
+                y = UnityEngine.Random.Range(yMin, yMax);
                 var mover = StartCoroutine(Auto.MoveTo(prefab.transform, new Vector2(x, y), duration, easeType));
 
                 // Wait for animations to finish before starting again.

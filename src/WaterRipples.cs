@@ -94,8 +94,8 @@ namespace BRIREVAN
                 // Set inital position, alpha and scale.
                 prefab.transform.localScale = Vector3.zero;
 
-                var x = Random.Range(-5f, 5f);
-                var y = Random.Range(-4f, 4f);
+                var x = UnityEngine.Random.Range(-5f, 5f);
+                var y = UnityEngine.Random.Range(-4f, 4f);
                 prefab.transform.position = new Vector3(x, y, 0f);
 
                 if (sprite != null)
@@ -110,7 +110,7 @@ namespace BRIREVAN
                 }
 
                 // Small wait time between moves.
-                yield return WaitFor.Seconds(Random.Range(2, 12));
+                yield return WaitFor.Seconds(UnityEngine.Random.Range(2, 12));
 
                 // The sound plays as the ripple starts to grow, so audio and visual line up.
                 waterDrops.PlayClipAtPoint();

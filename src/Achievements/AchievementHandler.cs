@@ -9,7 +9,7 @@ namespace BRIREVAN.Achievements
   /// One achievement: its description, a completion flag and a percentage that the manager keeps on
   /// a 0 to 100 scale.
   /// </summary>
-  public abstract class AchievementHandler : EventHandler, IResetable
+  public abstract class AchievementHandler : BRIREVAN.Events.EventHandler, IResetable
   {
     public AchievementDescriptionSerializer description;
 

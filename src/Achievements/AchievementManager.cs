@@ -21,7 +21,7 @@ namespace BRIREVAN.Achievements
   /// activates the Steam social platform, reports progress and scores, and queues badges for the
   /// Local platform.
   /// </summary>
-  public class AchievementManager : EventHandler
+  public class AchievementManager : BRIREVAN.Events.EventHandler
   {   
     #region Fields
     #region Prefabs

@@ -14,7 +14,7 @@ namespace BRIREVAN.Ads
 	/// Ad request handling; platform, readiness and game id always report unsupported, not ready
 	/// and null.
 	/// </summary>
-	public class UnityAdManager : EventHandler
+	public class UnityAdManager : BRIREVAN.Events.EventHandler
 	{
 		[Header("https://unityads.unity3d.com/")]
 		public string gameIdAndroid = string.Empty;

@@ -7,7 +7,7 @@ namespace BRIREVAN.Analytics
     /// <summary>
     /// Base for analytics handlers, giving them access to the shared analytics manager.
     /// </summary>
-    abstract public class AnalyticsHandler : EventHandler
+    abstract public class AnalyticsHandler : BRIREVAN.Events.EventHandler
     {
         protected AnalyticsHandler()
         {

@@ -171,34 +171,34 @@ namespace BRIREVAN.Backgrounds
                         // Top left.
                         case 0:
                             {
-                                x = Random.Range(-8f, -1f);
+                                x = UnityEngine.Random.Range(-8f, -1f);
                                 // Each quadrant keeps a gap of at least 1 unit from the axes,
                                 // leaving the centre free.
-                                y = Random.Range(-6f, -1f);
+                                y = UnityEngine.Random.Range(-6f, -1f);
                                 break;
                             }
 
                         // Bottom left.
                         case 1:
                             {
-                                x = Random.Range(-8f, -1f);
-                                y = Random.Range(1f, 6f);
+                                x = UnityEngine.Random.Range(-8f, -1f);
+                                y = UnityEngine.Random.Range(1f, 6f);
                                 break;
                             }
 
                         // Bottom right.
                         case 2:
                             {
-                                x = Random.Range(1f, 8f);
-                                y = Random.Range(1f, 6f);
+                                x = UnityEngine.Random.Range(1f, 8f);
+                                y = UnityEngine.Random.Range(1f, 6f);
                                 break;
                             }
 
                         // Top right.
                         case 3:
                             {
-                                x = Random.Range(1f, 8f);
-                                y = Random.Range(-6f, -1f);
+                                x = UnityEngine.Random.Range(1f, 8f);
+                                y = UnityEngine.Random.Range(-6f, -1f);
                                 break;
                             }
 

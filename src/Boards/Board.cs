@@ -28,7 +28,7 @@ namespace BRIREVAN.Boards
     /// Board is the base class for manipulating a tile based board of movable game tokens.
     /// It's a GameController so it integrates into the game controller lifecycle.
     /// </summary>
-    public abstract class Board : Game.GameController, IJsonSerializable, IResetable, IBoard, Game.IGameController
+    public abstract class Board : Controllers.Game.GameController, IJsonSerializable, IResetable, IBoard, Controllers.Game.IGameController
     {
         //
         // Events

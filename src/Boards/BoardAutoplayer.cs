@@ -45,7 +45,7 @@ namespace BRIREVAN.Boards {
     /// command, and at the end of a game it appends one CSV line and, unless SingleShot is set,
     /// resets and plays again.
     /// </summary>
-    public class BoardAutoplayer : EventHandler, BRIREVAN.Animations.IAnimation, IStoppable {
+    public class BoardAutoplayer : BRIREVAN.Events.EventHandler, BRIREVAN.Animations.IAnimation, IStoppable {
         public bool FluidPlay = true;
         public bool Randomize = true;
         public float PauseDuration;
@@ -183,7 +183,7 @@ namespace BRIREVAN.Boards {
                     // 5 s before the next move.
                     if (FluidPlay) {
                         waitDuration += PauseDuration;
-                        waitDuration += Random.Range(0.1f, 1f);
+                        waitDuration += UnityEngine.Random.Range(0.1f, 1f);
                         while (waitDuration > 0) {
                             waitDuration -= Time.deltaTime;
                             yield return null;
@@ -222,7 +222,7 @@ namespace BRIREVAN.Boards {
                         yield return StartCoroutine(Board.WaitFor(boardTriggers));
                         // Waiting for Ready or GameOver first lets the reset settle before the
                         // level jump.
-                        yield return StartCoroutine(Board.GotoLevelIndex(levelIndex: 1));
+                        yield return StartCoroutine(Board.GotoLevelIndex(index: 1));
                         Log.Debug(
                             String.Format("BoardAutoplayer.AnimateAutoplay() Test: gone to level {0}",
                                 Game.Campaign.Level));
@@ -339,7 +339,7 @@ namespace BRIREVAN.Boards {
             var seedMetadata = new BRIREVAN.Random.SeedMetadata();
             var lowerLimit = int.Parse(@"10000", NumberStyles.HexNumber);
             var upperLimit = int.Parse(@"FFFFF", NumberStyles.HexNumber);
-            var seed = Random.Range(lowerLimit, upperLimit);
+            var seed = UnityEngine.Random.Range(lowerLimit, upperLimit);
             seedMetadata.Seed = seed.ToString("X");
             return seedMetadata;
         }

@@ -204,7 +204,7 @@ namespace BRIREVAN.Checkpoint {
         {
             Log.Debug ($"CheckpointManager.HandleEvent({e})");
             // The event's contents are not used; the whole game is saved.
-            BRIREVAN.Game.Save ();
+            Game.Save ();
         }
 
     }

@@ -9,7 +9,7 @@ using BRIREVAN.Serializers;
 namespace BRIREVAN.Cloud
 {
     // CloudManager is an abstract class communication access to changes across devices
-    public abstract class CloudManager : EventHandler
+    public abstract class CloudManager : BRIREVAN.Events.EventHandler
     {
         // singleton reference
         private static CloudManager instance;

@@ -336,7 +336,7 @@ namespace BRIREVAN.Commands
             {
                 Handled = false,
             });
-            Events.Raise(new LoadSceneCommandEvent()
+            Events.Raise(new BRIREVAN.Events.UI.LoadSceneCommandEvent()
             {
                 Handled = false,
                 SceneName = "Start",

@@ -284,7 +284,7 @@ namespace BRIREVAN.Extensions
 		#endregion
 		
 		// Wait for the full duration or until any key is down
-		public static IEnumerator WaitAtMost(float duration)
+		public static IEnumerator WaitAtMost(this float duration)
 		{
 			// Returns on the first frame any key goes down, or once the time has run out; a
 			// duration of zero or less returns at once.

@@ -18,6 +18,21 @@ namespace BRIREVAN.Extensions
 			return source.OrderBy(x => r.Next())
 				.ToDictionary(item => item.Key, item => item.Value);
 		}
+
+		/// <summary>
+		/// Shuffles the list in place (Fisher-Yates).
+		/// </summary>
+		public static void Shuffle<T> (this IList<T> source)
+		{
+			var r = new System.Random();
+			for (var i = source.Count - 1; i > 0; i--)
+			{
+				var j = r.Next(i + 1);
+				var item = source[i];
+				source[i] = source[j];
+				source[j] = item;
+			}
+		}
 		
 		#endregion
 	}

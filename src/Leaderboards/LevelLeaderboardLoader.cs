@@ -14,7 +14,7 @@ namespace BRIREVAN.Leaderboards
     /// <summary>
     /// Pairs-up level achievements to leaderboards
     /// </summary>
-    public class LevelLeaderboardLoader:EventHandler
+    public class LevelLeaderboardLoader:BRIREVAN.Events.EventHandler
     {
         /// <summary>
         /// Selects which campaign's level metadata is turned into leaderboards.

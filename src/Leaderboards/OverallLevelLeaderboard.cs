@@ -3,6 +3,7 @@ using UnityEngine.SocialPlatforms;
 
 using BRIREVAN.Achievements;
 using BRIREVAN.Campaigns;
+using BRIREVAN.Events;
 using BRIREVAN.Levels;
 
 namespace BRIREVAN.Leaderboards

@@ -10,6 +10,7 @@ namespace BRIREVAN.Levels
 	/// </summary>
 	public enum LevelKind
 	{
+		None = -1000,
 		Campaign = 0,
 		Daily = 1000,
 		Workshop = 2000,

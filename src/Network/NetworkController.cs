@@ -10,7 +10,7 @@ namespace BRIREVAN.Network
     /// Base for the transport-specific controllers. It keeps the shared participant list and
     /// network state, and subclasses supply connect, send and role checks.
     /// </summary>
-    public abstract class NetworkController : EventHandler, INetworkController
+    public abstract class NetworkController : BRIREVAN.Events.EventHandler, INetworkController
     {
         public string ServerAddress { get; set; }
         public int Port { get; set; }

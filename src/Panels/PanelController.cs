@@ -145,7 +145,7 @@ namespace BRIREVAN.Panels
             base.OnDisable();
         }
 
-        protected override UIContainer.InputMode ConfigureInputMode(UIContainer.InputMode mode = InputMode.None)
+        protected override InputMode ConfigureInputMode(InputMode mode = InputMode.None)
         {
             Log.Debug(string.Format("PanelController.ConfigureInputMode(inputMode: {0})", mode));
             mode = base.ConfigureInputMode(mode);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FullSerializer;
-using General;
 using BRIREVAN.Serializers;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using General;
 using BRIREVAN.Products;
 using BRIREVAN.Serializers;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using BRIREVAN.Campaigns;
 using BRIREVAN.Events;
-using BRIREVAN.Events.Commands;
 using BRIREVAN.Events.UI;
 using UnityEngine;
 using BRIREVAN.Players;

@@ -1,7 +1,6 @@
 using BRIREVAN.Ads;
 using BRIREVAN.Events;
 using BRIREVAN.Events.UI;
-using BRIREVAN.Platforms;
 using UnityEngine;
 using BRIREVAN.Localization;
 

@@ -1,6 +1,5 @@
 using BRIREVAN.Events;
 using BRIREVAN.Events.UI;
-using BRIREVAN.Platforms;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

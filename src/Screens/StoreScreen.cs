@@ -2,7 +2,6 @@ using BRIREVAN.Events;
 using BRIREVAN.Events.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using BRIREVAN.Platforms;
 
 namespace BRIREVAN.Screens
 {

@@ -1,5 +1,4 @@
 using BRIREVAN.Events;
-using BRIREVAN.Events.Commands;
 using BRIREVAN.Events.UI;
 using BRIREVAN.Localization;
 using BRIREVAN.UI;

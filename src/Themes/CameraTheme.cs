@@ -2,7 +2,6 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using BRIREVAN.Products;
 using BRIREVAN.Extensions;
-using BRIREVAN.Settings;
 
 namespace BRIREVAN.Themes
 {

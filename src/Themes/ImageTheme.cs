@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using BRIREVAN.UI;
 using BRIREVAN.Products;
 using BRIREVAN.Extensions;
-using BRIREVAN.Settings;
 
 namespace BRIREVAN.Themes
 {

@@ -61,6 +61,14 @@ namespace BRIREVAN.Tiles
         }
 
         /// <summary>
+        /// Moves the Block to a location at an even (linear) pace.
+        /// </summary>
+        public virtual void Move(Vector3 to, float duration)
+        {
+            Move(to, duration, AutoMotion.EaseType.Linear);
+        }
+
+        /// <summary>
         /// Reset block to initial state
         /// </summary>
         public virtual void Reset()

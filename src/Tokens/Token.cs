@@ -175,6 +175,11 @@ namespace BRIREVAN.Tokens {
       }
     }
     [NonSerialized] public Vector3 designScale;
+    public GameObject GameObject {
+      get {
+        return gameObject;
+      }
+    }
 
     // Methods called by Unity routines: Awake, Start, Update, FixedUpdate, LateUpdate, 
     private void Awake() {
@@ -445,6 +450,36 @@ namespace BRIREVAN.Tokens {
     }
     public virtual IEnumerator FadeTo(float target, float duration) {
       return FadeTo(target, duration, default(AutoMotion.EaseType));
+    }
+
+    /// <summary>
+    /// Fades the token out over the move duration. The state reads Disappear until the fade is
+    /// done, which the board polls before it clears the token.
+    /// </summary>
+    public virtual IEnumerator Disappear() {
+      Log.Debug($"Token.Disappear() State={State}");
+      State = TokenState.Disappear;
+      yield return StartCoroutine(FadeTo(0f, animations.moveDuration, animations.moveEaseType));
+      State = TokenState.Ready;
+    }
+
+    /// <summary>
+    /// Adds by to the scale over duration. Each frame adds only its share of by, so several
+    /// ScaleBy runs on one token add up (a grow and a shrink by the same amount cancel out).
+    /// </summary>
+    public virtual IEnumerator ScaleBy(Vector3 by, float duration, AutoMotion.EaseType ease) {
+      var easer = AutoMotion.Ease.FromType(ease);
+      float elapsed = 0.0f;
+      float done = 0.0f;
+      while (elapsed < duration) {
+        elapsed = Mathf.MoveTowards(elapsed, duration, Time.deltaTime);
+        float now = easer(elapsed / duration);
+        transform.localScale += by * (now - done);
+        done = now;
+        yield return null;
+      }
+      // the last share lands exactly on by, also for a duration of 0 or less
+      transform.localScale += by * (1.0f - done);
     }
 
     // IJsonSerializable methods

@@ -8,7 +8,7 @@ namespace BRIREVAN.UI
 	/// <summary>
 	/// Shows or hides the banner ad container in response to show and hide events.
 	/// </summary>
-	public class BannerAdController : EventHandler
+	public class BannerAdController : BRIREVAN.Events.EventHandler
 	{
 		public GameObject container;
 		

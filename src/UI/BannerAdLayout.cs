@@ -17,11 +17,11 @@ namespace BRIREVAN.UI
 			float height;
 			// Screen height 720 or more gives 90 - 20 = 70; 400 to 719 gives 30; below 400 gives
 			// 12.
-			if (Screen.height >= 720)
+			if (UnityEngine.Screen.height >= 720)
 			{
 				height = 90.0f - borderSize;
 			}
-			else if (Screen.height >= 400)
+			else if (UnityEngine.Screen.height >= 400)
 			{
 				height = 50.0f - borderSize;
 			}

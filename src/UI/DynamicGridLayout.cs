@@ -74,7 +74,7 @@ namespace BRIREVAN.UI
 
 			// A landscape screen counts as vertical only when verticalWhen is Unknown. A portrait
 			// or square screen counts as vertical only when it is Portrait.
-			if (Screen.width > Screen.height)
+			if (UnityEngine.Screen.width > UnityEngine.Screen.height)
 			{
 				vertical = (verticalWhen == ScreenOrientation.Unknown) ? true : false;
 			}

@@ -13,7 +13,7 @@ namespace BRIREVAN.UI
     /// Shows the current campaign level's caption. It refreshes when enabled and whenever the game
     /// state becomes Ready.
     /// </summary>
-    public class LevelNameDisplay : EventHandler
+    public class LevelNameDisplay : BRIREVAN.Events.EventHandler
     {
         /// <summary>
         /// Reference to the level name display.
@@ -68,7 +68,7 @@ namespace BRIREVAN.UI
             {
                 string caption;
                 // Assumes a current level exists; a null level throws below.
-                var level = global::Game.Campaign.Level;
+                var level = Game.Campaign.Level;
                 if (this.showPrefix)
                 {
                     switch (level.Kind)
@@ -91,12 +91,12 @@ namespace BRIREVAN.UI
                 }
 
                 // DesignScore
-                if (global::Game.Campaign.Level.DesignScore > 0)
+                if (Game.Campaign.Level.DesignScore > 0)
                 {
                     // The design score is shown in thousands, so 2500 becomes "2.5k". ToString
                     // uses the current culture, so some locales show a comma as the decimal
                     // separator.
-                    levelName.text = $"{caption} <color=#5099F5BF><size=90%>{Glyphs.BullsEye}{(global::Game.Campaign.Level.DesignScore / 1000.0f).ToString()}k</size>";
+                    levelName.text = $"{caption} <color=#5099F5BF><size=90%>{Glyphs.BullsEye}{(Game.Campaign.Level.DesignScore / 1000.0f).ToString()}k</size>";
                 }
                 else
                 {

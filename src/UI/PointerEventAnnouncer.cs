@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using BRIREVAN.Components;
 using BRIREVAN.Events;
 using BRIREVAN.Events.UI;
 using BRIREVAN.UI;

@@ -124,7 +124,7 @@ namespace BRIREVAN.UI
             Log.Debug($"ScreenActions.OnAchievements()");
             // With no active social platform, turns on auto authentication and saves it before
             // activating, so later sessions sign in on their own.
-            if (Achievements.ActiveSocialPlatform == AchievementSubsystemKind.None)
+            if (Achievements.ActiveSocialPlatform == SocialPlatform.None)
             {
                 Log.Debug($"ScreenActions.OnAchievements() setting platform active");
                 Game.AutoAuthenticate = true;
@@ -143,7 +143,7 @@ namespace BRIREVAN.UI
             Log.Debug($"ScreenActions.OnLeaderboards()");
             // Same platform activation as OnAchievements, so either button can be the first to
             // sign in.
-            if (Achievements.ActiveSocialPlatform == AchievementSubsystemKind.None)
+            if (Achievements.ActiveSocialPlatform == SocialPlatform.None)
             {
                 Log.Debug($"ScreenActions.OnLeaderboards() setting platform active");
                 Game.AutoAuthenticate = true;

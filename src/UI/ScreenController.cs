@@ -15,7 +15,7 @@ namespace BRIREVAN.UI
     /// https://gamedev.stackexchange.com/questions/137590/in-unity-how-do-i-animate-a-navigable-ui-main-menu
     /// https://answers.unity.com/questions/882133/get-selected-gameobject-from-eventsystemscurrentse.html
     /// https://answers.unity.com/questions/1452165/unity-ui-how-to-solve-the-problem-while-hovering-a.html
-    public class ScreenController : UIController
+    public class ScreenController : UIContainer
     {
         private const string OpenTransitionName = "Open";
         private const string ClosedStateName = "Closed";

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 using BRIREVAN.Events;
 using BRIREVAN.Events.UI;
-using BRIREVAN.Input;
 using BRIREVAN.UI;
 
 namespace BRIREVAN.UI

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 using BRIREVAN.Events;
-using BRIREVAN.Services;
 using Events = BRIREVAN.Events;
 
 namespace BRIREVAN.UI {

@@ -23,7 +23,7 @@ namespace BRIREVAN.AI.Poker
 
             PokerMove move = null;
 
-            Board board = (Board)Game.Controller;
+            Boards.Poker.Board board = (Boards.Poker.Board)Game.Controller;
 
             // With no player passed, the campaign's current player makes the move.
             if (player == null)
@@ -100,7 +100,7 @@ namespace BRIREVAN.AI.Poker
         yield break;
     }
 
-    protected virtual IEnumerator Move (Board board, PokerMove move)
+    protected virtual IEnumerator Move (Boards.Poker.Board board, PokerMove move)
     {
       Log.Debug (string.Format ("Poker.AIManager.Move(move: {0})" ,move));
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using BRIREVAN.Events;
 using BRIREVAN.Events.Braletix;
 using BRIREVAN.Players.Braletix;
 using UnityEngine;

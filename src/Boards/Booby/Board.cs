@@ -145,7 +145,7 @@ namespace BRIREVAN.Boards.Booby {
       while (matches.Count > 0) {
         Clear(matches);
         // loading set to false refills the cleared cells as part of building the opening layout.
-        Fill(matches, loading: false);
+        Fill(matches, animate: false);
         matches = Matches(this.Tokens);
       }
     }

@@ -4,7 +4,6 @@ using UnityEngine;
 using DG.Tweening;
 
 using BRIREVAN.Events;
-using BRIREVAN.Helpers;
 
 namespace BRIREVAN.Boards.Braletix
 {

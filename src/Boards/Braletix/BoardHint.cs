@@ -1114,7 +1114,7 @@ namespace BRIREVAN.Boards.Braletix
             
             if (e.Board.State == BoardState.Ready || e.Board.State == BoardState.Move)
             {
-                if (e.Board.ValidMove(From, To) != BoardInvalidMove.None) {
+                if (e.Board.ValidMove(From, To) != BoardMove.None) {
                     fromToken = e.Board.Tokens[From.ToString()];
                     toToken = e.Board.Tokens[To.ToString()];
 

@@ -214,6 +214,22 @@ namespace BRIREVAN.Boards.Braletix
             yield return null;
         }
 
+        /// <summary>
+        /// Waits duration seconds of scaled time when run as a coroutine.
+        /// </summary>
+        protected IEnumerator Timeout(float duration)
+        {
+            yield return new WaitForSeconds(duration);
+        }
+
+        /// <summary>
+        /// Waits duration seconds of real time, so the wait ignores Time.timeScale.
+        /// </summary>
+        protected WaitForSecondsRealtime WaitRealtimeFor(float duration)
+        {
+            return new WaitForSecondsRealtime(duration);
+        }
+
         void OnBoardState(BoardStateEvent e)
         {
             Log.Debug(string.Format("Braletix.BoardScore.OnBoardState({0})",e));

@@ -311,7 +311,7 @@ namespace BRIREVAN.Boards.Poker {
 			if(lastScaler != null) {
 				yield return lastScaler;
 			}
-			yield return WaitFor.Seconds(0.75f);
+			yield return BRIREVAN.WaitFor.Seconds(0.75f);
 			foreach(var token in _tokens) {
 				lastScaler = StartCoroutine(AutoMotion.Auto.ScaleTo(token.transform, scaleOriginal, animations.highlightDuration, animations.highlightEaseType));
 			}

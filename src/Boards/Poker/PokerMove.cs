@@ -295,8 +295,8 @@ namespace BRIREVAN.Boards.Poker
 
             // order descending by count for possible match
             var groups = numbers
-                .Select(g => new NumberGroup<int, List<TokenSerializer>>(g.Key, g.ToList()))
-                .OrderByDescending(ordered => ordered.xxx.Count())
+                .Select(g => new CardGroup<int, List<TokenSerializer>>(g.Key, g.ToList()))
+                .OrderByDescending(ordered => ordered.Cards.Count())
                 .ToList();
 
             int idx = 0;
@@ -309,7 +309,7 @@ namespace BRIREVAN.Boards.Poker
             // Evaluate results
             while (true)
             {
-                group = groups[idx].xxx;
+                group = groups[idx].Cards;
                 // kindNumber drops to 3 when the hole card's number matches the leading group,
                 // because the hole card supplies the fourth card. Each later pass flips it between
                 // 3 and 4.
@@ -396,7 +396,7 @@ namespace BRIREVAN.Boards.Poker
                 if (groups.Count <= idx)
                     break;
 
-                group = groups[idx].xxx;
+                group = groups[idx].Cards;
 
                 count = group.Count();
 
@@ -2014,42 +2014,42 @@ namespace BRIREVAN.Boards.Poker
 
                 if (ToPlus != null)
                 {
-                    if (board.ValidMove(ToPlus, To) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(ToPlus, To) != BoardMove.None)  // Covers occupied
                     {
                         regionAPlusTo = board.FileAt(ToPlus);
                     }
                 }
                 if (FromPlus != null)
                 {
-                    if (board.ValidMove(FromPlus, From) != MoveValidity.Invalid || board.ValidMove(From, FromPlus) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(FromPlus, From) != BoardMove.None || board.ValidMove(From, FromPlus) != BoardMove.None)  // Covers occupied
                     {
                         regionAPlusFrom = board.FileAt(FromPlus);
                     }
                 }
                 if (ToMinus != null)
                 {
-                    if (board.ValidMove(ToMinus, To) != MoveValidity.Invalid) // Covers occupied
+                    if (board.ValidMove(ToMinus, To) != BoardMove.None) // Covers occupied
                     {
                         regionAMinusTo = board.FileAt(ToMinus);
                     }
                 }
                 if (FromMinus != null)
                 {
-                    if (board.ValidMove(FromMinus, From) != MoveValidity.Invalid || board.ValidMove(From, FromMinus) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(FromMinus, From) != BoardMove.None || board.ValidMove(From, FromMinus) != BoardMove.None)  // Covers occupied
                     {
                         regionAMinusFrom = board.FileAt(FromMinus);
                     }
                 }
                 if (FromMinusB != null)
                 {
-                    if (board.ValidMove(From, FromMinusB) != MoveValidity.Invalid || board.ValidMove(FromMinusB, From) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(From, FromMinusB) != BoardMove.None || board.ValidMove(FromMinusB, From) != BoardMove.None)  // Covers occupied
                     {
                         regionBMinusFrom = board.RankAt(FromMinusB);
                     }
                 }
                 if (ToPlusC != null)
                 {
-                    if (board.ValidMove(To, ToPlusC) != MoveValidity.Invalid || board.ValidMove(ToPlusC, To) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(To, ToPlusC) != BoardMove.None || board.ValidMove(ToPlusC, To) != BoardMove.None)  // Covers occupied
                     {
                         regionCPlusTo = board.RankAt(ToPlusC);
                     }
@@ -2076,42 +2076,42 @@ namespace BRIREVAN.Boards.Poker
                 }
                 if (ToPlus != null)
                 {
-                    if (board.ValidMove(ToPlus, To) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(ToPlus, To) != BoardMove.None)  // Covers occupied
                     {
                         regionAPlusTo = board.RankAt(ToPlus);
                     }
                 }
                 if (FromPlus != null)
                 {
-                    if (board.ValidMove(FromPlus, From) != MoveValidity.Invalid || board.ValidMove(From, FromPlus) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(FromPlus, From) != BoardMove.None || board.ValidMove(From, FromPlus) != BoardMove.None)  // Covers occupied
                     {
                         regionAPlusFrom = board.RankAt(FromPlus);
                     }
                 }
                 if (ToMinus != null)
                 {
-                    if (board.ValidMove(ToMinus, To) != MoveValidity.Invalid) // Covers occupied
+                    if (board.ValidMove(ToMinus, To) != BoardMove.None) // Covers occupied
                     {
                         regionAMinusTo = board.RankAt(ToMinus);
                     }
                 }
                 if (FromMinus != null)
                 {
-                    if (board.ValidMove(FromMinus, From) != MoveValidity.Invalid || board.ValidMove(From, FromMinus) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(FromMinus, From) != BoardMove.None || board.ValidMove(From, FromMinus) != BoardMove.None)  // Covers occupied
                     {
                         regionAMinusFrom = board.RankAt(FromMinus);
                     }
                 }
                 if (FromMinusB != null)
                 {
-                    if (board.ValidMove(From, FromMinusB) != MoveValidity.Invalid || board.ValidMove(FromMinusB, From) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(From, FromMinusB) != BoardMove.None || board.ValidMove(FromMinusB, From) != BoardMove.None)  // Covers occupied
                     {
                         regionBMinusFrom = board.FileAt(FromMinusB);
                     }
                 }
                 if (ToPlusC != null)
                 {
-                    if (board.ValidMove(To, ToPlusC) != MoveValidity.Invalid || board.ValidMove(ToPlusC, To) != MoveValidity.Invalid)  // Covers occupied
+                    if (board.ValidMove(To, ToPlusC) != BoardMove.None || board.ValidMove(ToPlusC, To) != BoardMove.None)  // Covers occupied
                     {
                         regionCPlusTo = board.FileAt(ToPlusC);
                     }

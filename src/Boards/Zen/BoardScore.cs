@@ -11,7 +11,7 @@ namespace BRIREVAN.Boards.Zen
     /// Scores the endless mode: adds points for each match round and zeroes the player and level
     /// counts on game over.
     /// </summary>
-    public class BoardScore : EventHandler
+    public class BoardScore : BRIREVAN.Events.EventHandler
     {
         public BoardScore() : base()
         {        

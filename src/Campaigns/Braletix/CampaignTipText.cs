@@ -32,7 +32,7 @@ namespace BRIREVAN.Campaigns.Braletix {
                 if (index < 0) {
                     // Random.Range with int bounds excludes the max, so the index falls in 0 to
                     // c-1.
-                    index = Random.Range(0, c);
+                    index = UnityEngine.Random.Range(0, c);
                 }
                 // Given the range above this check always holds; it only guards later edits to the
                 // index.

@@ -1,7 +1,6 @@
 using System.Linq;
 using BRIREVAN.Events;
 using BRIREVAN.Localization;
-using BRIREVAN.Sounds;
 using UnityEngine;
 
 namespace BRIREVAN.Huds.Braletix

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using BRIREVAN.Events;
-using BRIREVAN.Sounds;
 using BRIREVAN.Animations;
 using BRIREVAN.Localization;
 using BRIREVAN.Sprites;

@@ -1,6 +1,5 @@
 using BRIREVAN.Random;
 using BRIREVAN.Tokens;
-using BRIREVAN.Visuals;
 
 namespace BRIREVAN.Levels.Booby
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 	using BRIREVAN.Events;
 	using BRIREVAN;
 	using BRIREVAN.Random;
-	using BRIREVAN.Serialization;
 	using BRIREVAN.Tokens;
 
 	namespace BRIREVAN.Levels.Braletix

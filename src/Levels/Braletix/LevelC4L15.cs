@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BRIREVAN.Collections;
 using BRIREVAN.Events;
-using BRIREVAN.Geometry;
 using BRIREVAN.Levels;
-using BRIREVAN.Movements;
 using BRIREVAN.Random;
-using BRIREVAN.Services;
-using BRIREVAN.StateMachines;
 using BRIREVAN.Tokens;
 using UnityEngine;
 

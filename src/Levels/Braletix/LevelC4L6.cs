@@ -1,11 +1,6 @@
-using BRIREVAN.Collections;
 using BRIREVAN.Events;
-using BRIREVAN.Geometry;
 using BRIREVAN.Levels;
-using BRIREVAN.Movements;
 using BRIREVAN.Random;
-using BRIREVAN.Services;
-using BRIREVAN.StateMachines;
 using BRIREVAN.Tokens;
 using UnityEngine;
 

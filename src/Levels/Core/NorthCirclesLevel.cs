@@ -1,7 +1,6 @@
 using BRIREVAN.Levels;
 using BRIREVAN.Random;
 using BRIREVAN.Tokens;
-using BRIREVAN.Visuals;
 
 namespace BRIREVAN.Levels.Core
 {

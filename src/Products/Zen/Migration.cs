@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using General;
 using LitJson;
 
 using Semver;
@@ -30,7 +29,7 @@ namespace BRIREVAN.Products.Zen
     public override void Migrate()
     {
       Log.Debug($"Zen.Migration.Migrate() this={this}");
-      SemVersion fromVersion = SemVersion.Parse(From.version);
+      SemVersion fromVersion = SemVersion.Parse(From.version, SemVersionStyles.Any);
       if (From.version != To.version)
       {
         try
@@ -43,12 +42,12 @@ namespace BRIREVAN.Products.Zen
             Migrate200To206();
             Migrate206To208();
           }
-          else if  ( fromVersion < "2.0.6" )
+          else if  ( SemVersion.ComparePrecedence(fromVersion, SemVersion.Parse("2.0.6", SemVersionStyles.Any)) < 0 )
           {
             Migrate200To206();
             Migrate206To208();
           }
-          else if ( fromVersion < "2.0.8" )
+          else if ( SemVersion.ComparePrecedence(fromVersion, SemVersion.Parse("2.0.8", SemVersionStyles.Any)) < 0 )
           {
             Migrate206To208();
           }

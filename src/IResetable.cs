@@ -1,0 +1,10 @@
+namespace BRIREVAN
+{
+    /// <summary>
+    /// An object that can return to its initial state.
+    /// </summary>
+    public interface IResetable
+    {
+        void Reset();
+    }
+}

@@ -1,0 +1,55 @@
+// Stand-in for FullSerializer's fsResult (FullSerializer, not served by any registry): success, or failure with its messages.
+using System;
+
+namespace FullSerializer
+{
+    public struct fsResult
+    {
+        private readonly bool _failed;
+        private readonly string _message;
+
+        private fsResult(bool failed, string message)
+        {
+            _failed = failed;
+            _message = message;
+        }
+
+        public static readonly fsResult Success = new fsResult(false, null);
+
+        public static fsResult Fail(string message)
+        {
+            return new fsResult(true, message);
+        }
+
+        public bool Failed => _failed;
+
+        public bool Succeeded => !_failed;
+
+        public Exception AsException
+        {
+            get
+            {
+                if (!_failed)
+                {
+                    throw new InvalidOperationException("Only a failed result can be converted to an exception");
+                }
+                return new Exception(_message);
+            }
+        }
+
+        /// <summary>Throws if the result failed (this stand-in raises no warnings); returns itself otherwise.</summary>
+        public fsResult AssertSuccessWithoutWarnings()
+        {
+            if (_failed)
+            {
+                throw AsException;
+            }
+            return this;
+        }
+
+        public override string ToString()
+        {
+            return _failed ? "fsResult: failed: " + _message : "fsResult: success";
+        }
+    }
+}

@@ -1,0 +1,129 @@
+// Stand-in for Steamworks.NET's SteamAPI and client helpers (Valve's Steam client, not served by any registry): a local, in-memory Steam client that did not launch this game.
+using System;
+using System.IO;
+using System.Text;
+
+namespace Steamworks
+{
+	public delegate void SteamAPIWarningMessageHook_t(int nSeverity, StringBuilder pchDebugText);
+
+	public static class SteamAPI
+	{
+		internal static bool initialized;
+		internal static AppId_t appId;
+
+		/// <summary>
+		/// This client did not start the game, so it always asks for a relaunch through Steam.
+		/// </summary>
+		public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// The app id comes from steam_appid.txt in the working folder, as for a game started outside
+		/// Steam; without it the id stays 0.
+		/// </summary>
+		public static bool Init()
+		{
+			uint id = 0;
+			if (File.Exists("steam_appid.txt"))
+			{
+				uint.TryParse(File.ReadAllText("steam_appid.txt").Trim(), out id);
+			}
+			appId = new AppId_t(id);
+			initialized = true;
+			return true;
+		}
+
+		/// <summary>
+		/// Delivers the results queued since the last call to their Callback and CallResult objects.
+		/// </summary>
+		public static void RunCallbacks()
+		{
+			CallbackDispatcher.Run();
+		}
+
+		/// <summary>
+		/// Pending results are dropped; stats, boards and files stay, as they live on the Steam side.
+		/// </summary>
+		public static void Shutdown()
+		{
+			initialized = false;
+			CallbackDispatcher.Clear();
+		}
+
+		/// <summary>
+		/// Like Steamworks.NET, every interface call before Init throws.
+		/// </summary>
+		internal static void TestIfAvailable()
+		{
+			if (!initialized)
+			{
+				throw new InvalidOperationException("Steamworks is not initialized.");
+			}
+		}
+	}
+
+	public static class Packsize
+	{
+		public static bool Test()
+		{
+			return true;
+		}
+	}
+
+	public static class DllCheck
+	{
+		public static bool Test()
+		{
+			return true;
+		}
+	}
+
+	public static class SteamClient
+	{
+		internal static SteamAPIWarningMessageHook_t warningMessageHook;
+
+		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction)
+		{
+			SteamAPI.TestIfAvailable();
+			warningMessageHook = pFunction;
+		}
+	}
+
+	public static class SteamUser
+	{
+		/// <summary>
+		/// The one local account is logged on while the API is up.
+		/// </summary>
+		public static bool BLoggedOn()
+		{
+			SteamAPI.TestIfAvailable();
+			return true;
+		}
+
+		internal static readonly CSteamID localUser = new CSteamID(76561197960265729UL);
+	}
+
+	public static class SteamUtils
+	{
+		public static AppId_t GetAppID()
+		{
+			SteamAPI.TestIfAvailable();
+			return SteamAPI.appId;
+		}
+	}
+
+	public static class SteamFriends
+	{
+		/// <summary>
+		/// The local account's persona is the system user name; other ids are unknown here.
+		/// </summary>
+		public static string GetFriendPersonaName(CSteamID steamIDFriend)
+		{
+			SteamAPI.TestIfAvailable();
+			return steamIDFriend.m_SteamID == SteamUser.localUser.m_SteamID ? Environment.UserName : string.Empty;
+		}
+	}
+}

@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.EventSystems' BaseEventData and PointerEventData (Unity engine, not served by any registry): the data handed to UI handlers.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+            this.eventSystem = eventSystem;
+        }
+
+        protected EventSystem eventSystem { get; }
+
+        public GameObject selectedObject
+        {
+            get { return eventSystem != null ? eventSystem.currentSelectedGameObject : null; }
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+    }
+}

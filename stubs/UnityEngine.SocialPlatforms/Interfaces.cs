@@ -1,0 +1,54 @@
+// Stand-in for UnityEngine.SocialPlatforms' interfaces (Unity engine, not served by any registry): the shape BRIREVAN's LocalSocialPlatform implements.
+using System;
+
+namespace UnityEngine.SocialPlatforms
+{
+	public interface ISocialPlatform
+	{
+		ILocalUser localUser { get; }
+
+		void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback);
+		void ReportProgress(string achievementID, double progress, Action<bool> callback);
+		void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback);
+		void LoadAchievements(Action<IAchievement[]> callback);
+		IAchievement CreateAchievement();
+		void ReportScore(long score, string board, Action<bool> callback);
+		void LoadScores(string leaderboardID, Action<IScore[]> callback);
+		ILeaderboard CreateLeaderboard();
+		void ShowAchievementsUI();
+		void ShowLeaderboardUI();
+		void Authenticate(ILocalUser user, Action<bool> callback);
+		void LoadFriends(ILocalUser user, Action<bool> callback);
+		void LoadScores(ILeaderboard board, Action<bool> callback);
+		bool GetLoading(ILeaderboard board);
+	}
+
+	public interface IUserProfile
+	{
+		string id { get; }
+	}
+
+	public interface ILocalUser : IUserProfile
+	{
+		bool authenticated { get; }
+
+		void Authenticate(Action<bool> callback);
+	}
+
+	public interface IAchievement
+	{
+	}
+
+	public interface IAchievementDescription
+	{
+	}
+
+	public interface IScore
+	{
+	}
+
+	public interface ILeaderboard
+	{
+		bool loading { get; }
+	}
+}

@@ -1,0 +1,76 @@
+// Stand-in for UnityEngine's coroutine and yield types (Unity engine, not served by any registry): Coroutine, WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation; Engine resumes them.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+    public class YieldInstruction { }
+
+    /// <summary>A running coroutine; yield it to wait until it finishes.</summary>
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour m_Owner;           // null for coroutines the engine itself runs
+        internal IEnumerator m_Routine;
+        internal bool m_Done;
+        internal WaitKind m_Wait;
+        internal int m_ResumeFrame;
+        internal float m_ResumeTime;
+        internal object m_WaitOn;                 // Coroutine or AsyncOperation waited for
+
+        internal enum WaitKind { None, NextFrame, ScaledTime, EndOfFrame, FixedUpdate, Coroutine, Operation }
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float m_Seconds;
+        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    /// <summary>Runs as a nested routine: it is resumed every frame while keepWaiting is true.</summary>
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current => null;
+        public bool MoveNext() => keepWaiting;
+        public virtual void Reset() { }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private readonly float m_Until;
+        public WaitForSecondsRealtime(float time) { m_Until = Time.realtimeSinceStartup + time; }
+        public override bool keepWaiting => Time.realtimeSinceStartup < m_Until;
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> m_Predicate;
+        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
+        public override bool keepWaiting => !m_Predicate();
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly Func<bool> m_Predicate;
+        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
+        public override bool keepWaiting => m_Predicate();
+    }
+
+    /// <summary>An asynchronous engine job; the stand-in's jobs are done when they are returned.</summary>
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; } = true;
+        public float progress => isDone ? 1f : 0f;
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
+}

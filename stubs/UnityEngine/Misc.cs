@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine's WWW.EscapeURL (Unity engine, not served by any registry): only the URL escaping is used; there is no network.
+using System;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        public override bool keepWaiting => false;
+        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "").Replace("%20", "+");
+        public void Dispose() { }
+    }
+}
