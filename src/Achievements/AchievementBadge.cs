@@ -114,10 +114,10 @@ namespace BRIREVAN.Achievements
                 {
                     sprite = spriteHidden;
 
-                LocalizedTextIO leaderboardTitle = LocalizedTextIO.Text(LocalizationKey.AchievementHiddenTitle, "Hidden");
+                LocalizedText leaderboardTitle = LocalizedTextIO.Text(LocalizationKey.AchievementHiddenTitle, "Hidden");
                     title.text = leaderboardTitle.Text;
 
-                LocalizedTextIO desc = LocalizedTextIO.Text(LocalizationKey.AchievementHiddenDescription, "Keep playing to discover");
+                LocalizedText desc = LocalizedTextIO.Text(LocalizationKey.AchievementHiddenDescription, "Keep playing to discover");
                     description.text = desc.Text;
 
                     scale = new Vector3(0.8f, 0.8f, 0.8f);

@@ -410,6 +410,7 @@ namespace UnityEngine
                     case WaitForSeconds ws:
                         co.m_Wait = Coroutine.WaitKind.ScaledTime;
                         co.m_ResumeTime = Time.time + ws.m_Seconds;
+                        co.m_ResumeFrame = Time.frameCount + 1;
                         return;
                     case WaitForEndOfFrame _:
                         co.m_Wait = Coroutine.WaitKind.EndOfFrame;
@@ -468,7 +469,7 @@ namespace UnityEngine
                 switch (co.m_Wait)
                 {
                     case Coroutine.WaitKind.NextFrame: ready = phase == Coroutine.WaitKind.None && Time.frameCount >= co.m_ResumeFrame; break;
-                    case Coroutine.WaitKind.ScaledTime: ready = phase == Coroutine.WaitKind.None && Time.time >= co.m_ResumeTime; break;
+                    case Coroutine.WaitKind.ScaledTime: ready = phase == Coroutine.WaitKind.None && Time.time >= co.m_ResumeTime && Time.frameCount >= co.m_ResumeFrame; break;
                     case Coroutine.WaitKind.Operation: ready = phase == Coroutine.WaitKind.None && ((AsyncOperation)co.m_WaitOn).isDone && Time.frameCount >= co.m_ResumeFrame; break;
                     case Coroutine.WaitKind.EndOfFrame: ready = phase == Coroutine.WaitKind.EndOfFrame && Time.frameCount >= co.m_ResumeFrame; break;
                     case Coroutine.WaitKind.FixedUpdate: ready = phase == Coroutine.WaitKind.FixedUpdate; break;
