@@ -19,7 +19,8 @@ namespace UnityEngine
         private static readonly string[] s_TextExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
 
         /// <summary>The Resources folder (default: AppContext.BaseDirectory/Resources).</summary>
-        public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        public static string Root { get => s_Root; set { s_Root = value; s_Cache.Clear(); } } // another folder: nothing loaded from the last one stays
+        private static string s_Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         /// <summary>Host hook: the prefab at that path is built by this factory (once, as a template outside the scene).</summary>
         public static void RegisterPrefab(string path, Func<GameObject> build) => Register(path, build);
