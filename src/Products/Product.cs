@@ -136,7 +136,7 @@ namespace BRIREVAN.Products
       if (mb != null)
       {
         Log.Debug($"Product.DestroyPrefab({mb})");
-        mb = null;
+        Destroy(mb.gameObject);
       }
     }
     /// <summary>

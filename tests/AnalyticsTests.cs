@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BRIREVAN.Analytics;
+using BRIREVAN.Audio;
+using BRIREVAN.Campaigns;
+using BRIREVAN.Events;
+using BRIREVAN.Products;
+using UnityEngine;
+using Xunit;
+
+namespace BRIREVAN.Tests
+{
+    /// <summary>
+    /// Analytics as the game starts it: GameManager loads the product, which makes the Analytics
+    /// prefab unless the settings disable it. Where nothing else (the host) has registered the
+    /// prefabs Product.Load needs, they are registered here in their plainest form.
+    /// </summary>
+    [Collection("Player")]
+    public class AnalyticsTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "analytics-" + Path.GetRandomFileName());
+        private readonly string dataPathBefore = Settings.DataPath;
+        private readonly string persistentBefore = Application.persistentDataPath;
+        private readonly string resourcesBefore = Resources.Root;
+        private readonly List<string> registered = new List<string>();
+
+        public AnalyticsTests()
+        {
+            Engine.Reset();
+            Settings.DataPath = folder;
+            Application.persistentDataPath = folder;
+            // Campaign C1 with one local player and one level.
+            var c1 = Path.Combine(folder, "Resources", "Braletix", "Campaigns", "C1");
+            Directory.CreateDirectory(c1);
+            File.WriteAllText(Path.Combine(c1, "metadata.json"), "{ \"id\": \"C1\", \"kind\": \"Solitaire\", \"players\": [ { \"id\": \"P1\", \"kind\": \"Local\" } ] }");
+            File.WriteAllText(Path.Combine(c1, "levelpack1.json"), "{ \"levels\": [ { \"id\": \"L1\", \"number\": 1, \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L3\", \"seed\": \"1\" } ] }");
+            Resources.Root = Path.Combine(folder, "Resources");
+            CampaignFactory.Reset();
+            Register("Braletix/ProductSettings", () => Prefab("ProductSettings", go => go.AddComponent<ProductSettings>().productFlags = ProductFlags.Analytics));
+            Register("Braletix/AudioManager", () => Prefab("AudioManager", go => go.AddComponent<AudioManager>()));
+            Register("Braletix/Analytics", () => Prefab("Analytics", go =>
+            {
+                go.AddComponent<AnalyticsManager>();
+                new GameObject("GameEventsAnalytics").AddComponent<BRIREVAN.Analytics.Braletix.GameEventsAnalytics>().transform.SetParent(go.transform);
+            }));
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            foreach (var path in registered)
+            {
+                Resources.RegisterPrefab(path, () => null);
+            }
+            Resources.Root = resourcesBefore;
+            CampaignFactory.Reset();
+            Settings.DataPath = dataPathBefore;
+            Application.persistentDataPath = persistentBefore;
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private void Register(string path, Func<GameObject> build)
+        {
+            if (Resources.Load(path) == null)
+            {
+                Resources.RegisterPrefab(path, build);
+                registered.Add(path);
+            }
+        }
+
+        private static GameObject Prefab(string name, Action<GameObject> fill)
+        {
+            var go = new GameObject(name);
+            fill(go);
+            return go;
+        }
+
+        private string[] Hits()
+        {
+            var path = Path.Combine(Application.persistentDataPath, "GUA-offline-queue.dat");
+            return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
+        }
+
+        /// <summary>
+        /// The game on campaign C1, its product loaded with the game's settings as the game loads
+        /// it (a second load replaces what an earlier one made).
+        /// </summary>
+        private static GameManager StartGame()
+        {
+            var game = Singleton<GameManager>.Instance;
+            game.Campaign = CampaignFactory.Create("C1");
+            Product.Instance.Load(game.gameObject, game.ApplicationSettings);
+            Engine.Step();
+            return game;
+        }
+
+        [Fact]
+        public void LevelUpIsSentAsHitsOfCategoryLevelUp()
+        {
+            StartGame();
+
+            EventManager.Instance.Raise(new BoardStateEvent { State = BoardState.LevelUp });
+
+            var hits = Hits();
+            Assert.All(hits, h => Assert.StartsWith("v=1&t=event&ec=LevelUp&", h));
+            Assert.Equal(new[] { "PlayerScore", "Level", "Turn", "BraletixScore" }, hits.Select(h => h.Split("&ea=")[1].Split('&')[0]));
+        }
+
+        [Fact]
+        public void NoHitIsRecordedOnceAnalyticsIsDisabledInTheSettings()
+        {
+            var game = StartGame();
+
+            game.AnalyticsDisabled = true;
+            Engine.Step();
+            EventManager.Instance.Raise(new BoardStateEvent { State = BoardState.LevelUp });
+
+            Assert.Empty(Hits());
+        }
+    }
+}
