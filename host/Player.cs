@@ -118,10 +118,10 @@ namespace Host
         }
 
         /// <summary>
-        /// Runs one input line, then frames until the program settles. Lines: click NAME [ARG],
-        /// toggle NAME on|off, slider NAME VALUE, dropdown NAME INDEX, tap X Y, drag X1 Y1 X2 Y2,
-        /// key KEYCODE, action NAME [VALUE], wait N | wait Ns, show, quit. Returns false once the
-        /// program has quit.
+        /// Runs one input line, then frames until the program settles. Lines: click NAME [ARG|N],
+        /// toggle NAME [N] on|off, slider NAME VALUE, dropdown NAME INDEX, tap X Y, drag X1 Y1 X2 Y2,
+        /// key KEYCODE, action NAME [VALUE], wait N | wait Ns, show, quit (N: the Nth control of
+        /// that name, e.g. a list's rows). Returns false once the program has quit.
         /// </summary>
         public static bool Run(string line)
         {
@@ -138,10 +138,15 @@ namespace Host
                 switch (w[0].ToLowerInvariant())
                 {
                     case "click":
-                        Click(w.Length > 2 ? $"{w[1]}({w[2]})" : arg, w.Length > 2 ? w[1] : null);
+                        Click(w.Length > 2 ? $"{w[1]}({w[2]})" : arg, w.Length > 2 ? w[1] : null, w.Length > 2 ? w[2] : null);
                         break;
                     case "toggle":
-                        SetToggle(w[1], w[2].Equals("on", StringComparison.OrdinalIgnoreCase) || w[2] == "1" || w[2].Equals("true", StringComparison.OrdinalIgnoreCase));
+                        {
+                            // toggle NAME [N] on|off: the Nth of the toggles of that name
+                            string state = w[w.Length - 1];
+                            SetToggle(w[1], w.Length > 3 ? int.Parse(w[2], CultureInfo.InvariantCulture) : 1,
+                                state.Equals("on", StringComparison.OrdinalIgnoreCase) || state == "1" || state.Equals("true", StringComparison.OrdinalIgnoreCase));
+                        }
                         break;
                     case "slider":
                         {
@@ -224,14 +229,18 @@ namespace Host
 
         // ---------------- UI ----------------
 
-        /// <summary>The active object of that name (case ignored) with a T, the open screen's first.</summary>
-        private static T Find<T>(string name) where T : Component
+        /// <summary>
+        /// The nth (from 1) active object of that name (case ignored) with a T, the open screen's
+        /// first, those in a list's cells in the list's order.
+        /// </summary>
+        private static T Find<T>(string name, int nth = 1) where T : Component
         {
             Screen current = CurrentScreen();
             T found = Object.FindObjectsOfType<T>()
                 .Where(c => string.Equals(c.gameObject.name, name, StringComparison.OrdinalIgnoreCase))
                 .OrderBy(c => current != null && c.transform.IsChildOf(current.transform) ? 0 : 1)
-                .FirstOrDefault();
+                .ThenBy(ListIndex)
+                .ElementAtOrDefault(nth - 1);
             if (found == null)
             {
                 throw new InvalidOperationException($"no active {typeof(T).Name} named {name}");
@@ -239,8 +248,18 @@ namespace Host
             return found;
         }
 
-        /// <summary>Clicks a button, toggle or dropdown as the pointer would (through the EventSystem's handlers).</summary>
-        private static void Click(string name, string plainName)
+        /// <summary>The row of the list cell (EnhancedScroller cell view) a component is in, or -1.</summary>
+        private static int ListIndex(Component c)
+        {
+            var cell = c.GetComponentInParent<EnhancedUI.EnhancedScroller.EnhancedScrollerCellView>();
+            return cell != null ? cell.dataIndex : -1;
+        }
+
+        /// <summary>
+        /// Clicks a button, toggle or dropdown as the pointer would (through the EventSystem's
+        /// handlers): "click NAME ARG" is the one named NAME(ARG), else the ARG-th named NAME.
+        /// </summary>
+        private static void Click(string name, string plainName, string nth)
         {
             Selectable target;
             try
@@ -249,7 +268,7 @@ namespace Host
             }
             catch (InvalidOperationException) when (plainName != null)
             {
-                target = Find<Selectable>(plainName);
+                target = Find<Selectable>(plainName, int.TryParse(nth, out int n) ? n : 1);
             }
             InFrame(() => ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler));
         }
@@ -261,9 +280,9 @@ namespace Host
             Engine.Step();
         }
 
-        private static void SetToggle(string name, bool on)
+        private static void SetToggle(string name, int nth, bool on)
         {
-            var toggle = Find<Toggle>(name);
+            var toggle = Find<Toggle>(name, nth);
             if (toggle.isOn != on)
             {
                 InFrame(() => ExecuteEvents.Execute(toggle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler));
@@ -380,7 +399,9 @@ namespace Host
 
         private static void ShowControls(StringBuilder s, GameObject root, string indent)
         {
-            var buttons = root.GetComponentsInChildren<Button>().Select(b => b.gameObject.name).ToList();
+            // a name that several buttons share (a list's cells) is shown once with their count
+            var buttons = root.GetComponentsInChildren<Button>().GroupBy(b => b.gameObject.name)
+                .Select(g => g.Count() > 1 ? $"{g.Key} x{g.Count()}" : g.Key).ToList();
             var open = buttons.Where(n => n.StartsWith("OpenScreen(")).Select(n => n.Substring(11).TrimEnd(')')).ToList();
             var plain = buttons.Where(n => !n.StartsWith("OpenScreen(")).ToList();
             if (open.Count > 0)
@@ -408,7 +429,7 @@ namespace Host
             {
                 s.AppendLine($"{indent}input {t.gameObject.name}: \"{t.text}\"");
             }
-            foreach (var t in Texts(root))
+            foreach (var t in Texts(root).OrderBy(t => ListIndex(t.Item1)))
             {
                 s.AppendLine($"{indent}text {t.Item1.gameObject.name}: \"{t.Item2}\"");
             }

@@ -31,7 +31,7 @@ namespace Host
         public static void Register()
         {
             string folder = Product.ProductCode.ToString();
-            Resources.RegisterPrefab($"{folder}/AudioManager", () => Builder.Template("AudioManager", typeof(AudioManager)));
+            Resources.RegisterPrefab($"{folder}/AudioManager", BuildAudioManager);
             Resources.RegisterPrefab($"{folder}/CommandRecorder", () => Builder.Template("CommandRecorder", typeof(BoardCommandRecorder)));
             Resources.RegisterPrefab($"{folder}/Analytics", () => Builder.Template("Analytics",
                 typeof(AnalyticsManager), typeof(global::Analytics), typeof(AchievementAnalytics), typeof(MenuEventsAnalytics),
@@ -40,6 +40,16 @@ namespace Host
             Resources.RegisterPrefab($"{folder}/SpriteManager", BuildSpriteManager);
             Resources.RegisterPrefab($"{folder}/Token", BuildToken);
             Resources.Register("Product", BuildProduct);
+        }
+
+        /// <summary>AudioManager whose music source holds a (blank) looping music clip, so Play starts it.</summary>
+        private static GameObject BuildAudioManager()
+        {
+            GameObject go = Builder.Template("AudioManager", typeof(AudioManager));
+            AudioSource music = go.GetComponent<AudioManager>().musicAudioSource;
+            music.clip = new AudioClip { name = "Music" };
+            music.loop = true;
+            return go;
         }
 
         /// <summary>AchievementManager with one child per achievement of the product (its id is the class name) and the level leaderboards loader.</summary>

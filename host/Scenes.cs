@@ -81,13 +81,19 @@ namespace Host
 
         /// <summary>
         /// The objects every full scene holds (the first scene, "Start" and the board scene): the
-        /// GameManager (kept across loads; a second one removes itself), MenuManager, EventSystem,
+        /// GameManager (kept across loads; a second one removes itself) with the command player's
+        /// objects (Playback.Build), MenuManager, EventSystem,
         /// AnimationRunner, ObjectPool, EasyTouch, the input action mapper, the main camera, "Scene"
-        /// with "Scene/Canvas", the "Canvas" tagged MainCanvas, and the scene's announcer.
+        /// with the debug toggle and "Scene/Canvas" (holding the debug stats), the "Canvas" tagged
+        /// MainCanvas, and the scene's announcer.
         /// </summary>
         public static void BuildSceneBase(ScreenId screenId, ScreenFlags flags, ScreenId openScreen)
         {
-            Builder.Root("GameManager", go => go.AddComponent<GameManager>());
+            Builder.Root("GameManager", go =>
+            {
+                go.AddComponent<GameManager>();
+                Playback.Build(go);
+            });
             Builder.Root("Main Camera", go =>
             {
                 go.tag = "MainCamera";
@@ -101,7 +107,12 @@ namespace Host
             Builder.Root("ObjectPool", go => go.AddComponent<ObjectPool>());
             Builder.Root("EasyTouch", go => go.AddComponent<EasyTouch>());
             Builder.Root("InputActionController", go => go.AddComponent<InputActionController>());
-            Builder.Root("Scene", go => Builder.Child(go, "Canvas", typeof(Canvas)));
+            Builder.Root("Scene", go =>
+            {
+                GameObject stats = Builder.Child(Builder.Child(go, "Canvas", typeof(Canvas)), "DebugStats", typeof(Text));
+                Builder.Add<DebugStats>(stats).labelStats = stats.GetComponent<Text>();
+                go.AddComponent<DebugToggleController>();
+            });
             Builder.Root("Canvas", go =>
             {
                 go.tag = "MainCanvas";
@@ -117,6 +128,7 @@ namespace Host
             });
         }
 
+        /// <summary>The "ScreenManager" scene: the ScreenController, the screen title and the hint line.</summary>
         private static void BuildScreenManager()
         {
             Builder.Root("ScreenManager", go =>
@@ -125,6 +137,8 @@ namespace Host
                 var screenManager = go.AddComponent<ScreenManager>();
                 var controller = Builder.Child(go, "ScreenController", typeof(ScreenController));
                 screenManager.screenController = controller.GetComponent<ScreenController>();
+                Builder.Child(go, "Title", typeof(TextMeshProUGUI), typeof(ScreenLocalizedText));
+                Builder.Child(go, "Hint", typeof(TextMeshProUGUI), typeof(MessageText), typeof(HintController));
             });
         }
 
@@ -155,6 +169,7 @@ namespace Host
             var screen = (Screen)go.AddComponent(type);
             screen.id = id;
             Builder.Fill(screen);
+            Author(screen);
             screen.animator.MapBoolToState("Open", false, "Closed");
             screen.animator.MapBoolToState("Open", true, "Open");
             var actions = Builder.Add<ScreenActions>(go);
@@ -195,6 +210,43 @@ namespace Host
                 AddButton(go, m.Name, names, () => m.Invoke(actions, null));
             }
             return screen;
+        }
+
+        /// <summary>
+        /// What a screen's scene file holds beyond its bound components: the About team line's
+        /// template and the version label, the range of the Controls scroll slider (its default
+        /// 25 inside it), the Video Apply button calling Save, the Start screen's campaign tip
+        /// (a quip), the Play screen's Continue button calling ScreenActions.OnPlay, the level
+        /// list of the LevelSelect screen and the player rows of the PlayerConfig screen.
+        /// </summary>
+        private static void Author(Screen screen)
+        {
+            switch (screen)
+            {
+                case BRIREVAN.Screens.AboutScreen about:
+                    about.textMain.text = "{0}";
+                    Builder.Child(about.gameObject, "Version", typeof(TextMeshProUGUI), typeof(VersionText));
+                    break;
+                case BRIREVAN.Screens.ControlsScreen controls:
+                    controls.sliderMouseScroll.maxValue = 50f;
+                    break;
+                case BRIREVAN.Screens.VideoScreen video:
+                    video.buttonApply.GetComponent<Button>().onClick.AddListener(() => Invoke(video.Save));
+                    break;
+                case BRIREVAN.Screens.StartScreen start:
+                    Builder.Child(start.gameObject, "CampaignTipText", typeof(TextMeshProUGUI), typeof(BRIREVAN.Campaigns.Braletix.CampaignTipText));
+                    break;
+                case BRIREVAN.Screens.PlayScreen play:
+                    // Continue resumes the saved game, as the Play button does
+                    play.buttonContinue.GetComponent<Button>().onClick.AddListener(() => Invoke(play.GetComponent<ScreenActions>().OnPlay));
+                    break;
+                case BRIREVAN.Screens.LevelSelectScreen levelSelect:
+                    ScreenContents.LevelSelect(levelSelect.gameObject);
+                    break;
+                case BRIREVAN.Screens.PlayerConfigScreen playerConfig:
+                    ScreenContents.PlayerConfig(playerConfig.gameObject);
+                    break;
+            }
         }
 
         /// <summary>Public void methods with at most one parameter, declared from type up to last (not the event plumbing).</summary>

@@ -719,7 +719,8 @@ namespace BRIREVAN
 		/// </summary>
 		public string BuildSnapshot(bool prettyPrint = true)
 		{
-			JsonData root = JsonMapper.ToObject(Serialize(prettyPrint));
+			JsonData root = new JsonData();
+			root["game"] = JsonMapper.ToObject(Serialize(prettyPrint));
 
 			JsonWriter jW = new JsonWriter();
 			jW.PrettyPrint = prettyPrint;

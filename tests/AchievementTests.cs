@@ -32,14 +32,14 @@ namespace BRIREVAN.Tests
 
         public AchievementTests()
         {
-            UnityEngine.Engine.Reset();
+            Host.Player.Reset();
             Settings.DataPath = folder;
             Application.persistentDataPath = folder;
         }
 
         public void Dispose()
         {
-            UnityEngine.Engine.Reset();
+            Host.Player.Reset();
             Social.Active = activeBefore;
             UnityEngine.Resources.Root = resourcesBefore;
             CampaignFactory.Reset();
@@ -58,7 +58,7 @@ namespace BRIREVAN.Tests
         /// </summary>
         private static LocalSocialPlatform Start()
         {
-            UnityEngine.Engine.Reset();
+            Host.Player.Reset();
             var manager = new GameObject("Achievements").AddComponent<AchievementManager>();
             var achievement = new GameObject("Triumph").AddComponent<TriumphAchievement>();
             achievement.description = new AchievementDescriptionSerializer { id = "Triumph" };

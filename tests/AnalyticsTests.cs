@@ -28,7 +28,7 @@ namespace BRIREVAN.Tests
 
         public AnalyticsTests()
         {
-            Engine.Reset();
+            Host.Player.Reset();
             Settings.DataPath = folder;
             Application.persistentDataPath = folder;
             // Campaign C1 with one local player and one level.
@@ -49,7 +49,7 @@ namespace BRIREVAN.Tests
 
         public void Dispose()
         {
-            Engine.Reset();
+            Host.Player.Reset();
             foreach (var path in registered)
             {
                 Resources.RegisterPrefab(path, () => null);

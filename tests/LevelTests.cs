@@ -19,7 +19,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void CampaignGetsTheLevelsOfItsPacksInOrder()
         {
-            UnityEngine.Engine.Reset();
+            Host.Player.Reset();
             var root = TempFolder("resources");
             var data = TempFolder("data");
             var beforeRoot = UnityEngine.Resources.Root;
@@ -77,7 +77,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void SavedProgressIsReadBackFromTheProgressFile()
         {
-            UnityEngine.Engine.Reset();
+            Host.Player.Reset();
             new UnityEngine.GameObject("Cloud").AddComponent<Cloud.Local.CloudManager>();
             var data = TempFolder("progress");
             var before = Settings.DataPath;

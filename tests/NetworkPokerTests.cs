@@ -65,7 +65,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void ClientMessageReachesServerHandlerAndItsReplyComesBack()
         {
-            Engine.Reset();
+            Host.Player.Reset();
             // A host, as the LAN launcher starts it: the server, then its own client over loopback.
             var controller = new GameObject("NetworkManager").AddComponent<NetworkManager>().NetworkController;
             controller.Port = FreePort();
@@ -97,7 +97,7 @@ namespace BRIREVAN.Tests
                 EventManager.Instance.RemoveListener(onReady);
                 EventManager.Instance.RemoveListener(onSync);
                 controller.Disconnect();
-                Engine.Reset();
+                Host.Player.Reset();
             }
         }
     }

@@ -138,6 +138,8 @@ namespace BRIREVAN.Achievements
       }
       else
       {
+        // Registered first, as FindObjectOfType in Instance skips inactive objects.
+        instance = this;
         gameObject.SetActive (false);
       }
       initialized = true;

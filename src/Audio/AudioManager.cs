@@ -81,7 +81,8 @@ namespace BRIREVAN.Audio
         }
 
         /// <summary>
-        /// Restores the stored volumes; a missing or bad entry keeps the current ones.
+        /// Restores the stored volumes; a missing or bad entry keeps the current ones. A volume
+        /// left out of the entry is 0, the default the settings JSON omits.
         /// </summary>
         private void Load()
         {
@@ -93,9 +94,9 @@ namespace BRIREVAN.Audio
             try
             {
                 var data = JObject.Parse(json);
-                MusicVolume = (float)data["musicVolume"];
-                AmbientVolume = (float)data["ambientVolume"];
-                SfxVolume = (float)data["sfxVolume"];
+                MusicVolume = (float?)data["musicVolume"] ?? 0f;
+                AmbientVolume = (float?)data["ambientVolume"] ?? 0f;
+                SfxVolume = (float?)data["sfxVolume"] ?? 0f;
             }
             catch (System.Exception e)
             {

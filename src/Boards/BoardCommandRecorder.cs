@@ -62,7 +62,7 @@ namespace BRIREVAN.Boards
 			// keeps one version line and one snapshot.
 			if (IsNewRecording())
 			{
-				Write(Product.Instance.Version.Serialize());
+				Write(Product.Instance.Version.Serialize(false));
 
 				// The shuffle bags and the controller save are stripped from the snapshot; each
 				// removal is guarded because Parent.Remove on a missing key would throw.

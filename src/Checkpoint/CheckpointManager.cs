@@ -111,14 +111,16 @@ namespace BRIREVAN.Checkpoint {
             }
         }
 
-        // CommandPlayerStateEvent handler, listening begins on CommandPlayerStateEvent.State = Playing
+        // CommandPlayerStateEvent handler, listening while no recording is loaded in the command player
         private void OnCommandPlayerState(CommandPlayerStateEvent e)
         {
             if (e.Handled) {
                 Log.Debug ($"CheckpointManager.OnCommandPlayerState(e: {e})");
-                // Any player state other than Playing turns listening off.
+                // Any player state that holds a recording turns listening off, so playback never
+                // overwrites the saved game.
                 switch (e.State) {
-                case CommandPlayerState.Playing:
+                case CommandPlayerState.Disabled:
+                case CommandPlayerState.Unloaded:
                     Listening = true;
                     break;
                 default:

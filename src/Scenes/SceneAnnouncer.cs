@@ -28,7 +28,9 @@ namespace BRIREVAN.Scenes
 		{
 			Log.Debug(string.Format("SceneAnnouncer.Start() screenId={0}, flags={1}, openScreen={2}", screenId, flags, openScreen));
 
-			Events.Raise(new SceneOpenEvent() { Scene = new Scene(screenId, flags) });
+			// A game scene opened to play back a recording is the Playback scene to MenuManager.
+			ScreenId id = screenId == ScreenId.Game && GameManager.Mode == ApplicationMode.Playback ? ScreenId.Playback : screenId;
+			Events.Raise(new SceneOpenEvent() { Scene = new Scene(id, flags) });
 
 			if (openScreen != ScreenId.None)
 			{

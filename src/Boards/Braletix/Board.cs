@@ -14,38 +14,45 @@ namespace BRIREVAN.Boards.Braletix
     /// which BoardScore pays out.
     ///
     /// Rules, and where they come from:
-    /// - Where a move may go: the base PossibleMove (both tiles on the board, one in the match
-    ///   region, orthogonal neighbours), as BoardHint.OnBoardInvalidMove explains them.
+    /// - Where a move may go: the base PossibleMove (one tile in the match region, orthogonal
+    ///   neighbours), which BoardHint.OnBoardInvalidMove explains (move region, match region,
+    ///   diagonal).
     /// - What may go onto what (BoardHint.OnBoardInvalidMove): a particle onto a particle of equal
     ///   number or one summing to 15; a pie (proto 16-18) onto a pie; an omega (proto 19/20) onto
     ///   the omega of the other flavour; a particle or proto into a void. A void is never moved
-    ///   (Braletix.Token.CanTouch is false for it).
-    /// - What a move makes (TokenAddEvent.TokenNew, scored by BoardScore.OnTokenAdd):
-    ///   two particles summing to 15 open a void; two equal particles make the sum, which
-    ///   Token.BuildToken turns into a pie (16, 18) or an omega (20) past 14; two pies make one pie
-    ///   (BoardScore: "combine 2 'Slice of' into 1 'Circle of' (from: 16, 16)"); white and black
-    ///   omegas (OmPlus/OmMinus) open a void.
+    ///   (Braletix.Token.CanTouch is false for it, and the hint has no reason for it).
+    /// - What a move makes (TokenAddEvent.TokenNew, scored by BoardScore.OnTokenAdd, tipped as
+    ///   ParticleCreated, PieCreated, OmCreated, VoidCreated): two particles summing to 15 open a
+    ///   void; two equal particles make their sum, which Token.BuildToken turns into a pie (16, 18)
+    ///   or an omega (20) past 14; two pies make one pie (BoardScore: "combine 2 'Slice of' into
+    ///   1 'Circle of' (from: 16, 16)"); a white and a black omega (OmPlus, OmMinus) open a void.
     /// - A token put into a void is sacrificed to it (SacrificesStat "Sacrifices to the void";
-    ///   BoardScore takes void_score from the player). Into a hot void (power 20 or more, the
-    ///   threshold at which Braletix.Token shows "TokensClawHot") Braletix grabs it instead
-    ///   (GrabsStat "Grabs by Braletix"; BoardScore moves the points to the last player).
-    /// - A move is invalid when the tile it lands on touches another void ("InvalidMoveAdjacentVoid",
-    ///   which the hint gives for every move whose tokens would otherwise fit).
+    ///   BoardScore takes void_score from the player); the sacrifice carries the move's
+    ///   coordinates, which the tutorial checks. Into a hot void Braletix grabs it instead
+    ///   (GrabsStat "Grabs by Braletix"; BoardScore moves its points to the last player).
+    /// - Some moves whose tokens fit are invalid because of voids next to them
+    ///   ("InvalidMoveAdjacentVoid").
     /// - Every tile of the match region a move touches is visited (highlighted); when all are,
     ///   the base ResolveMove counts the magic square and the level is over (Braletix levels need
-    ///   one: BaseLevel.MagicSquaresPerLevel, HudPrompt "Level over. All tiles visited."). With no
-    ///   move left the base GameOver runs (HudPrompt "No moves...").
+    ///   one: BaseLevel.MagicSquaresPerLevel; HudPrompt "Level over. All tiles visited."; with two
+    ///   tiles a move, EfficiencyAchievement's 8 turns is the shortest level). With no move left
+    ///   the base GameOver runs (HudPrompt "No moves...").
     /// - The level bonus: BoardScore pays it on BoardState.LevelBonus and answers with
-    ///   BoardScoreBonusDoneEvent.
+    ///   BoardScoreBonusDoneEvent, after destroying the tokens it paid for.
     ///
     /// Choices where the code is silent (the least that keeps the listeners' expectations true):
-    /// - The particle made from two equal particles keeps the flavour of the token moved onto.
-    /// - Two equal particles whose sum is past 20 (the last proto number) do not combine.
+    /// - The void rule: a move is invalid when the tile it lands on touches a void other than
+    ///   itself. It holds for every kind of move, as the hint gives the reason for all of them.
+    /// - A void is hot at power 20, where Braletix.Token changes it to "TokensClawHot". A new void
+    ///   has power 0; each sacrifice adds the sacrificed token's number to the void's power
+    ///   (Braletix.Token clamps it at 22); a grab leaves the power as it is.
+    /// - The particle made from two equal particles keeps the flavour of the token moved onto;
+    ///   two equal particles whose sum is past 20, the last proto number, do not combine.
     /// - Two pies make the pie that was moved onto.
-    /// - A new void has power 0; each sacrifice adds the sacrificed token's number to the void's
-    ///   power (Braletix.Token clamps it at 22); a grab leaves the power as it is.
-    /// - The hole left where the moved token was is refilled from its stack's spawn point (base
-    ///   Fill), as are the tiles of the tokens BoardScore destroys after paying the level bonus.
+    /// - The tile the moved token left is refilled from its stack's spawn point (base Fill), which
+    ///   may move the new token on toward the centre; so are the tiles of the tokens BoardScore
+    ///   destroys after paying the level bonus.
+    /// - A move's event is raised once the board holds its result.
     /// - Moves are one tile long, so AchievementStats' Jump (an add over more than one tile) does
     ///   not happen on this board.
     /// </summary>
@@ -201,6 +208,8 @@ namespace BRIREVAN.Boards.Braletix
 
             Tokens.Remove(from.Key);
 
+            BRIREVAN.Events.Event moveEvent;
+            float takeDuration;
             switch (outcome)
             {
                 case AddOutcome.Combine:
@@ -210,60 +219,58 @@ namespace BRIREVAN.Boards.Braletix
                     Tokens[to.Key] = newToken;
                     ChangeTokenAlpha(newToken, to);
 
-                    Events.Raise(new TokenAddEvent
-                                 {
-                                     Board = this,
-                                     Campaign = Campaign,
-                                     Animations = animations,
-                                     TokenFrom = fromToken,
-                                     TokenTo = toToken,
-                                     TokenNew = newToken,
-                                     FromCoord = from,
-                                     ToCoord = to
-                                 });
-
-                    // Recycled only after the event, so the pool cannot hand them out as the new
-                    // token while listeners still read them.
-                    ObjectPool.Recycle(toToken.gameObject);
-                    StartCoroutine(WaitAndDestroy(animations.swapDuration, fromToken.gameObject));
+                    // Both combined tokens go back to the pool after the move is shown, so the
+                    // pool cannot hand them out again while the event's listeners read them.
+                    StartCoroutine(WaitAndDestroy(animations.swapDuration, toToken.gameObject));
+                    takeDuration = animations.swapDuration;
+                    moveEvent = new TokenAddEvent
+                                {
+                                    Board = this,
+                                    Campaign = Campaign,
+                                    Animations = animations,
+                                    TokenFrom = fromToken,
+                                    TokenTo = toToken,
+                                    TokenNew = newToken,
+                                    FromCoord = from,
+                                    ToCoord = to
+                                };
                     break;
 
                 case AddOutcome.Sacrifice:
                     toToken.Power += fromToken.Number;
 
-                    Events.Raise(new TokenSacrificeEvent
-                                 {
-                                     Board = this,
-                                     Campaign = Campaign,
-                                     Token = fromToken,
-                                     FromCoord = from,
-                                     ToCoord = to
-                                 });
-
-                    StartCoroutine(WaitAndDestroy(clawAnimations.clawSacrificeDuration, fromToken.gameObject));
+                    takeDuration = clawAnimations.clawSacrificeDuration;
+                    moveEvent = new TokenSacrificeEvent
+                                {
+                                    Board = this,
+                                    Campaign = Campaign,
+                                    Token = fromToken,
+                                    FromCoord = from,
+                                    ToCoord = to
+                                };
                     break;
 
-                case AddOutcome.Grab:
-                    Events.Raise(new TokenGrabEvent
-                                 {
-                                     Board = this,
-                                     Campaign = Campaign,
-                                     Token = fromToken
-                                 });
-
-                    StartCoroutine(WaitAndDestroy(clawAnimations.clawGrabDuration, fromToken.gameObject));
-                    break;
-
+                // AddOutcome.Grab: nothing changes the board between Add and here, so the move
+                // is still the valid one Add was given.
                 default:
-                    Log.Error($"Braletix.Board.DoResolveMove() move from={from} to={to} is no longer valid");
-                    Tokens[from.Key] = fromToken;
-                    fromToken.Move(from.Position, animations.swapDuration, animations.swapEaseType);
-                    yield break;
+                    takeDuration = clawAnimations.clawGrabDuration;
+                    moveEvent = new TokenGrabEvent
+                                {
+                                    Board = this,
+                                    Campaign = Campaign,
+                                    Token = fromToken
+                                };
+                    break;
             }
+
+            StartCoroutine(WaitAndDestroy(takeDuration, fromToken.gameObject));
 
             HighlightRegion(new List<string> { from.Key, to.Key }.Where(key => MatchRegion.Contains(key)).ToList());
 
             Fill(new List<List<string>> { new List<string> { from.Key } }, true);
+
+            // Raised once the board holds the move's result.
+            Events.Raise(moveEvent);
 
             yield return StartCoroutine(WaitForTokens(false));
         }

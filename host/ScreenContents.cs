@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using BRIREVAN.Campaigns;
+using BRIREVAN.Levels;
+
+namespace Host
+{
+    /// <summary>
+    /// What the scenes of two screens hold under the screen beyond its own fields: the level list
+    /// of LevelSelect and the player rows of PlayerConfig.
+    /// </summary>
+    public static class ScreenContents
+    {
+        /// <summary>
+        /// The LevelSelectViewController with its kind toggles (one toggle group, each calling its
+        /// OnLevelKind handler) and its scroller, whose cell prefab is a LevelSelectCellView with
+        /// its Play button calling the cell's OnPlay, and the empty-list message, hidden at first.
+        /// </summary>
+        public static void LevelSelect(GameObject screen)
+        {
+            GameObject go = Builder.Child(screen, "LevelSelectViewController");
+            var controller = go.AddComponent<LevelSelectViewController>();
+
+            GameObject cell = Builder.Template("LevelSelectCellView", typeof(LevelSelectCellView));
+            var cellView = cell.GetComponent<LevelSelectCellView>();
+            cellView.cellIdentifier = "LevelSelectCellView";
+            // a delegate on the cell itself, so each copy of the prefab calls its own OnPlay
+            cellView.buttonPlay.GetComponent<Button>().onClick.AddListener((UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), cellView, nameof(LevelSelectCellView.OnPlay)));
+            controller.cellViewPrefab = cellView;
+            Builder.Fill(controller);
+            controller.viewControllerNoData.textNoData.gameObject.SetActive(false);
+            controller.viewControllerNoData.buttonInfo.gameObject.SetActive(false);
+
+            ToggleGroup(new Dictionary<Toggle, UnityAction<bool>>
+            {
+                { controller.checkboxTutorial, on => controller.OnLevelKindTutorial(controller.checkboxTutorial) },
+                { controller.checkboxCampaign, on => controller.OnLevelKindCampaign(controller.checkboxCampaign) },
+                { controller.checkboxDaily, on => controller.OnLevelKindDaily(controller.checkboxDaily) },
+                { controller.checkboxWorkshop, on => controller.OnLevelKindWorkshop(controller.checkboxWorkshop) },
+            });
+        }
+
+        /// <summary>
+        /// One CampaignPlayerConfig row per player of the campaign, named and labelled after the
+        /// player, its Local/AI/Remote/None toggles one toggle group calling its OnCheckbox
+        /// handlers.
+        /// </summary>
+        public static void PlayerConfig(GameObject screen)
+        {
+            foreach (var player in CampaignFactory.CampaignMetadata("C1").Players)
+            {
+                GameObject go = Builder.Child(screen, player.Id);
+                var row = go.AddComponent<CampaignPlayerConfig>();
+                row.PlayerId = player.Id;
+                Builder.Fill(row);
+                row.label.text = player.Name;
+                ToggleGroup(new Dictionary<Toggle, UnityAction<bool>>
+                {
+                    { row.checkboxLocal, row.OnCheckboxLocal },
+                    { row.checkboxAI, row.OnCheckboxAI },
+                    { row.checkboxRemote, row.OnCheckboxRemote },
+                    { row.checkboxNone, row.OnCheckboxNone },
+                });
+            }
+        }
+
+        /// <summary>Wires each toggle to its handler, as one toggle group: the one turned on turns the others off first.</summary>
+        private static void ToggleGroup(Dictionary<Toggle, UnityAction<bool>> toggles)
+        {
+            foreach (var pair in toggles)
+            {
+                Toggle self = pair.Key;
+                UnityAction<bool> handler = pair.Value;
+                self.onValueChanged.AddListener(on =>
+                {
+                    if (on)
+                    {
+                        foreach (Toggle other in toggles.Keys.Where(t => t != self))
+                        {
+                            other.isOn = false;
+                        }
+                    }
+                    handler(on);
+                });
+            }
+        }
+    }
+}

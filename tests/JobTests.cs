@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BRIREVAN.Commands;
+using BRIREVAN.Events;
+using BRIREVAN.Levels;
+using BRIREVAN.Screens;
+using BRIREVAN.UI;
+using Host;
+using Xunit;
+using Board = BRIREVAN.Boards.Braletix.Board;
+using Screen = BRIREVAN.UI.Screen;
+
+namespace BRIREVAN.Tests
+{
+    /// <summary>
+    /// Jobs followed from the Start screen as host/ starts the program: Continue on the Play
+    /// screen, level select, the player configuration of a new game, the Start screen's tip, and
+    /// the replay of a recording on the deal it was recorded on.
+    /// </summary>
+    [Collection("Player")]
+    public class JobTests : IDisposable
+    {
+        private readonly string data = Path.Combine(Path.GetTempPath(), "jobs-" + Path.GetRandomFileName());
+        private readonly string dataPathBefore = Settings.DataPath;
+        private readonly TextWriter outBefore = Player.Out;
+
+        public JobTests()
+        {
+            Player.Out = TextWriter.Null;
+        }
+
+        public void Dispose()
+        {
+            Player.Reset();
+            Player.Out = outBefore;
+            Settings.DataPath = dataPathBefore;
+            if (Directory.Exists(data))
+            {
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>A fresh process on the same data folder.</summary>
+        private void Launch()
+        {
+            Player.Reset();
+            Settings.DataPath = null;
+            Player.Start(new[] { "--data", data });
+        }
+
+        private static Board Board => UnityEngine.Object.FindObjectOfType<Board>();
+
+        private static string Tokens()
+        {
+            return string.Join(" ", Board.Tokens.OrderBy(p => p.Key, StringComparer.Ordinal)
+                .Select(p => p.Value == null ? p.Key + " -" : $"{p.Key} {p.Value.Kind} {p.Value.Flavor} {p.Value.Number}"));
+        }
+
+        private static Screen Current => Player.CurrentScreen();
+
+        [Fact]
+        public void ContinueOnThePlayScreenResumesTheSavedBoard()
+        {
+            Launch();
+            Player.Run("click OnPlay");
+            List<Coordinate> move = Board.Moves.First();
+            Player.Run($"drag {move[0].Key.Replace(':', ' ')} {move[1].Key.Replace(':', ' ')}");
+            Player.Run("wait 1s");
+            string saved = Tokens();
+            Player.Run("quit");
+
+            Launch();
+            Player.Run("click OpenScreen Play");
+            var play = Assert.IsType<PlayScreen>(Current);
+            Assert.True(play.buttonContinue.Interactable);
+            Player.Run("click buttonContinue");
+
+            Assert.Equal(ScreenId.Game, MenuManager.Instance.CurrentScene.ScreenId);
+            Assert.Equal(saved, Tokens());
+        }
+
+        [Fact]
+        public void LevelChosenInTheLevelSelectListIsPlayed()
+        {
+            Launch();
+            Player.Run("click OpenScreen LevelSelect");
+            Assert.IsType<LevelSelectScreen>(Current);
+            List<string> campaign = GameManager.Instance.Campaign.Levels.Where(l => l.Kind == LevelKind.Campaign).Select(l => l.Id).ToList();
+            Assert.Equal(campaign.Count, UnityEngine.Object.FindObjectsOfType<LevelSelectCellView>().Length);
+
+            Player.Run("toggle checkboxDaily on");
+            var daily = Assert.Single(UnityEngine.Object.FindObjectsOfType<LevelSelectCellView>());
+            Assert.Equal(LevelKind.Daily, daily.Metadata.Kind);
+            Player.Run("toggle checkboxCampaign on");
+            Player.Run("click buttonPlay 3");
+
+            Assert.Equal(ScreenId.Game, MenuManager.Instance.CurrentScene.ScreenId);
+            Assert.Equal(campaign[2], GameManager.Instance.Campaign.Level.Id);
+            Assert.NotNull(Board);
+        }
+
+        [Fact]
+        public void PlayerKindChosenOnThePlayerConfigScreenIsTheKindTheLevelIsPlayedWith()
+        {
+            Launch();
+            Player.Run("click OpenScreen Play");
+            Player.Run("click OnSelectNewGame");
+            Assert.IsType<PlayerConfigScreen>(Current);
+
+            // the second row is the Braletix player, an NPC in the campaign's data
+            Player.Run("toggle checkboxLocal 2 on");
+            Player.Run("click OnOK");
+            Assert.IsType<LevelSelectScreen>(Current);
+            Player.Run("click buttonPlay 1");
+
+            Assert.Equal(Players.PlayerKind.Local, GameManager.Instance.Campaign.Players.Last().Kind);
+        }
+
+        [Fact]
+        public void StartScreenShowsTheCampaignTip()
+        {
+            Launch();
+
+            var tip = UnityEngine.Object.FindObjectOfType<Campaigns.Braletix.CampaignTipText>();
+            Assert.True(tip.transform.IsChildOf(Current.transform));
+            Assert.Equal("Braletix is waiting...", tip.Text.text);
+        }
+
+        [Fact]
+        public void RecordingIsPlayedBackOnTheDealItWasRecordedOn()
+        {
+            Launch();
+            Player.Run("click OnPlay");
+            string dealt = Tokens();
+            List<Coordinate> move = Board.Moves.First();
+            Player.Run($"drag {move[0].Key.Replace(':', ' ')} {move[1].Key.Replace(':', ' ')}");
+
+            EventManager.Instance.Raise(new CommandRecorderSaveEvent { Handled = false, Filename = "game" });
+            EventManager.Instance.Raise(new CommandPlayerLoadEvent { Handled = false, Filename = "game" });
+            Player.Run("wait 2s");
+
+            Assert.Equal(ApplicationMode.Playback, GameManager.Mode);
+            Assert.Equal(dealt, Tokens());
+        }
+    }
+}

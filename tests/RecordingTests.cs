@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BRIREVAN.Boards;
+using BRIREVAN.Commands;
+using BRIREVAN.Events;
+using BRIREVAN.UI;
+using Host;
+using Xunit;
+using Board = BRIREVAN.Boards.Braletix.Board;
+
+namespace BRIREVAN.Tests
+{
+    /// <summary>
+    /// Recording, playback and checkpoints as the program started by host/ runs them: a game
+    /// played with drag lines on the first level is recorded by the CommandRecorder prefab, saved
+    /// and loaded the way the local social platform asks for it (CommandRecorderSaveEvent,
+    /// CommandPlayerLoadEvent), and stepped with the playback HUD's buttons.
+    /// </summary>
+    [Collection("Player")]
+    public class RecordingTests : IDisposable
+    {
+        private readonly string data = Path.Combine(Path.GetTempPath(), "recording-" + Path.GetRandomFileName());
+        private readonly string dataPathBefore = Settings.DataPath;
+        private readonly TextWriter outBefore = Player.Out;
+
+        public RecordingTests()
+        {
+            Player.Out = TextWriter.Null;
+        }
+
+        public void Dispose()
+        {
+            Player.Reset();
+            Player.Out = outBefore;
+            Settings.DataPath = dataPathBefore;
+            if (Directory.Exists(data))
+            {
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>A fresh process on the same data folder.</summary>
+        private void Launch()
+        {
+            Player.Reset();
+            Settings.DataPath = null;
+            Player.Start(new[] { "--data", data });
+        }
+
+        private static Board Board => UnityEngine.Object.FindObjectOfType<Board>();
+
+        private static BoardCommandPlayer CommandPlayer => UnityEngine.Object.FindObjectOfType<BoardCommandPlayer>();
+
+        private static string Tokens()
+        {
+            return string.Join(" ", Board.Tokens.OrderBy(p => p.Key, StringComparer.Ordinal)
+                .Select(p => p.Value == null ? p.Key + " -" : $"{p.Key} {p.Value.Kind} {p.Value.Flavor} {p.Value.Number}"));
+        }
+
+        /// <summary>Plays the board's first possible move n times; returns them as "from>to".</summary>
+        private static List<string> PlayMoves(int n)
+        {
+            var moves = new List<string>();
+            for (int i = 0; i < n; i++)
+            {
+                List<Coordinate> move = Board.Moves.First();
+                moves.Add(move[0].Key + ">" + move[1].Key);
+                Player.Run($"drag {move[0].Key.Replace(':', ' ')} {move[1].Key.Replace(':', ' ')}");
+            }
+            // the checkpoint manager saves on its next poll once the board is idle
+            Player.Run("wait 1s");
+            return moves;
+        }
+
+        /// <summary>Saves the running recording under a name and loads it into the command player, then waits for its board.</summary>
+        private static void SaveAndLoad(string name)
+        {
+            EventManager.Instance.Raise(new CommandRecorderSaveEvent { Handled = false, Filename = name });
+            EventManager.Instance.Raise(new CommandPlayerLoadEvent { Handled = false, Filename = name });
+            for (int i = 0; i < 20 && CommandPlayer.State != CommandPlayerState.Ready; i++)
+            {
+                Player.Run("wait 0.5s");
+            }
+            Assert.Equal(CommandPlayerState.Ready, CommandPlayer.State);
+        }
+
+        private static void Step()
+        {
+            Player.Run("click OnStep");
+            for (int i = 0; i < 20 && CommandPlayer.State == CommandPlayerState.Stepping; i++)
+            {
+                Player.Run("wait 0.5s");
+            }
+        }
+
+        [Fact]
+        public void GameRecordedAndSavedIsPlayedBackMoveForMove()
+        {
+            Launch();
+            Player.Run("click OnPlay");
+            string levelId = GameManager.Instance.Campaign.Level.Id;
+            List<string> recorded = PlayMoves(3);
+            var played = new List<string>();
+            EventManager.Instance.AddListener<BoardMoveCommandEvent>(e =>
+            {
+                if (!e.Handled && e.Sender is CommandPlayer)
+                {
+                    played.Add(e.From.Key + ">" + e.To.Key);
+                }
+            });
+
+            string recording = File.ReadAllText(CommandRecorder.Filename);
+            SaveAndLoad("game");
+            Assert.Equal(ApplicationMode.Playback, GameManager.Mode);
+            Assert.Equal(levelId, GameManager.Instance.Campaign.Level.Id);
+            for (int i = 0; i < recorded.Count; i++)
+            {
+                Step();
+            }
+
+            Assert.Equal(recorded, played);
+            Assert.Equal(CommandPlayerState.Finished, CommandPlayer.State);
+            Assert.Equal(recording, File.ReadAllText(CommandRecorder.Filename));
+        }
+
+        [Fact]
+        public void QuittingAPlaybackGoesBackToTheSavedGame()
+        {
+            Launch();
+            Player.Run("click OnPlay");
+            PlayMoves(2);
+            string saved = Tokens();
+            SaveAndLoad("game");
+            Step();
+
+            Player.Run("click OnQuit");
+
+            Assert.Equal(ApplicationMode.Normal, GameManager.Mode);
+            Assert.Equal(ScreenId.Game, MenuManager.Instance.CurrentScene.ScreenId);
+            Assert.Equal(BoardState.Ready, Board.State);
+            Assert.Equal(saved, Tokens());
+        }
+
+        [Fact]
+        public void RecordingWithoutMovesIsNotSaved()
+        {
+            Launch();
+            Player.Run("click OnPlay");
+            string name = Settings.FilenameFromKey(SettingsKey.Recordings.ToString() + "empty", ".txt");
+
+            EventManager.Instance.Raise(new CommandRecorderSaveEvent { Handled = false, Filename = "empty" });
+
+            Assert.Equal(2, File.ReadAllLines(CommandRecorder.Filename).Length);
+            Assert.False(File.Exists(name));
+        }
+
+        [Fact]
+        public void CheckpointSavedDuringALevelRestoresTheSameBoardAfterARestart()
+        {
+            Launch();
+            Player.Run("click OnPlay");
+            PlayMoves(2);
+            string board = Tokens();
+            int turn = GameManager.Instance.Campaign.Level.Turn;
+            Player.Run("quit");
+
+            Launch();
+            Assert.True(GameManager.Instance.HasSave());
+            Player.Run("click OnPlay");
+
+            Assert.Equal(board, Tokens());
+            Assert.Equal(turn, GameManager.Instance.Campaign.Level.Turn);
+        }
+    }
+}

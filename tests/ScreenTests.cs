@@ -1,0 +1,190 @@
+using System;
+using System.IO;
+using BRIREVAN.Localization;
+using BRIREVAN.Screens;
+using BRIREVAN.UI;
+using BRIREVAN.Video;
+using Host;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace BRIREVAN.Tests
+{
+    /// <summary>
+    /// The menus of the program started as host/ starts it: screens opened and left, the
+    /// settings screens and what they keep over a restart, the About screen, the debug toggle.
+    /// </summary>
+    [Collection("Player")]
+    public class ScreenTests : IDisposable
+    {
+        private readonly string data = Path.Combine(Path.GetTempPath(), "screens-" + Path.GetRandomFileName());
+        private readonly string dataPathBefore = Settings.DataPath;
+        private readonly TextWriter outBefore = Player.Out;
+        private readonly DebugFlags debugFlagsBefore = ApplicationManager<GameManager>.DebugFlags;
+
+        public ScreenTests()
+        {
+            Player.Out = TextWriter.Null;
+        }
+
+        public void Dispose()
+        {
+            Player.Reset();
+            Player.Out = outBefore;
+            Settings.DataPath = dataPathBefore;
+            ApplicationManager<GameManager>.DebugFlags = debugFlagsBefore;
+            if (Directory.Exists(data))
+            {
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>A fresh process: an empty world and no --settings-folder.</summary>
+        private void Launch()
+        {
+            Player.Reset();
+            Settings.DataPath = null;
+            Player.Start(new[] { "--data", data });
+        }
+
+        private static T Find<T>(string name) where T : Component
+        {
+            return Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), c => c.gameObject.name == name);
+        }
+
+        [Fact]
+        public void ScreenOpenedByMenuOpenEventIsTheOpenScreenAndBackReturnsToThePreviousOne()
+        {
+            Launch();
+
+            // Screen.OpenScreen and ScreenActions.OnMore raise MenuOpenEvent
+            Player.Run("click OpenScreen Settings");
+            Player.Run("click OnMore");
+            var more = Assert.IsType<MoreScreen>(Player.CurrentScreen());
+            Assert.Equal(ScreenState.Active, more.State);
+            Assert.Equal("More", Find<TMP_Text>("Title").text);
+
+            Player.Run("click OnBack");
+            Assert.IsType<SettingsScreen>(Player.CurrentScreen());
+            Assert.Equal(ScreenState.Inactive, more.State);
+            Player.Run("click OnBack");
+            Assert.IsType<StartScreen>(Player.CurrentScreen());
+        }
+
+        [Fact]
+        public void LocalizedTextFallsBackToTheGivenTextForAnUnknownKey()
+        {
+            Launch();
+
+            Assert.Equal("Settings", LocalizedTextIO.Text("TextTitleSettings", "given").Text);
+            Assert.Equal("given", LocalizedTextIO.Text("NoSuchKey", "given").Text);
+            Assert.Null(LocalizedTextIO.Text("NoSuchKey", null, true));
+        }
+
+        [Fact]
+        public void SettingsScreenShowsTheStoredSettingsAfterSocialLoginWasTurnedOff()
+        {
+            Launch();
+            Player.Run("click OpenScreen Settings");
+            Player.Run("toggle checkboxShowTips off");
+            Player.Run("toggle checkboxSocialPlatformLogin off");
+            Player.Run("quit");
+
+            Launch();
+            Player.Run("click OpenScreen Settings");
+
+            var settings = Assert.IsType<SettingsScreen>(Player.CurrentScreen());
+            Assert.False(settings.checkboxSocialPlatformLogin.isOn);
+            Assert.False(settings.checkboxShowTips.isOn);
+            Assert.True(settings.checkboxShowScore.isOn);
+        }
+
+        [Fact]
+        public void AudioVolumesSetOnTheAudioScreenAreThereAfterARestart()
+        {
+            Launch();
+            Player.Run("click OpenScreen Audio");
+            Player.Run("slider sliderMusicVolume 0.5");
+            Player.Run("slider sliderAmbientVolume 0");
+            Player.Run("click OnBack");
+            Player.Run("quit");
+
+            Launch();
+            Player.Run("click OpenScreen Audio");
+
+            var audio = Assert.IsType<AudioScreen>(Player.CurrentScreen());
+            Assert.Equal(0.5f, audio.sliderMusicVolume.value, 3);
+            Assert.Equal(0f, audio.sliderAmbientVolume.value);
+            Assert.Equal(1f, audio.sliderSFXVolume.value);
+        }
+
+        [Fact]
+        public void VideoApplyIsOnlyTakenAfterAChangeAndSavesIt()
+        {
+            Launch();
+            Player.Run("click OpenScreen Video");
+            Player.Run("click buttonApply");
+            Assert.Equal(1, new VideoResolution(Settings.GetString(SettingsKey.Video)).VSyncCount);
+
+            Player.Run("toggle checkboxVSync off");
+            Player.Run("click buttonApply");
+
+            var saved = new VideoResolution(Settings.GetString(SettingsKey.Video));
+            Assert.Equal(0, saved.VSyncCount);
+            Assert.Equal(UnityEngine.Screen.width, saved.Width);
+            Assert.Equal(0, QualitySettings.vSyncCount);
+        }
+
+        [Fact]
+        public void ControlsScreenKeepsTheStoredScrollSensitivityAndSavesAChange()
+        {
+            Launch();
+            Player.Run("click OpenScreen Controls");
+            var controls = Assert.IsType<ControlsScreen>(Player.CurrentScreen());
+            Assert.Equal(25f, controls.sliderMouseScroll.value);
+
+            Player.Run("slider sliderMouseScroll 10");
+            Player.Run("toggle checkboxInvertYAxis on");
+            Player.Run("quit");
+            Launch();
+
+            Assert.Equal(10f, GameManager.Instance.ApplicationSettings.MouseScrollSensitivity);
+            Assert.True(GameManager.Instance.InvertYAxis);
+        }
+
+        [Fact]
+        public void AboutScreenShowsTheTeamAndTheProductVersion()
+        {
+            Launch();
+            Player.Run("click OpenScreen About");
+
+            var about = Assert.IsType<AboutScreen>(Player.CurrentScreen());
+            Assert.Equal("The Northwind Team", about.textMain.text);
+            Assert.StartsWith("Version " + Products.Product.Instance.Version, Find<TMP_Text>("Version").text);
+        }
+
+        [Fact]
+        public void FiveAction4PressesToggleDebugModeAndTheStatsOverlay()
+        {
+            Launch();
+            Assert.False(GameManager.Instance.DebugMode);
+
+            for (int i = 0; i < 5; i++)
+            {
+                Player.Run("action Action4");
+            }
+
+            Assert.True(GameManager.Instance.DebugMode);
+            Assert.StartsWith("FPS", Find<UnityEngine.UI.Text>("DebugStats").text);
+
+            for (int i = 0; i < 4; i++)
+            {
+                Player.Run("action Action4");
+            }
+            Player.Run("action Action3");
+            Player.Run("action Action4");
+            Assert.True(GameManager.Instance.DebugMode);
+        }
+    }
+}
