@@ -7,9 +7,13 @@ namespace Steamworks
 {
 	public delegate void SteamAPIWarningMessageHook_t(int nSeverity, StringBuilder pchDebugText);
 
+	/// <summary>
+	/// The stand-in answers interface calls whether or not Init ran: the program runs here without
+	/// SteamManager (its launch check refuses), and the Steam calls outside that manager's guard
+	/// (an earned achievement) go to this in-memory client.
+	/// </summary>
 	public static class SteamAPI
 	{
-		internal static bool initialized;
 		internal static AppId_t appId;
 
 		/// <summary>
@@ -32,7 +36,6 @@ namespace Steamworks
 				uint.TryParse(File.ReadAllText("steam_appid.txt").Trim(), out id);
 			}
 			appId = new AppId_t(id);
-			initialized = true;
 			return true;
 		}
 
@@ -49,19 +52,7 @@ namespace Steamworks
 		/// </summary>
 		public static void Shutdown()
 		{
-			initialized = false;
 			CallbackDispatcher.Clear();
-		}
-
-		/// <summary>
-		/// Like Steamworks.NET, every interface call before Init throws.
-		/// </summary>
-		internal static void TestIfAvailable()
-		{
-			if (!initialized)
-			{
-				throw new InvalidOperationException("Steamworks is not initialized.");
-			}
 		}
 	}
 
@@ -87,7 +78,6 @@ namespace Steamworks
 
 		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction)
 		{
-			SteamAPI.TestIfAvailable();
 			warningMessageHook = pFunction;
 		}
 	}
@@ -99,7 +89,6 @@ namespace Steamworks
 		/// </summary>
 		public static bool BLoggedOn()
 		{
-			SteamAPI.TestIfAvailable();
 			return true;
 		}
 
@@ -110,7 +99,6 @@ namespace Steamworks
 	{
 		public static AppId_t GetAppID()
 		{
-			SteamAPI.TestIfAvailable();
 			return SteamAPI.appId;
 		}
 	}
@@ -122,7 +110,6 @@ namespace Steamworks
 		/// </summary>
 		public static string GetFriendPersonaName(CSteamID steamIDFriend)
 		{
-			SteamAPI.TestIfAvailable();
 			return steamIDFriend.m_SteamID == SteamUser.localUser.m_SteamID ? Environment.UserName : string.Empty;
 		}
 	}

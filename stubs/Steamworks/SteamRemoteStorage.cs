@@ -30,19 +30,16 @@ namespace Steamworks
 
 		public static bool IsCloudEnabledForAccount()
 		{
-			SteamAPI.TestIfAvailable();
 			return true;
 		}
 
 		public static bool IsCloudEnabledForApp()
 		{
-			SteamAPI.TestIfAvailable();
 			return true;
 		}
 
 		public static bool GetQuota(out ulong pnTotalBytes, out ulong puAvailableBytes)
 		{
-			SteamAPI.TestIfAvailable();
 			pnTotalBytes = quota;
 			puAvailableBytes = quota - Used();
 			return true;
@@ -53,7 +50,6 @@ namespace Steamworks
 		/// </summary>
 		public static bool FileWrite(string pchFile, byte[] pvData, int cubData)
 		{
-			SteamAPI.TestIfAvailable();
 			if (string.IsNullOrEmpty(pchFile) || pvData == null || cubData < 0 || cubData > pvData.Length || (ulong)cubData > quota - Used(pchFile))
 			{
 				return false;
@@ -66,13 +62,11 @@ namespace Steamworks
 
 		public static bool FileExists(string pchFile)
 		{
-			SteamAPI.TestIfAvailable();
 			return pchFile != null && files.ContainsKey(pchFile);
 		}
 
 		public static bool FileDelete(string pchFile)
 		{
-			SteamAPI.TestIfAvailable();
 			return pchFile != null && files.Remove(pchFile);
 		}
 
@@ -81,7 +75,6 @@ namespace Steamworks
 		/// </summary>
 		public static SteamAPICall_t FileShare(string pchFile)
 		{
-			SteamAPI.TestIfAvailable();
 			byte[] data;
 			if (pchFile == null || !files.TryGetValue(pchFile, out data))
 			{
@@ -94,7 +87,6 @@ namespace Steamworks
 
 		public static SteamAPICall_t UGCDownload(UGCHandle_t hContent, uint unPriority)
 		{
-			SteamAPI.TestIfAvailable();
 			Content content;
 			if (!shared.TryGetValue(hContent.m_UGCHandle, out content))
 			{
@@ -109,7 +101,6 @@ namespace Steamworks
 		/// </summary>
 		public static bool GetUGCDetails(UGCHandle_t hContent, out AppId_t pnAppID, out string ppchName, out int pnFileSizeInBytes, out CSteamID pSteamIDOwner)
 		{
-			SteamAPI.TestIfAvailable();
 			pnAppID = AppId_t.Invalid;
 			ppchName = null;
 			pnFileSizeInBytes = 0;
@@ -131,7 +122,6 @@ namespace Steamworks
 		/// </summary>
 		public static int UGCRead(UGCHandle_t hContent, byte[] pvData, int cubDataToRead, uint cOffset, EUGCReadAction eAction)
 		{
-			SteamAPI.TestIfAvailable();
 			Content content;
 			if (pvData == null || !shared.TryGetValue(hContent.m_UGCHandle, out content) || !content.downloaded)
 			{

@@ -49,7 +49,6 @@ namespace Steamworks
 
 		public static bool RequestCurrentStats()
 		{
-			SteamAPI.TestIfAvailable();
 			CallbackDispatcher.Post(new UserStatsReceived_t { m_nGameID = GameID, m_eResult = EResult.k_EResultOK });
 			return true;
 		}
@@ -59,7 +58,6 @@ namespace Steamworks
 		/// </summary>
 		public static bool StoreStats()
 		{
-			SteamAPI.TestIfAvailable();
 			CallbackDispatcher.Post(new UserStatsStored_t { m_nGameID = GameID, m_eResult = EResult.k_EResultOK });
 			foreach (var name in unstoredAchievements)
 			{
@@ -71,7 +69,6 @@ namespace Steamworks
 
 		public static bool SetStat(string pchName, int nData)
 		{
-			SteamAPI.TestIfAvailable();
 			if (string.IsNullOrEmpty(pchName) || stats.TryGetValue(pchName, out object current) && !(current is int))
 			{
 				return false;
@@ -85,7 +82,6 @@ namespace Steamworks
 		/// </summary>
 		public static bool GetStat(string pchName, out int pData)
 		{
-			SteamAPI.TestIfAvailable();
 			pData = 0;
 			if (string.IsNullOrEmpty(pchName))
 			{
@@ -104,7 +100,6 @@ namespace Steamworks
 
 		public static bool GetStat(string pchName, out float pData)
 		{
-			SteamAPI.TestIfAvailable();
 			pData = 0;
 			if (string.IsNullOrEmpty(pchName))
 			{
@@ -123,7 +118,6 @@ namespace Steamworks
 
 		public static bool SetAchievement(string pchName)
 		{
-			SteamAPI.TestIfAvailable();
 			if (string.IsNullOrEmpty(pchName))
 			{
 				return false;
@@ -137,7 +131,6 @@ namespace Steamworks
 
 		public static bool GetAchievement(string pchName, out bool pbAchieved)
 		{
-			SteamAPI.TestIfAvailable();
 			pbAchieved = !string.IsNullOrEmpty(pchName) && achieved.Contains(pchName);
 			return !string.IsNullOrEmpty(pchName);
 		}
@@ -159,7 +152,6 @@ namespace Steamworks
 
 		public static SteamAPICall_t FindOrCreateLeaderboard(string pchLeaderboardName, ELeaderboardSortMethod eLeaderboardSortMethod, ELeaderboardDisplayType eLeaderboardDisplayType)
 		{
-			SteamAPI.TestIfAvailable();
 			if (string.IsNullOrEmpty(pchLeaderboardName))
 			{
 				return CallbackDispatcher.PostCallResult(new LeaderboardFindResult_t());
@@ -175,14 +167,12 @@ namespace Steamworks
 
 		public static string GetLeaderboardName(SteamLeaderboard_t hSteamLeaderboard)
 		{
-			SteamAPI.TestIfAvailable();
 			Board board = Find(hSteamLeaderboard);
 			return board != null ? board.name : string.Empty;
 		}
 
 		public static int GetLeaderboardEntryCount(SteamLeaderboard_t hSteamLeaderboard)
 		{
-			SteamAPI.TestIfAvailable();
 			Board board = Find(hSteamLeaderboard);
 			return board != null ? board.entries.Count : 0;
 		}
@@ -192,7 +182,6 @@ namespace Steamworks
 		/// </summary>
 		public static SteamAPICall_t UploadLeaderboardScore(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardUploadScoreMethod eLeaderboardUploadScoreMethod, int nScore, int[] pScoreDetails, int cScoreDetailsCount)
 		{
-			SteamAPI.TestIfAvailable();
 			Board board = Find(hSteamLeaderboard);
 			if (board == null || cScoreDetailsCount < 0 || cScoreDetailsCount > 64 || (pScoreDetails == null ? cScoreDetailsCount > 0 : cScoreDetailsCount > pScoreDetails.Length))
 			{
@@ -233,7 +222,6 @@ namespace Steamworks
 		/// </summary>
 		public static SteamAPICall_t DownloadLeaderboardEntries(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardDataRequest eLeaderboardDataRequest, int nRangeStart, int nRangeEnd)
 		{
-			SteamAPI.TestIfAvailable();
 			Board board = Find(hSteamLeaderboard);
 			if (board == null)
 			{
@@ -288,7 +276,6 @@ namespace Steamworks
 		/// </summary>
 		public static bool GetDownloadedLeaderboardEntry(SteamLeaderboardEntries_t hSteamLeaderboardEntries, int index, out LeaderboardEntry_t pLeaderboardEntry, int[] pDetails, int cDetailsMax)
 		{
-			SteamAPI.TestIfAvailable();
 			pLeaderboardEntry = new LeaderboardEntry_t();
 			List<LeaderboardEntry_t> entries;
 			if (!downloads.TryGetValue(hSteamLeaderboardEntries.m_SteamLeaderboardEntries, out entries) || index < 0 || index >= entries.Count)
@@ -309,7 +296,6 @@ namespace Steamworks
 		/// </summary>
 		public static SteamAPICall_t AttachLeaderboardUGC(SteamLeaderboard_t hSteamLeaderboard, UGCHandle_t hUGC)
 		{
-			SteamAPI.TestIfAvailable();
 			Board board = Find(hSteamLeaderboard);
 			Entry entry = board?.entries.Find(e => e.user.m_SteamID == SteamUser.localUser.m_SteamID);
 			if (entry == null)
