@@ -18,8 +18,8 @@ namespace Host
     /// form: the objects every full scene holds (Scenes.BuildSceneBase: GameManager, camera,
     /// ObjectPool for "Braletix/Token", ...), the Braletix Board with one Tile per active tile of
     /// the base Board's stacks and its cursor and marker Selectors, BoardScore and BoardHint, and
-    /// the HUD: the prompt, the two players' scores, the level name, the board stats and the
-    /// level-up panel.
+    /// the HUD: the prompt, the score bark, the two players' scores, the level name, the board
+    /// stats and the level-up panel (with its share button).
     /// </summary>
     public static class BoardBraletixScene
     {
@@ -28,7 +28,9 @@ namespace Host
         /// <summary>Names of the level-up panel's buttons, after the ScreenActions handler each calls.</summary>
         public const string Replay = "Replay";
         public const string LevelSelect = "LevelSelect";
-        public const string Play = "Play";
+
+        /// <summary>Name of the level-up panel's share button (ShareButton.OnShare).</summary>
+        public const string Share = "Share";
 
         public static void Build()
         {
@@ -93,6 +95,8 @@ namespace Host
             GameObject prompt = Builder.Child(canvas, "Prompt", typeof(TextMeshProUGUI), typeof(MessageText));
             Builder.Add<BRIREVAN.Huds.Braletix.HudPrompt>(prompt);
 
+            Builder.Add<HudBark>(Builder.Child(canvas, "Bark", typeof(TextMeshProUGUI), typeof(MessageText)));
+
             AddPlayerScore(canvas, "P1");
             AddPlayerScore(canvas, "Braletix");
 
@@ -110,12 +114,18 @@ namespace Host
             {
                 { Replay, actions.OnReplay },
                 { LevelSelect, actions.OnLevelSelect },
-                { Play, actions.OnPlay },
             };
             foreach (var handler in handlers)
             {
                 Builder.Child(panel, handler.Key, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(handler.Value);
             }
+            // the share button captures the HUD canvas (the screen); its icon is a child it hides meanwhile
+            GameObject share = Builder.Child(panel, Share, typeof(Image), typeof(Button));
+            var shareButton = share.AddComponent<ShareButton>();
+            shareButton.screenCaptureRegion = canvas;
+            shareButton.buttonIcon = Builder.Child(share, "Icon", typeof(Image)).GetComponent<Image>();
+            Builder.Fill(shareButton);
+            share.GetComponent<Button>().onClick.AddListener(shareButton.OnShare);
             Builder.Add<LevelUpPanel>(panel).selectableContainerDefault = panel;
 
             GameObject badge = Builder.Child(panel, "LevelBadge");

@@ -107,6 +107,17 @@ namespace Host
         {
             UIDriver.Pending.Clear();
             Engine.Reset();
+            // The last run's CampaignProgress ends here as it would with its process: finalized
+            // now, its finalizer (Dispose) can't clear the next run's CampaignProgress.Instance.
+            BRIREVAN.Campaigns.CampaignProgress.Instance = null;
+            ClearListeners();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            ClearListeners();
+        }
+
+        private static void ClearListeners()
+        {
             typeof(BRIREVAN.Events.EventManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, null);
         }
 
@@ -358,7 +369,7 @@ namespace Host
 
         // ---------------- show ----------------
 
-        /// <summary>The open scene: the current scene's id, the active screens with their controls and texts, other texts, the board and the players' scores.</summary>
+        /// <summary>The open scene: the current scene's id, the active screens and the level-up panel with their controls and texts, other texts, the board and the players' scores.</summary>
         public static string Show()
         {
             var s = new StringBuilder();
@@ -370,7 +381,13 @@ namespace Host
                 s.AppendLine($"screen: {screen.id} ({screen.GetType().Name}){(screen == CurrentScreen() ? "" : " " + screen.State)}");
                 ShowControls(s, screen.gameObject, "  ");
             }
-            var texts = Texts(null).Where(t => t.Item1.GetComponentInParent<Screen>() == null && t.Item1.GetComponentInParent<BRIREVAN.Tokens.Token>() == null).ToList();
+            foreach (var panel in Object.FindObjectsOfType<BRIREVAN.Levels.LevelUpPanel>())
+            {
+                s.AppendLine($"panel: {panel.gameObject.name}");
+                ShowControls(s, panel.gameObject, "  ");
+            }
+            var texts = Texts(null).Where(t => t.Item1.GetComponentInParent<Screen>() == null && t.Item1.GetComponentInParent<BRIREVAN.Levels.LevelUpPanel>() == null
+                && t.Item1.GetComponentInParent<BRIREVAN.Tokens.Token>() == null).ToList();
             foreach (var t in texts)
             {
                 s.AppendLine($"text {PathOf(t.Item1.transform)}: \"{t.Item2}\"");

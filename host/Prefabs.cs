@@ -39,6 +39,8 @@ namespace Host
             Resources.RegisterPrefab($"{folder}/Achievements", BuildAchievements);
             Resources.RegisterPrefab($"{folder}/SpriteManager", BuildSpriteManager);
             Resources.RegisterPrefab($"{folder}/Token", BuildToken);
+            // HudBark's pooled score text: a MessageText (with the TMP_Text it shows) on a RectTransform
+            Resources.RegisterPrefab($"{folder}/TextBark", () => Builder.Template("TextBark", typeof(TMPro.TextMeshProUGUI), typeof(BRIREVAN.UI.MessageText)));
             Resources.Register("Product", BuildProduct);
         }
 
