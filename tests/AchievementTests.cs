@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using BRIREVAN.Achievements;
@@ -22,33 +21,20 @@ namespace BRIREVAN.Tests
     /// SteamManager.Initialized, which the launch check keeps false.
     /// </summary>
     [Collection("Player")]
-    public class AchievementTests : IDisposable
+    public class AchievementTests : PlayerTest
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "achievements-" + Path.GetRandomFileName());
-        private readonly string dataPathBefore = Settings.DataPath;
-        private readonly string persistentBefore = Application.persistentDataPath;
         private readonly ISocialPlatform activeBefore = Social.Active;
-        private readonly string resourcesBefore = UnityEngine.Resources.Root;
 
         public AchievementTests()
         {
-            Host.Player.Reset();
-            Settings.DataPath = folder;
-            Application.persistentDataPath = folder;
+            Settings.DataPath = data;
+            Application.persistentDataPath = data;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            Host.Player.Reset();
+            base.Dispose();
             Social.Active = activeBefore;
-            UnityEngine.Resources.Root = resourcesBefore;
-            CampaignFactory.Reset();
-            Settings.DataPath = dataPathBefore;
-            Application.persistentDataPath = persistentBefore;
-            if (Directory.Exists(folder))
-            {
-                Directory.Delete(folder, true);
-            }
         }
 
         /// <summary>
@@ -110,13 +96,8 @@ namespace BRIREVAN.Tests
         /// </summary>
         private void PlayLevel()
         {
-            var c1 = Path.Combine(folder, "Resources", "Braletix", "Campaigns", "C1");
-            Directory.CreateDirectory(c1);
-            File.WriteAllText(Path.Combine(c1, "metadata.json"),
-                "{ \"id\": \"C1\", \"kind\": \"Solitaire\", \"players\": [ { \"id\": \"P1\", \"kind\": \"Local\" }, { \"id\": \"B\", \"kind\": \"AI\" } ],"
+            WriteCampaign("{ \"id\": \"C1\", \"kind\": \"Solitaire\", \"players\": [ { \"id\": \"P1\", \"kind\": \"Local\" }, { \"id\": \"B\", \"kind\": \"AI\" } ],"
                 + " \"levels\": [ { \"id\": \"C1L1\", \"number\": 1, \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L3\", \"seed\": \"1\" } ] }");
-            UnityEngine.Resources.Root = Path.Combine(folder, "Resources");
-            CampaignFactory.Reset();
             Singleton<GameManager>.Instance.Campaign = CampaignFactory.Create("C1");
         }
 

@@ -18,26 +18,17 @@ namespace BRIREVAN.Tests
     /// prefabs Product.Load needs, they are registered here in their plainest form.
     /// </summary>
     [Collection("Player")]
-    public class AnalyticsTests : IDisposable
+    public class AnalyticsTests : PlayerTest
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "analytics-" + Path.GetRandomFileName());
-        private readonly string dataPathBefore = Settings.DataPath;
-        private readonly string persistentBefore = Application.persistentDataPath;
-        private readonly string resourcesBefore = Resources.Root;
         private readonly List<string> registered = new List<string>();
 
         public AnalyticsTests()
         {
-            Host.Player.Reset();
-            Settings.DataPath = folder;
-            Application.persistentDataPath = folder;
+            Settings.DataPath = data;
+            Application.persistentDataPath = data;
             // Campaign C1 with one local player and one level.
-            var c1 = Path.Combine(folder, "Resources", "Braletix", "Campaigns", "C1");
-            Directory.CreateDirectory(c1);
-            File.WriteAllText(Path.Combine(c1, "metadata.json"), "{ \"id\": \"C1\", \"kind\": \"Solitaire\", \"players\": [ { \"id\": \"P1\", \"kind\": \"Local\" } ] }");
-            File.WriteAllText(Path.Combine(c1, "levelpack1.json"), "{ \"levels\": [ { \"id\": \"L1\", \"number\": 1, \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L3\", \"seed\": \"1\" } ] }");
-            Resources.Root = Path.Combine(folder, "Resources");
-            CampaignFactory.Reset();
+            WriteCampaign("{ \"id\": \"C1\", \"kind\": \"Solitaire\", \"players\": [ { \"id\": \"P1\", \"kind\": \"Local\" } ] }",
+                ("levelpack1.json", "{ \"levels\": [ { \"id\": \"L1\", \"number\": 1, \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L3\", \"seed\": \"1\" } ] }"));
             Register("Braletix/ProductSettings", () => Prefab("ProductSettings", go => go.AddComponent<ProductSettings>().productFlags = ProductFlags.Analytics));
             Register("Braletix/AudioManager", () => Prefab("AudioManager", go => go.AddComponent<AudioManager>()));
             Register("Braletix/Analytics", () => Prefab("Analytics", go =>
@@ -47,20 +38,12 @@ namespace BRIREVAN.Tests
             }));
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            Host.Player.Reset();
+            base.Dispose();
             foreach (var path in registered)
             {
                 Resources.RegisterPrefab(path, () => null);
-            }
-            Resources.Root = resourcesBefore;
-            CampaignFactory.Reset();
-            Settings.DataPath = dataPathBefore;
-            Application.persistentDataPath = persistentBefore;
-            if (Directory.Exists(folder))
-            {
-                Directory.Delete(folder, true);
             }
         }
 

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using BRIREVAN.Levels;
 using Host;
 using UnityEngine;
 using Xunit;
-using Board = BRIREVAN.Boards.Braletix.Board;
 
 namespace BRIREVAN.Tests
 {
@@ -17,56 +15,17 @@ namespace BRIREVAN.Tests
     /// its stars, Replay and Share.
     /// </summary>
     [Collection("Player")]
-    public class BoardJobTests : IDisposable
+    public class BoardJobTests : PlayerTest
     {
-        private readonly string data = Path.Combine(Path.GetTempPath(), "boardjobs-" + Path.GetRandomFileName());
-        private readonly string dataPathBefore = Settings.DataPath;
-        private readonly TextWriter outBefore = Player.Out;
-
         public BoardJobTests()
         {
-            Player.Out = TextWriter.Null;
-            Player.Reset();
-            Settings.DataPath = null;
-            Player.Start(new[] { "--data", data });
-            Player.Run("click OnPlay");
+            Play();
         }
 
-        public void Dispose()
-        {
-            Player.Reset();
-            Player.Out = outBefore;
-            Settings.DataPath = dataPathBefore;
-            if (Directory.Exists(data))
-            {
-                Directory.Delete(data, true);
-            }
-        }
-
-        private static Board Board => UnityEngine.Object.FindObjectOfType<Board>();
-
-        private static Players.IPlayer Human => GameManager.Instance.Campaign.Players.First();
-
-        private static string Text(string path) => GameObject.Find("BoardBraletix/Canvas/" + path).GetComponent<TMPro.TMP_Text>().text;
-
-        private static string Particle(int number) => $"{{\"kind\":\"Particle\",\"flavor\":\"Circle\",\"number\":{number}}}";
-
-        /// <summary>
-        /// Wins the level with one move: every match tile but 3:3 already visited, 1s and 2s in a
-        /// checkerboard around two 4s; then waits for the panel's three stars.
-        /// </summary>
+        /// <summary>Wins the level with its last move; then waits for the panel's three stars.</summary>
         private static void WinLevel()
         {
-            Board board = Board;
-            var tokens = new Dictionary<string, string> { { "3:2", Particle(4) }, { "3:3", Particle(4) } };
-            var json = new StringBuilder("{\"tokens\":{");
-            json.Append(string.Join(",", board.ActiveTiles.Select(key =>
-            {
-                Vector2 p = new Coordinate(key).Position;
-                return $"\"{key}\":{(tokens.ContainsKey(key) ? tokens[key] : Particle(((int)(p.x + p.y)) % 2 + 1))}";
-            })));
-            json.Append("},\"highlightedTiles\":[" + string.Join(",", board.MatchRegion.Where(k => k != "3:3").Select(k => $"\"{k}\"")) + "]}");
-            Assert.True(board.Deserialize(json.ToString()));
+            LayoutLastMove();
 
             Player.Run("drag 3 2 3 3");
             Player.Run("wait 7s");
@@ -79,11 +38,11 @@ namespace BRIREVAN.Tests
             List<Coordinate> move = Board.Moves.First();
             int number = Board.TokenAt(move[1]).Number;
 
-            Player.Run($"drag {move[0].Key.Replace(':', ' ')} {move[1].Key.Replace(':', ' ')}");
+            Player.Run(Drag(move[0].Key, move[1].Key));
 
             Assert.Equal(number * 2 * 10, Human.Score);
-            Assert.Equal(string.Format("{0:n0}", Human.Score), Text("Bark"));
-            Assert.Equal(string.Format("{0:n0}", Human.Score), Text("ScoreP1/Score"));
+            Assert.Equal(string.Format("{0:n0}", Human.Score), CanvasText("Bark"));
+            Assert.Equal(string.Format("{0:n0}", Human.Score), CanvasText("ScoreP1/Score"));
         }
 
         [Fact]

@@ -1,10 +1,7 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BRIREVAN.Boards;
 using BRIREVAN.Tokens;
-using Host;
 using Xunit;
 using Board = BRIREVAN.Boards.Braletix.Board;
 
@@ -15,33 +12,15 @@ namespace BRIREVAN.Tests
     /// the Braletix board as the "BoardBraletix" scene holds it, started as BraletixBoardTests starts it.
     /// </summary>
     [Collection("Player")]
-    public class BoardRuleTests : IDisposable
+    public class BoardRuleTests : PlayerTest
     {
-        private readonly string data = Path.Combine(Path.GetTempPath(), "boardrule-" + Path.GetRandomFileName());
-        private readonly string dataPathBefore = Settings.DataPath;
-        private readonly TextWriter outBefore = Player.Out;
         private readonly Board board;
 
         public BoardRuleTests()
         {
-            Player.Out = TextWriter.Null;
-            Player.Reset();
-            Settings.DataPath = null;
-            Player.Start(new[] { "--data", data });
-            Player.Run("click OnPlay");
-            board = UnityEngine.Object.FindObjectOfType<Board>();
+            Play();
+            board = Board;
             Assert.NotNull(board);
-        }
-
-        public void Dispose()
-        {
-            Player.Reset();
-            Player.Out = outBefore;
-            Settings.DataPath = dataPathBefore;
-            if (Directory.Exists(data))
-            {
-                Directory.Delete(data, true);
-            }
         }
 
         private static Coordinate At(string key)
@@ -110,7 +89,7 @@ namespace BRIREVAN.Tests
         {
             // every tile holds a circle 5, so each move the geometry allows is an add
             const string five = "{\"kind\":\"Particle\",\"flavor\":\"Circle\",\"number\":5}";
-            Assert.True(board.Deserialize("{\"tokens\":{" + string.Join(",", board.ActiveTiles.Select(k => $"\"{k}\":{five}")) + "}}"));
+            Layout(c => five, new Dictionary<string, string>());
 
             // inside the match region, and from the ring around it into it, either way round
             foreach (var (from, to) in new[] { ("3:3", "3:4"), ("4:3", "3:3"), ("1:3", "2:3"), ("3:6", "3:5") })

@@ -1,8 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
 using BRIREVAN.Boards;
 using BRIREVAN.Events;
 using BRIREVAN.Events.Braletix;
@@ -19,22 +16,15 @@ namespace BRIREVAN.Tests
     /// board it loads a layout into the board, as a checkpoint load does.
     /// </summary>
     [Collection("Player")]
-    public class BraletixBoardTests : IDisposable
+    public class BraletixBoardTests : PlayerTest
     {
-        private readonly string data = Path.Combine(Path.GetTempPath(), "braletix-" + Path.GetRandomFileName());
-        private readonly string dataPathBefore = Settings.DataPath;
-        private readonly TextWriter outBefore = Player.Out;
         private readonly List<Event> heard = new List<Event>();
         private readonly Board board;
 
         public BraletixBoardTests()
         {
-            Player.Out = TextWriter.Null;
-            Player.Reset();
-            Settings.DataPath = null;
-            Player.Start(new[] { "--data", data });
-            Player.Run("click OnPlay");
-            board = UnityEngine.Object.FindObjectOfType<Board>();
+            Play();
+            board = Board;
             Assert.NotNull(board);
             Assert.Equal(BoardState.Ready, board.State);
             EventManager.Instance.AddListener<TokenAddEvent>(Heard);
@@ -42,17 +32,6 @@ namespace BRIREVAN.Tests
             EventManager.Instance.AddListener<TokenSacrificeEvent>(Heard);
             EventManager.Instance.AddListener<BoardInvalidMoveEvent>(Heard);
             EventManager.Instance.AddListener<GameStateEvent>(OnGameState);
-        }
-
-        public void Dispose()
-        {
-            Player.Reset();
-            Player.Out = outBefore;
-            Settings.DataPath = dataPathBefore;
-            if (Directory.Exists(data))
-            {
-                Directory.Delete(data, true);
-            }
         }
 
         private void Heard(Event e)
@@ -65,42 +44,12 @@ namespace BRIREVAN.Tests
 
         private void OnGameState(GameStateEvent e)
         {
-            prompts.Add(UnityEngine.GameObject.Find("BoardBraletix/Canvas/Prompt").GetComponent<TMPro.TMP_Text>().text);
+            prompts.Add(CanvasText("Prompt"));
         }
-
-        private static Players.IPlayer Human => GameManager.Instance.Campaign.Players.First();
 
         private static Players.IPlayer Braletix => GameManager.Instance.Campaign.Players.Last();
 
-        private static string Drag(string from, string to)
-        {
-            return $"drag {from.Replace(':', ' ')} {to.Replace(':', ' ')}";
-        }
-
-        /// <summary>
-        /// Loads a board: every tile holds filler(key) unless tokens names it; highlighted are the
-        /// tiles already visited.
-        /// </summary>
-        private void Layout(Func<Coordinate, string> filler, Dictionary<string, string> tokens, IEnumerable<string> highlighted = null)
-        {
-            var json = new StringBuilder("{\"tokens\":{");
-            json.Append(string.Join(",", board.ActiveTiles.Select(key =>
-                $"\"{key}\":{(tokens.ContainsKey(key) ? tokens[key] : filler(new Coordinate(key)))}")));
-            json.Append("}");
-            if (highlighted != null)
-            {
-                json.Append(",\"highlightedTiles\":[" + string.Join(",", highlighted.Select(k => $"\"{k}\"")) + "]");
-            }
-            json.Append("}");
-            Assert.True(board.Deserialize(json.ToString()));
-        }
-
         private const string OmegaWhite = "{\"kind\":\"Proto\",\"number\":19}";
-
-        private static string Particle(int number)
-        {
-            return $"{{\"kind\":\"Particle\",\"flavor\":\"Circle\",\"number\":{number}}}";
-        }
 
         private static string Void(int power)
         {
@@ -185,9 +134,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void LevelIsOverWhenItsLastMatchTileIsVisited()
         {
-            // every match tile but 3:3 visited; 1s and 2s in a checkerboard make no move
-            List<string> visited = board.MatchRegion.Where(k => k != "3:3").ToList();
-            Layout(c => Particle(((int)(c.Position.x + c.Position.y)) % 2 + 1), new Dictionary<string, string> { { "3:2", Particle(4) }, { "3:3", Particle(4) } }, visited);
+            LayoutLastMove();
 
             Player.Run(Drag("3:2", "3:3"));
 

@@ -6,7 +6,7 @@ using Xunit;
 namespace BRIREVAN.Tests
 {
     [Collection("Player")]
-    public class CoreTests
+    public class CoreTests : PlayerTest
     {
         private class PingEvent : Event
         {
@@ -36,24 +36,14 @@ namespace BRIREVAN.Tests
         [Fact]
         public void SavedSettingIsOnDiskForTheNextStartAndUnsavedOneIsNot()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "settings-" + Path.GetRandomFileName());
-            var before = Settings.DataPath;
-            Settings.DataPath = folder;
-            try
-            {
-                Settings.SetString("Saved", "yes");
-                Settings.Save();
-                Settings.SetString("Unsaved", "no");
+            Settings.DataPath = data;
+            Settings.SetString("Saved", "yes");
+            Settings.Save();
+            Settings.SetString("Unsaved", "no");
 
-                Assert.Equal("yes", File.ReadAllText(Settings.FilenameFromKey("Saved")));
-                Assert.False(File.Exists(Settings.FilenameFromKey("Unsaved")));
-                Settings.Remove("Unsaved");
-            }
-            finally
-            {
-                Settings.DataPath = before;
-                Directory.Delete(folder, true);
-            }
+            Assert.Equal("yes", File.ReadAllText(Settings.FilenameFromKey("Saved")));
+            Assert.False(File.Exists(Settings.FilenameFromKey("Unsaved")));
+            Settings.Remove("Unsaved");
         }
     }
 }

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BRIREVAN.Commands;
 using BRIREVAN.Events;
@@ -9,7 +7,6 @@ using BRIREVAN.Screens;
 using BRIREVAN.UI;
 using Host;
 using Xunit;
-using Board = BRIREVAN.Boards.Braletix.Board;
 using Screen = BRIREVAN.UI.Screen;
 
 namespace BRIREVAN.Tests
@@ -20,53 +17,16 @@ namespace BRIREVAN.Tests
     /// the replay of a recording on the deal it was recorded on.
     /// </summary>
     [Collection("Player")]
-    public class JobTests : IDisposable
+    public class JobTests : PlayerTest
     {
-        private readonly string data = Path.Combine(Path.GetTempPath(), "jobs-" + Path.GetRandomFileName());
-        private readonly string dataPathBefore = Settings.DataPath;
-        private readonly TextWriter outBefore = Player.Out;
-
-        public JobTests()
-        {
-            Player.Out = TextWriter.Null;
-        }
-
-        public void Dispose()
-        {
-            Player.Reset();
-            Player.Out = outBefore;
-            Settings.DataPath = dataPathBefore;
-            if (Directory.Exists(data))
-            {
-                Directory.Delete(data, true);
-            }
-        }
-
-        /// <summary>A fresh process on the same data folder.</summary>
-        private void Launch()
-        {
-            Player.Reset();
-            Settings.DataPath = null;
-            Player.Start(new[] { "--data", data });
-        }
-
-        private static Board Board => UnityEngine.Object.FindObjectOfType<Board>();
-
-        private static string Tokens()
-        {
-            return string.Join(" ", Board.Tokens.OrderBy(p => p.Key, StringComparer.Ordinal)
-                .Select(p => p.Value == null ? p.Key + " -" : $"{p.Key} {p.Value.Kind} {p.Value.Flavor} {p.Value.Number}"));
-        }
-
         private static Screen Current => Player.CurrentScreen();
 
         [Fact]
         public void ContinueOnThePlayScreenResumesTheSavedBoard()
         {
-            Launch();
-            Player.Run("click OnPlay");
+            Play();
             List<Coordinate> move = Board.Moves.First();
-            Player.Run($"drag {move[0].Key.Replace(':', ' ')} {move[1].Key.Replace(':', ' ')}");
+            Player.Run(Drag(move[0].Key, move[1].Key));
             Player.Run("wait 1s");
             string saved = Tokens();
             Player.Run("quit");
@@ -131,11 +91,10 @@ namespace BRIREVAN.Tests
         [Fact]
         public void RecordingIsPlayedBackOnTheDealItWasRecordedOn()
         {
-            Launch();
-            Player.Run("click OnPlay");
+            Play();
             string dealt = Tokens();
             List<Coordinate> move = Board.Moves.First();
-            Player.Run($"drag {move[0].Key.Replace(':', ' ')} {move[1].Key.Replace(':', ' ')}");
+            Player.Run(Drag(move[0].Key, move[1].Key));
 
             EventManager.Instance.Raise(new CommandRecorderSaveEvent { Handled = false, Filename = "game" });
             EventManager.Instance.Raise(new CommandPlayerLoadEvent { Handled = false, Filename = "game" });

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using BRIREVAN.Campaigns;
 using BRIREVAN.Levels;
@@ -9,36 +8,18 @@ using Xunit;
 namespace BRIREVAN.Tests
 {
     [Collection("Player")]
-    public class LevelTests
+    public class LevelTests : PlayerTest
     {
-        private static string TempFolder(string prefix)
-        {
-            return Path.Combine(Path.GetTempPath(), prefix + "-" + Path.GetRandomFileName());
-        }
-
         [Fact]
         public void CampaignGetsTheLevelsOfItsPacksInOrder()
         {
-            Host.Player.Reset();
-            var root = TempFolder("resources");
-            var data = TempFolder("data");
-            var beforeRoot = UnityEngine.Resources.Root;
-            var beforeData = Settings.DataPath;
-            var c1 = Path.Combine(root, "Braletix", "Campaigns", "C1");
-            Directory.CreateDirectory(c1);
-            File.WriteAllText(Path.Combine(c1, "metadata.json"),
-                "{ \"id\": \"C1\", \"kind\": \"Solitaire\", \"players\": [ { \"id\": \"P1\", \"kind\": \"Local\" }, { \"id\": \"B\", \"kind\": \"AI\" } ] }");
-            File.WriteAllText(Path.Combine(c1, "levelpack1.json"),
-                "{ \"levels\": [ { \"id\": \"L1\", \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L3\", \"seed\": \"1\" },"
-                + " { \"id\": \"L2\", \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L4\", \"seed\": \"2\" } ] }");
-            File.WriteAllText(Path.Combine(c1, "levelpack2.json"),
-                "{ \"levels\": [ { \"id\": \"L3\", \"className\": \"BRIREVAN.Levels.Braletix.LevelC4L1\", \"seed\": \"3\" } ] }");
-            // Packs are read until one is missing: levelpack4 follows a gap and is not read.
-            File.WriteAllText(Path.Combine(c1, "levelpack4.json"),
-                "{ \"levels\": [ { \"id\": \"L4\", \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L3\" } ] }");
-            UnityEngine.Resources.Root = root;
             Settings.DataPath = data; // no Workshop folder here
-            CampaignFactory.Reset();
+            WriteCampaign("{ \"id\": \"C1\", \"kind\": \"Solitaire\", \"players\": [ { \"id\": \"P1\", \"kind\": \"Local\" }, { \"id\": \"B\", \"kind\": \"AI\" } ] }",
+                ("levelpack1.json", "{ \"levels\": [ { \"id\": \"L1\", \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L3\", \"seed\": \"1\" },"
+                    + " { \"id\": \"L2\", \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L4\", \"seed\": \"2\" } ] }"),
+                ("levelpack2.json", "{ \"levels\": [ { \"id\": \"L3\", \"className\": \"BRIREVAN.Levels.Braletix.LevelC4L1\", \"seed\": \"3\" } ] }"),
+                // Packs are read until one is missing: levelpack4 follows a gap and is not read.
+                ("levelpack4.json", "{ \"levels\": [ { \"id\": \"L4\", \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L3\" } ] }"));
             ICampaign campaign = null;
             try
             {
@@ -52,10 +33,6 @@ namespace BRIREVAN.Tests
             finally
             {
                 (campaign as System.IDisposable)?.Dispose();
-                UnityEngine.Resources.Root = beforeRoot;
-                Settings.DataPath = beforeData;
-                CampaignFactory.Reset();
-                Directory.Delete(root, true);
             }
         }
 
@@ -77,35 +54,24 @@ namespace BRIREVAN.Tests
         [Fact]
         public void SavedProgressIsReadBackFromTheProgressFile()
         {
-            Host.Player.Reset();
             new UnityEngine.GameObject("Cloud").AddComponent<Cloud.Local.CloudManager>();
-            var data = TempFolder("progress");
-            var before = Settings.DataPath;
             Settings.DataPath = data;
-            try
-            {
-                var saved = CampaignProgressFactory.Create(ProductCode.Braletix);
-                saved.AddFlag("C1", "L1", CampaignProgressFlags.LevelStarted);
-                saved.AddFlag("C1", "L1", CampaignProgressFlags.LevelComplete);
-                saved.AddFlag("C1", "L2", CampaignProgressFlags.LevelStarted);
-                saved.Save();
-                saved.Dispose();
+            var saved = CampaignProgressFactory.Create(ProductCode.Braletix);
+            saved.AddFlag("C1", "L1", CampaignProgressFlags.LevelStarted);
+            saved.AddFlag("C1", "L1", CampaignProgressFlags.LevelComplete);
+            saved.AddFlag("C1", "L2", CampaignProgressFlags.LevelStarted);
+            saved.Save();
+            saved.Dispose();
 
-                var read = CampaignProgressFactory.Create(ProductCode.Braletix);
+            var read = CampaignProgressFactory.Create(ProductCode.Braletix);
 
-                Assert.IsType<Campaigns.Braletix.CampaignProgress>(read);
-                Assert.Equal(CampaignProgressFlags.LevelStarted | CampaignProgressFlags.LevelComplete, read.Progress["L1"]);
-                Assert.Equal(CampaignProgressFlags.LevelStarted, read.Progress["L2"]);
-                Assert.Equal(2, read.Progress.Count);
-                // Current is not saved (opt-in serialization).
-                Assert.Equal(CampaignProgressFlags.None, read.Current);
-                read.Dispose();
-            }
-            finally
-            {
-                Settings.DataPath = before;
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
+            Assert.IsType<Campaigns.Braletix.CampaignProgress>(read);
+            Assert.Equal(CampaignProgressFlags.LevelStarted | CampaignProgressFlags.LevelComplete, read.Progress["L1"]);
+            Assert.Equal(CampaignProgressFlags.LevelStarted, read.Progress["L2"]);
+            Assert.Equal(2, read.Progress.Count);
+            // Current is not saved (opt-in serialization).
+            Assert.Equal(CampaignProgressFlags.None, read.Current);
+            read.Dispose();
         }
     }
 }

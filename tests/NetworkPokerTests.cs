@@ -12,7 +12,7 @@ using Xunit;
 namespace BRIREVAN.Tests
 {
     [Collection("Player")]
-    public class NetworkPokerTests
+    public class NetworkPokerTests : PlayerTest
     {
         private static TokenSerializer Card(int number, TokenFlavor flavor)
         {
@@ -65,7 +65,6 @@ namespace BRIREVAN.Tests
         [Fact]
         public void ClientMessageReachesServerHandlerAndItsReplyComesBack()
         {
-            Host.Player.Reset();
             // A host, as the LAN launcher starts it: the server, then its own client over loopback.
             var controller = new GameObject("NetworkManager").AddComponent<NetworkManager>().NetworkController;
             controller.Port = FreePort();
@@ -97,7 +96,6 @@ namespace BRIREVAN.Tests
                 EventManager.Instance.RemoveListener(onReady);
                 EventManager.Instance.RemoveListener(onSync);
                 controller.Disconnect();
-                Host.Player.Reset();
             }
         }
     }

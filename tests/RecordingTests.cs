@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -8,7 +7,6 @@ using BRIREVAN.Events;
 using BRIREVAN.UI;
 using Host;
 using Xunit;
-using Board = BRIREVAN.Boards.Braletix.Board;
 
 namespace BRIREVAN.Tests
 {
@@ -19,45 +17,9 @@ namespace BRIREVAN.Tests
     /// CommandPlayerLoadEvent), and stepped with the playback HUD's buttons.
     /// </summary>
     [Collection("Player")]
-    public class RecordingTests : IDisposable
+    public class RecordingTests : PlayerTest
     {
-        private readonly string data = Path.Combine(Path.GetTempPath(), "recording-" + Path.GetRandomFileName());
-        private readonly string dataPathBefore = Settings.DataPath;
-        private readonly TextWriter outBefore = Player.Out;
-
-        public RecordingTests()
-        {
-            Player.Out = TextWriter.Null;
-        }
-
-        public void Dispose()
-        {
-            Player.Reset();
-            Player.Out = outBefore;
-            Settings.DataPath = dataPathBefore;
-            if (Directory.Exists(data))
-            {
-                Directory.Delete(data, true);
-            }
-        }
-
-        /// <summary>A fresh process on the same data folder.</summary>
-        private void Launch()
-        {
-            Player.Reset();
-            Settings.DataPath = null;
-            Player.Start(new[] { "--data", data });
-        }
-
-        private static Board Board => UnityEngine.Object.FindObjectOfType<Board>();
-
         private static BoardCommandPlayer CommandPlayer => UnityEngine.Object.FindObjectOfType<BoardCommandPlayer>();
-
-        private static string Tokens()
-        {
-            return string.Join(" ", Board.Tokens.OrderBy(p => p.Key, StringComparer.Ordinal)
-                .Select(p => p.Value == null ? p.Key + " -" : $"{p.Key} {p.Value.Kind} {p.Value.Flavor} {p.Value.Number}"));
-        }
 
         /// <summary>Plays the board's first possible move n times; returns them as "from>to".</summary>
         private static List<string> PlayMoves(int n)
@@ -67,7 +29,7 @@ namespace BRIREVAN.Tests
             {
                 List<Coordinate> move = Board.Moves.First();
                 moves.Add(move[0].Key + ">" + move[1].Key);
-                Player.Run($"drag {move[0].Key.Replace(':', ' ')} {move[1].Key.Replace(':', ' ')}");
+                Player.Run(Drag(move[0].Key, move[1].Key));
             }
             // the checkpoint manager saves on its next poll once the board is idle
             Player.Run("wait 1s");
@@ -98,8 +60,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void GameRecordedAndSavedIsPlayedBackMoveForMove()
         {
-            Launch();
-            Player.Run("click OnPlay");
+            Play();
             string levelId = GameManager.Instance.Campaign.Level.Id;
             List<string> recorded = PlayMoves(3);
             var played = new List<string>();
@@ -128,8 +89,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void QuittingAPlaybackGoesBackToTheSavedGame()
         {
-            Launch();
-            Player.Run("click OnPlay");
+            Play();
             PlayMoves(2);
             string saved = Tokens();
             SaveAndLoad("game");
@@ -146,8 +106,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void RecordingWithoutMovesIsNotSaved()
         {
-            Launch();
-            Player.Run("click OnPlay");
+            Play();
             string name = Settings.FilenameFromKey(SettingsKey.Recordings.ToString() + "empty", ".txt");
 
             EventManager.Instance.Raise(new CommandRecorderSaveEvent { Handled = false, Filename = "empty" });
@@ -159,8 +118,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void CheckpointSavedDuringALevelRestoresTheSameBoardAfterARestart()
         {
-            Launch();
-            Player.Run("click OnPlay");
+            Play();
             PlayMoves(2);
             string board = Tokens();
             int turn = GameManager.Instance.Campaign.Level.Turn;

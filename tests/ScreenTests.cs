@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using BRIREVAN.Localization;
 using BRIREVAN.Screens;
 using BRIREVAN.UI;
@@ -16,36 +15,14 @@ namespace BRIREVAN.Tests
     /// settings screens and what they keep over a restart, the About screen, the debug toggle.
     /// </summary>
     [Collection("Player")]
-    public class ScreenTests : IDisposable
+    public class ScreenTests : PlayerTest
     {
-        private readonly string data = Path.Combine(Path.GetTempPath(), "screens-" + Path.GetRandomFileName());
-        private readonly string dataPathBefore = Settings.DataPath;
-        private readonly TextWriter outBefore = Player.Out;
         private readonly DebugFlags debugFlagsBefore = ApplicationManager<GameManager>.DebugFlags;
 
-        public ScreenTests()
+        public override void Dispose()
         {
-            Player.Out = TextWriter.Null;
-        }
-
-        public void Dispose()
-        {
-            Player.Reset();
-            Player.Out = outBefore;
-            Settings.DataPath = dataPathBefore;
+            base.Dispose();
             ApplicationManager<GameManager>.DebugFlags = debugFlagsBefore;
-            if (Directory.Exists(data))
-            {
-                Directory.Delete(data, true);
-            }
-        }
-
-        /// <summary>A fresh process: an empty world and no --settings-folder.</summary>
-        private void Launch()
-        {
-            Player.Reset();
-            Settings.DataPath = null;
-            Player.Start(new[] { "--data", data });
         }
 
         private static T Find<T>(string name) where T : Component

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using BRIREVAN.Screens;
 using BRIREVAN.UI;
@@ -12,36 +11,8 @@ namespace BRIREVAN.Tests
     /// that outlive a restart.
     /// </summary>
     [Collection("Player")]
-    public class StartTests : IDisposable
+    public class StartTests : PlayerTest
     {
-        private readonly string data = Path.Combine(Path.GetTempPath(), "start-" + Path.GetRandomFileName());
-        private readonly string dataPathBefore = Settings.DataPath;
-        private readonly TextWriter outBefore = Player.Out;
-
-        public StartTests()
-        {
-            Player.Out = TextWriter.Null;
-        }
-
-        public void Dispose()
-        {
-            Player.Reset();
-            Player.Out = outBefore;
-            Settings.DataPath = dataPathBefore;
-            if (Directory.Exists(data))
-            {
-                Directory.Delete(data, true);
-            }
-        }
-
-        /// <summary>A fresh process: an empty world and no --settings-folder.</summary>
-        private void Launch()
-        {
-            Player.Reset();
-            Settings.DataPath = null;
-            Player.Start(new[] { "--data", data });
-        }
-
         [Fact]
         public void StartedProgramOpensTheStartScreenInTheStartScene()
         {
