@@ -18,15 +18,15 @@ namespace DG.Tweening
             return new DOTween();
         }
 
-        /// <summary>Kills the tweens whose id or target is targetOrId (completing them first if asked); returns how many.</summary>
-        public static int Kill(object targetOrId, bool complete = false)
+        /// <summary>Kills the tweens whose id or target is targetOrId; returns how many.</summary>
+        public static int Kill(object targetOrId)
         {
             int killed = 0;
             foreach (var tween in tweens.ToArray())
             {
                 if (tween.active && (Equals(tween.id, targetOrId) || Equals(tween.target, targetOrId)))
                 {
-                    tween.Kill(complete);
+                    tween.Kill();
                     killed++;
                 }
             }
@@ -125,8 +125,7 @@ namespace DG.Tweening
         /// <summary>loops: how many times it plays (-1 for ever).</summary>
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
-            t.loops = loops == 0 ? 1 : loops;
-            t.loopType = loopType;
+            t.loops = loops == 0 ? 1 : loops; // loopType: Restart is the only one
             return t;
         }
 
@@ -140,18 +139,13 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        /// <summary>Stops the tween where it is (or at its end if complete) and removes it.</summary>
-        public static void Kill(this Tween t, bool complete = false)
+        /// <summary>Stops the tween where it is and removes it.</summary>
+        public static void Kill(this Tween t)
         {
-            if (t == null || !t.active)
+            if (t != null)
             {
-                return;
+                t.active = false;
             }
-            if (complete)
-            {
-                t.Complete();
-            }
-            t.active = false;
         }
 
         /// <summary>To yield in a coroutine: resumes once the tween has completed or been killed.</summary>

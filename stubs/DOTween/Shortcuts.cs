@@ -12,13 +12,13 @@ namespace DG.Tweening
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
             return new TweenerCore<Vector3, Vector3, VectorOptions>(target, () => target.localPosition, v => target.localPosition = v,
-                endValue, duration, v => v, (a, b, t) => a + (b - a) * t);
+                endValue, duration, (a, b, t) => a + (b - a) * t);
         }
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform target, Vector3 endValue, float duration)
         {
             return new TweenerCore<Vector3, Vector3, VectorOptions>(target, () => target.localScale, v => target.localScale = v,
-                endValue, duration, v => v, (a, b, t) => a + (b - a) * t);
+                endValue, duration, (a, b, t) => a + (b - a) * t);
         }
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform target, float endValue, float duration)
@@ -26,20 +26,11 @@ namespace DG.Tweening
             return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
         }
 
-        /// <summary>Fast: to the rotation of endValue (Euler angles, world). WorldAxisAdd: adds endValue, turning around the world axes.</summary>
+        /// <summary>WorldAxisAdd (the only mode): adds endValue (Euler angles), turning around the world axes.</summary>
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
-            return new TransformTweener(target, duration, () => target.rotation, (start, t) =>
-            {
-                if (mode == RotateMode.WorldAxisAdd)
-                {
-                    target.rotation = Rotations.Euler(endValue * t) * start;
-                }
-                else
-                {
-                    target.rotation = Rotations.Nlerp(start, Rotations.Euler(endValue), t);
-                }
-            });
+            return new TweenerCore<Quaternion, Vector3, VectorOptions>(target, () => target.rotation, q => target.rotation = q,
+                endValue, duration, (start, end, t) => Quaternion.Euler(end.x * t, end.y * t, end.z * t) * start);
         }
 
         /// <summary>
@@ -83,58 +74,46 @@ namespace DG.Tweening
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
         {
             return new TweenerCore<Vector2, Vector2, VectorOptions>(target, () => target.anchoredPosition, v => target.anchoredPosition = v,
-                endValue, duration, v => v, (a, b, t) => a + (b - a) * t);
+                endValue, duration, (a, b, t) => a + (b - a) * t);
         }
 
         public static TweenerCore<float, float, FloatOptions> DOFade(this CanvasGroup target, float endValue, float duration)
         {
             return new TweenerCore<float, float, FloatOptions>(target, () => target.alpha, v => target.alpha = v,
-                endValue, duration, v => v, (a, b, t) => a + (b - a) * t);
+                endValue, duration, (a, b, t) => a + (b - a) * t);
         }
 
         /// <summary>Fades the graphic's color alpha (Image, Text, TMP_Text).</summary>
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic target, float endValue, float duration)
         {
             return new TweenerCore<Color, Color, ColorOptions>(target, () => target.color, c => target.color = c,
-                new Color(0f, 0f, 0f, endValue), duration, c => c,
+                new Color(0f, 0f, 0f, endValue), duration,
                 (a, b, t) => { var c = target.color; c.a = a.a + (b.a - a.a) * t; return c; });
         }
     }
 
-    /// <summary>A tween over a transform value captured at start, applied by a function of (start, progress).</summary>
+    /// <summary>A tween over a transform value captured at start, applied by a function of (start, progress), not eased.</summary>
     internal sealed class TransformTweener : Tweener
     {
-        private readonly Func<Vector3> getStart3;
-        private readonly Func<Quaternion> getStartRotation;
-        private readonly Action<Vector3, float> apply3;
-        private readonly Action<Quaternion, float> applyRotation;
-        private Vector3 start3;
-        private Quaternion startRotation;
+        private readonly Func<Vector3> getStart;
+        private readonly Action<Vector3, float> apply;
+        private Vector3 start;
 
         internal TransformTweener(Transform target, float duration, Func<Vector3> getStart, Action<Vector3, float> apply)
             : base(target, duration)
         {
-            getStart3 = getStart;
-            apply3 = apply;
-        }
-
-        internal TransformTweener(Transform target, float duration, Func<Quaternion> getStart, Action<Quaternion, float> apply)
-            : base(target, duration)
-        {
-            getStartRotation = getStart;
-            applyRotation = apply;
+            this.getStart = getStart;
+            this.apply = apply;
         }
 
         internal override void Startup()
         {
-            if (getStart3 != null) start3 = getStart3();
-            else startRotation = getStartRotation();
+            start = getStart();
         }
 
         internal override void Apply(float t)
         {
-            if (apply3 != null) apply3(start3, t);
-            else applyRotation(startRotation, Eased(t));
+            apply(start, t);
         }
     }
 
@@ -168,33 +147,6 @@ namespace DG.Tweening
             int i = Math.Min((int)segment, points.Length - 1);
             var from = i == 0 ? Vector3.zero : points[i - 1];
             return from + (points[i] - from) * Math.Min(segment - i, 1f);
-        }
-    }
-
-    internal static class Rotations
-    {
-        /// <summary>Unity's Euler rotation (degrees): around z, then x, then y.</summary>
-        internal static Quaternion Euler(Vector3 degrees)
-        {
-            return Axis(0f, 1f, 0f, degrees.y) * Axis(1f, 0f, 0f, degrees.x) * Axis(0f, 0f, 1f, degrees.z);
-        }
-
-        private static Quaternion Axis(float x, float y, float z, float degrees)
-        {
-            float half = degrees * MathF.PI / 360f;
-            float s = MathF.Sin(half);
-            return new Quaternion(x * s, y * s, z * s, MathF.Cos(half));
-        }
-
-        internal static Quaternion Nlerp(Quaternion a, Quaternion b, float t)
-        {
-            if (a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-            var q = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-            float length = MathF.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-            return new Quaternion(q.x / length, q.y / length, q.z / length, q.w / length);
         }
     }
 }

@@ -10,9 +10,6 @@ namespace DG.Tweening
     {
         /// <summary>The default ease (OutQuad).</summary>
         Unset,
-        Linear,
-        InQuad,
-        OutQuad,
         InOutQuad
     }
 
@@ -23,8 +20,6 @@ namespace DG.Tweening
 
     public enum RotateMode
     {
-        /// <summary>Rotates to the end rotation (Euler angles, world space) the short way.</summary>
-        Fast,
         /// <summary>Adds the end value (Euler angles) to the rotation around the world axes.</summary>
         WorldAxisAdd
     }
@@ -43,7 +38,6 @@ namespace DG.Tweening
         internal object target;
         internal Ease ease = Ease.Unset;
         internal int loops = 1;
-        internal LoopType loopType = LoopType.Restart;
         internal bool autoKill = true;
         internal bool isIndependentUpdate;
         internal float duration;
@@ -70,7 +64,9 @@ namespace DG.Tweening
 
         internal float Eased(float t)
         {
-            return EaseCurve.Evaluate(ease, t);
+            return ease == Ease.InOutQuad
+                ? (t < 0.5f ? 2f * t * t : 1f - (2f - 2f * t) * (2f - 2f * t) / 2f)
+                : t * (2f - t); // Unset: OutQuad
         }
 
         internal void Advance(float deltaTime)
@@ -97,17 +93,8 @@ namespace DG.Tweening
             Complete();
         }
 
-        internal void Complete()
+        private void Complete()
         {
-            if (isComplete)
-            {
-                return;
-            }
-            if (!started)
-            {
-                started = true;
-                Startup();
-            }
             Apply(1f);
             isComplete = true;
             onComplete?.Invoke();
@@ -122,20 +109,6 @@ namespace DG.Tweening
     {
         internal Tweener(object target, float duration) : base(target, duration) { }
     }
-
-    internal static class EaseCurve
-    {
-        public static float Evaluate(Ease ease, float t)
-        {
-            switch (ease)
-            {
-                case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - (2f - 2f * t) * (2f - 2f * t) / 2f;
-                default: return t * (2f - t); // OutQuad
-            }
-        }
-    }
 }
 
 namespace DG.Tweening.Plugins.Options
@@ -149,30 +122,28 @@ namespace DG.Tweening.Plugins.Options
 
 namespace DG.Tweening.Core
 {
-    /// <summary>Tweens a value of type T1 read by a getter and written by a setter, from its start to endValue (stored as T2).</summary>
+    /// <summary>Tweens a value of type T1 read by a getter and written by a setter, from its start towards endValue (a T2).</summary>
     public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct
     {
         private readonly Func<T1> getter;
         private readonly Action<T1> setter;
-        private readonly Func<T2, T2, float, T1> lerp;
-        private readonly Func<T1, T2> store;
+        private readonly Func<T1, T2, float, T1> lerp;
         private readonly T2 endValue;
-        private T2 startValue;
+        private T1 startValue;
 
         internal TweenerCore(object target, Func<T1> getter, Action<T1> setter, T2 endValue, float duration,
-                             Func<T1, T2> store, Func<T2, T2, float, T1> lerp)
+                             Func<T1, T2, float, T1> lerp)
             : base(target, duration)
         {
             this.getter = getter;
             this.setter = setter;
             this.endValue = endValue;
-            this.store = store;
             this.lerp = lerp;
         }
 
         internal override void Startup()
         {
-            startValue = store(getter());
+            startValue = getter();
         }
 
         internal override void Apply(float t)

@@ -1,5 +1,4 @@
 // Stand-in for EnhancedScroller (EnhancedUI asset-store plug-in, not served by any registry; the project's copy has _ScrollRect_OnValueChanged public): shows every cell of its delegate, recycling cell views by identifier.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,32 +16,19 @@ namespace EnhancedUI.EnhancedScroller
         public enum TweenType
         {
             immediate,
-            linear,
             easeInCubic,
         }
 
-        public enum LoopJumpDirectionEnum
-        {
-            Closest,
-            Up,
-            Down,
-        }
-
-        private IEnhancedScrollerDelegate _delegate;
         private readonly List<EnhancedScrollerCellView> _activeCellViews = new List<EnhancedScrollerCellView>();
         private readonly List<EnhancedScrollerCellView> _recycledCellViews = new List<EnhancedScrollerCellView>();
 
         public CellViewVisibilityChangedDelegate cellViewVisibilityChanged;
 
-        public IEnhancedScrollerDelegate Delegate
-        {
-            get { return _delegate; }
-            set { _delegate = value; }
-        }
+        public IEnhancedScrollerDelegate Delegate { get; set; }
 
         public int NumberOfCells
         {
-            get { return _delegate != null ? _delegate.GetNumberOfCells(this) : 0; }
+            get { return Delegate != null ? Delegate.GetNumberOfCells(this) : 0; }
         }
 
         public int StartCellViewIndex
@@ -81,12 +67,12 @@ namespace EnhancedUI.EnhancedScroller
             foreach (var cellView in _activeCellViews.ToArray())
                 RecycleCellView(cellView);
             _activeCellViews.Clear();
-            if (_delegate == null)
+            if (Delegate == null)
                 return;
-            var count = _delegate.GetNumberOfCells(this);
+            var count = Delegate.GetNumberOfCells(this);
             for (var i = 0; i < count; i++)
             {
-                var cellView = _delegate.GetCellView(this, i, i);
+                var cellView = Delegate.GetCellView(this, i, i);
                 if (cellView == null)
                     continue;
                 cellView.cellIndex = i;
@@ -97,7 +83,7 @@ namespace EnhancedUI.EnhancedScroller
             }
         }
 
-        /// <summary>A recycled view with the prefab's cellIdentifier, else a new copy of the prefab, under the container.</summary>
+        /// <summary>A recycled view with the prefab's cellIdentifier, else a new copy of the prefab, under the scroller.</summary>
         public EnhancedScrollerCellView GetCellView(EnhancedScrollerCellView cellPrefab)
         {
             var cellView = _recycledCellViews.Find(c => c != null && c.cellIdentifier == cellPrefab.cellIdentifier);
@@ -108,31 +94,19 @@ namespace EnhancedUI.EnhancedScroller
                 return cellView;
             }
             var go = Instantiate(cellPrefab.gameObject) as GameObject;
-            go.transform.SetParent(Container, false);
+            go.transform.SetParent(transform, false);
             go.SetActive(true);
             return go.GetComponent<EnhancedScrollerCellView>();
         }
 
-        /// <summary>Every cell is shown already, so a jump only reports that it is done.</summary>
-        public void JumpToDataIndex(int dataIndex, float scrollerOffset = 0, float cellOffset = 0, bool useSpacing = true, TweenType tweenType = TweenType.immediate, float tweenTime = 0f, Action jumpComplete = null, LoopJumpDirectionEnum loopJumpDirection = LoopJumpDirectionEnum.Closest)
-        {
-            jumpComplete?.Invoke();
-        }
+        /// <summary>Every cell is shown already, so there is nothing to jump to.</summary>
+        public void JumpToDataIndex(int dataIndex, float scrollerOffset = 0, float cellOffset = 0, bool useSpacing = true, TweenType tweenType = TweenType.immediate, float tweenTime = 0f) { }
 
         /// <summary>Nothing moves by itself, so there is nothing to snap.</summary>
         public void Snap() { }
 
         /// <summary>Every cell is shown already, so a scroll does not change which views are active.</summary>
         public void _ScrollRect_OnValueChanged(Vector2 val) { }
-
-        private Transform Container
-        {
-            get
-            {
-                var scrollRect = GetComponent<ScrollRect>();
-                return scrollRect != null && scrollRect.content != null ? (Transform)scrollRect.content : transform;
-            }
-        }
 
         private void RecycleCellView(EnhancedScrollerCellView cellView)
         {

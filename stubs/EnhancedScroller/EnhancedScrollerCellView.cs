@@ -17,7 +17,5 @@ namespace EnhancedUI.EnhancedScroller
 
         [NonSerialized]
         public bool active;
-
-        public virtual void RefreshCellView() { }
     }
 }

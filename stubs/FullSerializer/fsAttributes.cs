@@ -19,17 +19,9 @@ namespace FullSerializer
         public fsMemberSerialization MemberSerialization = fsMemberSerialization.Default;
     }
 
-    /// <summary>Serializes the member (whatever its visibility), under Name if one is given.</summary>
+    /// <summary>Serializes the member, whatever its visibility.</summary>
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class fsPropertyAttribute : Attribute
     {
-        public string Name;
-
-        public fsPropertyAttribute() : this(null) { }
-
-        public fsPropertyAttribute(string name)
-        {
-            Name = name;
-        }
     }
 }

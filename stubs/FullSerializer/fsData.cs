@@ -1,5 +1,4 @@
 // Stand-in for FullSerializer's fsData, fsJsonParser and fsJsonPrinter (FullSerializer, not served by any registry): a JSON tree held as a Newtonsoft JToken.
-using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -12,11 +11,6 @@ namespace FullSerializer
         internal fsData(JToken token)
         {
             Token = token ?? JValue.CreateNull();
-        }
-
-        public override string ToString()
-        {
-            return fsJsonPrinter.CompressedJson(this);
         }
     }
 

@@ -23,8 +23,6 @@ namespace FullSerializer
 
         public bool Failed => _failed;
 
-        public bool Succeeded => !_failed;
-
         public Exception AsException
         {
             get

@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
@@ -31,17 +30,12 @@ namespace FullSerializer
 
         public fsResult TrySerialize<T>(T instance, out fsData data)
         {
-            return TrySerialize(typeof(T), instance, out data);
-        }
-
-        public fsResult TrySerialize(Type storageType, object instance, out fsData data)
-        {
             data = null;
             try
             {
                 using (var writer = new JTokenWriter())
                 {
-                    _json.Serialize(writer, instance, storageType);
+                    _json.Serialize(writer, instance, typeof(T));
                     data = new fsData(writer.Token);
                 }
                 return fsResult.Success;
@@ -56,7 +50,7 @@ namespace FullSerializer
         {
             object result = instance;
             var r = TryDeserialize(data, typeof(T), ref result);
-            if (r.Succeeded)
+            if (!r.Failed)
             {
                 instance = (T)result;
             }
@@ -106,8 +100,7 @@ namespace FullSerializer
     /// <summary>
     /// Picks the members FullSerializer would: with [fsObject(MemberSerialization = OptIn)] only
     /// those marked [fsProperty]; otherwise public fields, public properties that have a setter,
-    /// and anything marked [fsProperty]. [NonSerialized] fields are skipped. [fsProperty("name")]
-    /// renames.
+    /// and anything marked [fsProperty]. [NonSerialized] fields are skipped.
     /// </summary>
     internal sealed class fsContractResolver : DefaultContractResolver
     {
@@ -128,24 +121,18 @@ namespace FullSerializer
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                 foreach (var member in t.GetFields(flags).Cast<MemberInfo>().Concat(t.GetProperties(flags)))
                 {
-                    var attribute = member.GetCustomAttribute<fsPropertyAttribute>(true);
-                    if (attribute == null && (optIn || !IsDefaultMember(member)))
+                    if (!member.IsDefined(typeof(fsPropertyAttribute), true) && (optIn || !IsDefaultMember(member)))
                     {
                         continue;
                     }
-                    var name = attribute?.Name ?? member.Name;
-                    if (!seen.Add(name))
+                    if (!seen.Add(member.Name))
                     {
                         continue; // an override, or a member hidden by a subclass
                     }
                     var property = CreateProperty(member, memberSerialization);
-                    property.PropertyName = name;
+                    property.PropertyName = member.Name;
                     property.Readable = true;
-                    property.Writable = !(member is PropertyInfo p) || p.GetSetMethod(true) != null;
-                    if (member is FieldInfo f && f.IsInitOnly)
-                    {
-                        property.Writable = false;
-                    }
+                    property.Writable = member is PropertyInfo p ? p.GetSetMethod(true) != null : !((FieldInfo)member).IsInitOnly;
                     properties.Add(property);
                 }
             }
@@ -154,10 +141,6 @@ namespace FullSerializer
 
         private static bool IsDefaultMember(MemberInfo member)
         {
-            if (member.IsDefined(typeof(CompilerGeneratedAttribute)))
-            {
-                return false;
-            }
             if (member is FieldInfo field)
             {
                 return field.IsPublic && !field.IsDefined(typeof(NonSerializedAttribute)) && !field.IsInitOnly;

@@ -36,7 +36,7 @@ public class GoogleUniversalAnalytics
 	/// <summary>
 	/// A label left null and a value below 0 are not sent.
 	/// </summary>
-	public void sendEventHit(string eventCategory, string eventAction, string eventLabel = null, int eventValue = -1)
+	public void sendEventHit(string eventCategory, string eventAction, string eventLabel, int eventValue)
 	{
 		string request = "v=1&t=event&ec=" + Uri.EscapeDataString(eventCategory ?? string.Empty) + "&ea=" + Uri.EscapeDataString(eventAction ?? string.Empty);
 		if (eventLabel != null)

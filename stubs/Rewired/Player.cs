@@ -15,6 +15,8 @@ namespace Rewired
             public int negativeDownFrame = int.MinValue;
         }
 
+        private static readonly Controller Keyboard = new Controller("Keyboard", ControllerType.Keyboard);
+
         private readonly Dictionary<string, Action> actions = new Dictionary<string, Action>();
         private Controller lastActive;
 
@@ -28,19 +30,13 @@ namespace Rewired
 
         public ControllerHelper controllers { get; }
 
-        // ---------------- host hooks ----------------
-
-        /// <summary>Host hook: presses (value 1) or releases (value 0) the action's positive button.</summary>
-        public void SetButton(string actionName, bool pressed, ControllerType type = ControllerType.Keyboard, string controllerName = null)
-        {
-            SetAxis(actionName, pressed ? 1f : 0f, type, controllerName);
-        }
+        // ---------------- host hook ----------------
 
         /// <summary>
         /// Host hook: sets the action's value (-1..1; above 0 is its button, below 0 its negative
-        /// button) from the next frame on, made with a controller of that type.
+        /// button) from the next frame on, made with the keyboard.
         /// </summary>
-        public void SetAxis(string actionName, float value, ControllerType type = ControllerType.Keyboard, string controllerName = null)
+        public void SetAxis(string actionName, float value)
         {
             Action action;
             if (!actions.TryGetValue(actionName, out action))
@@ -62,7 +58,7 @@ namespace Rewired
             }
             action.value = value;
             action.changedFrame = Time.frameCount;
-            lastActive = new SimulatedController(controllerName ?? type.ToString(), type);
+            lastActive = Keyboard;
         }
 
         // ---------------- queries ----------------

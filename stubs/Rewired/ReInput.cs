@@ -1,4 +1,4 @@
-// Stand-in for Rewired's ReInput (Rewired plug-in, not served by any registry): always ready; its players' buttons and axes are set by the host (Player.SetButton/SetAxis), and ConnectController raises ControllerConnectedEvent.
+// Stand-in for Rewired's ReInput (Rewired plug-in, not served by any registry): always ready; its players' buttons and axes are set by the host (Player.SetAxis); no controller is ever plugged in, so ControllerConnectedEvent is never raised.
 using System;
 using System.Collections.Generic;
 
@@ -7,14 +7,11 @@ namespace Rewired
     public enum ControllerType
     {
         Keyboard,
-        Mouse,
-        Joystick
+        Mouse
     }
 
     public static class ReInput
     {
-        private static int nextControllerId;
-
         public static bool isReady => true;
 
         public static PlayerHelper players { get; } = new PlayerHelper();
@@ -24,12 +21,6 @@ namespace Rewired
         public static MappingHelper mapping { get; } = new MappingHelper();
 
         public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
-
-        /// <summary>Host hook: a controller is plugged in; raises ControllerConnectedEvent.</summary>
-        public static void ConnectController(string name, ControllerType type)
-        {
-            ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(name, nextControllerId++, type));
-        }
 
         public sealed class PlayerHelper
         {
@@ -75,9 +66,9 @@ namespace Rewired
         public float mouseXYAxisSensitivity { get; set; } = 1f;
     }
 
-    public abstract class Controller
+    public class Controller
     {
-        protected Controller(string name, ControllerType type)
+        internal Controller(string name, ControllerType type)
         {
             this.name = name;
             this.type = type;
@@ -88,20 +79,8 @@ namespace Rewired
         public ControllerType type { get; }
     }
 
-    internal sealed class SimulatedController : Controller
-    {
-        public SimulatedController(string name, ControllerType type) : base(name, type) { }
-    }
-
     public class ControllerStatusChangedEventArgs : EventArgs
     {
-        public ControllerStatusChangedEventArgs(string name, int controllerId, ControllerType controllerType)
-        {
-            this.name = name;
-            this.controllerId = controllerId;
-            this.controllerType = controllerType;
-        }
-
         public string name { get; }
 
         public int controllerId { get; }

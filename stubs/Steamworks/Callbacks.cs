@@ -86,17 +86,13 @@ namespace Steamworks
 		APIDispatchDelegate func;
 		ulong call;
 
-		public static CallResult<T> Create(APIDispatchDelegate func = null)
+		public static CallResult<T> Create(APIDispatchDelegate func)
 		{
 			return new CallResult<T> { func = func };
 		}
 
-		public void Set(SteamAPICall_t hAPICall, APIDispatchDelegate func = null)
+		public void Set(SteamAPICall_t hAPICall)
 		{
-			if (func != null)
-			{
-				this.func = func;
-			}
 			Cancel();
 			call = hAPICall.m_SteamAPICall;
 			if (call != 0)

@@ -74,11 +74,11 @@ namespace Steamworks
 
 	public static class SteamClient
 	{
-		internal static SteamAPIWarningMessageHook_t warningMessageHook;
-
+		/// <summary>
+		/// This client raises no warnings, so the hook is never called.
+		/// </summary>
 		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction)
 		{
-			warningMessageHook = pFunction;
 		}
 	}
 

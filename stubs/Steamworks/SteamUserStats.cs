@@ -15,10 +15,12 @@ namespace Steamworks
 			public UGCHandle_t ugc;
 		}
 
+		/// <summary>
+		/// Sorted descending, the one sort method: the highest score is best.
+		/// </summary>
 		class Board
 		{
 			public string name;
-			public ELeaderboardSortMethod sort;
 			public List<Entry> entries = new List<Entry>();
 
 			/// <summary>
@@ -26,9 +28,7 @@ namespace Steamworks
 			/// </summary>
 			public List<Entry> Ranked()
 			{
-				return sort == ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending
-					? entries.OrderBy(e => e.score).ToList()
-					: entries.OrderByDescending(e => e.score).ToList();
+				return entries.OrderByDescending(e => e.score).ToList();
 			}
 		}
 
@@ -39,8 +39,7 @@ namespace Steamworks
 		static readonly HashSet<string> achieved = new HashSet<string>();
 		static readonly List<string> unstoredAchievements = new List<string>();
 		static readonly List<Board> boards = new List<Board>();
-		static readonly Dictionary<ulong, List<LeaderboardEntry_t>> downloads = new Dictionary<ulong, List<LeaderboardEntry_t>>();
-		static readonly Dictionary<ulong, List<int[]>> downloadDetails = new Dictionary<ulong, List<int[]>>();
+		static readonly Dictionary<ulong, List<(LeaderboardEntry_t entry, int[] details)>> downloads = new Dictionary<ulong, List<(LeaderboardEntry_t, int[])>>();
 		static ulong lastDownload;
 
 		static ulong GameID { get { return (ulong)new CGameID(SteamAPI.appId); } }
@@ -77,41 +76,33 @@ namespace Steamworks
 			return true;
 		}
 
-		/// <summary>
-		/// A stat never set reads 0; a stat of the other type fails.
-		/// </summary>
 		public static bool GetStat(string pchName, out int pData)
 		{
-			pData = 0;
-			if (string.IsNullOrEmpty(pchName))
-			{
-				return false;
-			}
-			if (stats.TryGetValue(pchName, out object value))
-			{
-				if (!(value is int))
-				{
-					return false;
-				}
-				pData = (int)value;
-			}
-			return true;
+			return GetStat<int>(pchName, out pData);
 		}
 
 		public static bool GetStat(string pchName, out float pData)
 		{
-			pData = 0;
+			return GetStat<float>(pchName, out pData);
+		}
+
+		/// <summary>
+		/// A stat never set reads 0; a stat of the other type fails.
+		/// </summary>
+		static bool GetStat<T>(string pchName, out T pData)
+		{
+			pData = default;
 			if (string.IsNullOrEmpty(pchName))
 			{
 				return false;
 			}
 			if (stats.TryGetValue(pchName, out object value))
 			{
-				if (!(value is float))
+				if (!(value is T typed))
 				{
 					return false;
 				}
-				pData = (float)value;
+				pData = typed;
 			}
 			return true;
 		}
@@ -159,7 +150,7 @@ namespace Steamworks
 			Board board = boards.Find(b => b.name == pchLeaderboardName);
 			if (board == null)
 			{
-				board = new Board { name = pchLeaderboardName, sort = eLeaderboardSortMethod };
+				board = new Board { name = pchLeaderboardName };
 				boards.Add(board);
 			}
 			return CallbackDispatcher.PostCallResult(new LeaderboardFindResult_t { m_hSteamLeaderboard = Handle(board), m_bLeaderboardFound = 1 });
@@ -178,7 +169,7 @@ namespace Steamworks
 		}
 
 		/// <summary>
-		/// KeepBest changes the account's entry only for a better score; ForceUpdate replaces it.
+		/// KeepBest (the one method) changes the account's entry only for a better score.
 		/// </summary>
 		public static SteamAPICall_t UploadLeaderboardScore(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardUploadScoreMethod eLeaderboardUploadScoreMethod, int nScore, int[] pScoreDetails, int cScoreDetailsCount)
 		{
@@ -189,11 +180,8 @@ namespace Steamworks
 			}
 
 			Entry entry = board.entries.Find(e => e.user.m_SteamID == SteamUser.localUser.m_SteamID);
-			bool better = entry == null
-				|| (board.sort == ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending ? nScore < entry.score : nScore > entry.score);
-			bool replace = better || eLeaderboardUploadScoreMethod == ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodForceUpdate;
-			bool changed = entry == null || (replace && nScore != entry.score);
-			if (replace)
+			bool better = entry == null || nScore > entry.score;
+			if (better)
 			{
 				if (entry == null)
 				{
@@ -211,7 +199,7 @@ namespace Steamworks
 				m_bSuccess = 1,
 				m_hSteamLeaderboard = hSteamLeaderboard,
 				m_nScore = nScore,
-				m_bScoreChanged = (byte)(changed ? 1 : 0)
+				m_bScoreChanged = (byte)(better ? 1 : 0)
 			});
 		}
 
@@ -248,22 +236,19 @@ namespace Steamworks
 			}
 			last = Math.Min(last, ranked.Count - 1);
 
-			var entries = new List<LeaderboardEntry_t>();
-			var details = new List<int[]>();
+			var entries = new List<(LeaderboardEntry_t, int[])>();
 			for (int i = Math.Max(first, 0); i <= last; i++)
 			{
-				entries.Add(new LeaderboardEntry_t {
+				entries.Add((new LeaderboardEntry_t {
 					m_steamIDUser = ranked[i].user,
 					m_nGlobalRank = i + 1,
 					m_nScore = ranked[i].score,
 					m_cDetails = ranked[i].details.Length,
 					m_hUGC = ranked[i].ugc
-				});
-				details.Add(ranked[i].details);
+				}, ranked[i].details));
 			}
 			var handle = new SteamLeaderboardEntries_t(++lastDownload);
 			downloads[handle.m_SteamLeaderboardEntries] = entries;
-			downloadDetails[handle.m_SteamLeaderboardEntries] = details;
 			return CallbackDispatcher.PostCallResult(new LeaderboardScoresDownloaded_t {
 				m_hSteamLeaderboard = hSteamLeaderboard,
 				m_hSteamLeaderboardEntries = handle,
@@ -277,15 +262,15 @@ namespace Steamworks
 		public static bool GetDownloadedLeaderboardEntry(SteamLeaderboardEntries_t hSteamLeaderboardEntries, int index, out LeaderboardEntry_t pLeaderboardEntry, int[] pDetails, int cDetailsMax)
 		{
 			pLeaderboardEntry = new LeaderboardEntry_t();
-			List<LeaderboardEntry_t> entries;
+			List<(LeaderboardEntry_t entry, int[] details)> entries;
 			if (!downloads.TryGetValue(hSteamLeaderboardEntries.m_SteamLeaderboardEntries, out entries) || index < 0 || index >= entries.Count)
 			{
 				return false;
 			}
-			pLeaderboardEntry = entries[index];
+			pLeaderboardEntry = entries[index].entry;
 			if (pDetails != null)
 			{
-				int[] details = downloadDetails[hSteamLeaderboardEntries.m_SteamLeaderboardEntries][index];
+				int[] details = entries[index].details;
 				Array.Copy(details, pDetails, Math.Min(Math.Min(details.Length, cDetailsMax), pDetails.Length));
 			}
 			return true;

@@ -17,28 +17,21 @@ namespace Steamworks
 
 	public enum ELeaderboardUploadScoreMethod
 	{
-		k_ELeaderboardUploadScoreMethodNone = 0,
-		k_ELeaderboardUploadScoreMethodKeepBest = 1,
-		k_ELeaderboardUploadScoreMethodForceUpdate = 2
+		k_ELeaderboardUploadScoreMethodKeepBest = 1
 	}
 
 	public enum ELeaderboardSortMethod
 	{
-		k_ELeaderboardSortMethodNone = 0,
-		k_ELeaderboardSortMethodAscending = 1,
 		k_ELeaderboardSortMethodDescending = 2
 	}
 
 	public enum ELeaderboardDisplayType
 	{
-		k_ELeaderboardDisplayTypeNone = 0,
 		k_ELeaderboardDisplayTypeNumeric = 1
 	}
 
 	public enum EUGCReadAction
 	{
-		k_EUGCRead_ContinueReadingUntilFinished = 0,
-		k_EUGCRead_ContinueReading = 1,
 		k_EUGCRead_Close = 2
 	}
 
@@ -98,8 +91,6 @@ namespace Steamworks
 		public ulong m_SteamLeaderboardEntries;
 
 		public SteamLeaderboardEntries_t(ulong value) { m_SteamLeaderboardEntries = value; }
-
-		public override string ToString() { return m_SteamLeaderboardEntries.ToString(); }
 	}
 
 	public struct UGCHandle_t

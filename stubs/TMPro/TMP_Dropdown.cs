@@ -26,9 +26,9 @@ namespace TMPro
 
         public TMP_Text captionText { get; set; }
 
-        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public List<OptionData> options { get; } = new List<OptionData>();
 
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public DropdownEvent onValueChanged { get; } = new DropdownEvent();
 
         /// <summary>
         /// Kept within the options; a change shows the new caption and raises onValueChanged. With

@@ -3,17 +3,7 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem)
-        {
-            this.eventSystem = eventSystem;
-        }
-
-        protected EventSystem eventSystem { get; }
-
-        public GameObject selectedObject
-        {
-            get { return eventSystem != null ? eventSystem.currentSelectedGameObject : null; }
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData

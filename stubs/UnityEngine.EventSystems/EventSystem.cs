@@ -13,12 +13,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current
         {
             get { return systems.Count > 0 ? systems[0] : null; }
-            set
-            {
-                systems.Remove(value);
-                if (value != null)
-                    systems.Insert(0, value);
-            }
         }
 
         public GameObject currentSelectedGameObject

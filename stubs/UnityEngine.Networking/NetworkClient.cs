@@ -13,7 +13,6 @@ namespace UnityEngine.Networking
 
 		readonly Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
 		readonly ConcurrentQueue<NetworkMessage> inbox = new ConcurrentQueue<NetworkMessage>();
-		HostTopology topology;
 		/// <summary>
 		/// Counts Connect and Disconnect calls, so a connect that completes after a newer call is
 		/// dropped.
@@ -39,9 +38,11 @@ namespace UnityEngine.Networking
 			handlers[msgType] = handler;
 		}
 
+		/// <summary>
+		/// A client has the one connection; nothing in the topology changes it.
+		/// </summary>
 		public bool Configure(HostTopology topology)
 		{
-			this.topology = topology;
 			return true;
 		}
 
@@ -95,11 +96,6 @@ namespace UnityEngine.Networking
 			connection = conn;
 			conn.Post(MsgType.Connect);
 			conn.StartReceiving();
-		}
-
-		public bool Send(short msgType, MessageBase msg)
-		{
-			return isConnected && connection.Send(msgType, msg);
 		}
 
 		public bool SendByChannel(short msgType, MessageBase msg, int channelId)
@@ -156,11 +152,6 @@ namespace UnityEngine.Networking
 			{
 				client.Update();
 			}
-		}
-
-		public override string ToString()
-		{
-			return string.Format("NetworkClient isConnected {0}, connection {1}", isConnected, connection);
 		}
 	}
 

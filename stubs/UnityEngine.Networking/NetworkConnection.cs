@@ -2,7 +2,6 @@
 using System;
 using System.Buffers.Binary;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
@@ -17,27 +16,27 @@ namespace UnityEngine.Networking
 	}
 
 	/// <summary>
-	/// Channels are kept for their index only: TCP delivers every channel reliably and in order.
+	/// Channels are only counted for their index: TCP delivers every channel reliably and in order.
 	/// </summary>
 	public class ConnectionConfig
 	{
-		readonly List<QosType> channels = new List<QosType>();
+		byte channelCount;
 
 		public byte AddChannel(QosType value)
 		{
-			channels.Add(value);
-			return (byte)(channels.Count - 1);
+			return channelCount++;
 		}
 	}
 
+	/// <summary>
+	/// Only the connection limit is used; every channel goes the same way.
+	/// </summary>
 	public class HostTopology
 	{
-		public ConnectionConfig DefaultConfig { get; private set; }
 		public int MaxDefaultConnections { get; private set; }
 
 		public HostTopology(ConnectionConfig defaultConfig, int maxDefaultConnections)
 		{
-			DefaultConfig = defaultConfig;
 			MaxDefaultConnections = maxDefaultConnections;
 		}
 	}
@@ -72,8 +71,6 @@ namespace UnityEngine.Networking
 				closed = true;
 			}
 		}
-
-		public bool isConnected { get { return !closed; } }
 
 		internal void Post(short msgType)
 		{
@@ -120,7 +117,10 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public virtual bool Send(short msgType, MessageBase msg)
+		/// <summary>
+		/// Every channel is the same TCP stream.
+		/// </summary>
+		public virtual bool SendByChannel(short msgType, MessageBase msg, int channelId)
 		{
 			if (closed)
 			{
@@ -147,11 +147,6 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public virtual bool SendByChannel(short msgType, MessageBase msg, int channelId)
-		{
-			return Send(msgType, msg);
-		}
-
 		public void Disconnect()
 		{
 			if (!closed)
@@ -163,7 +158,7 @@ namespace UnityEngine.Networking
 
 		public override string ToString()
 		{
-			return string.Format("connectionId: {0} address: {1} isConnected: {2}", connectionId, address, isConnected);
+			return string.Format("connectionId: {0} address: {1} isConnected: {2}", connectionId, address, !closed);
 		}
 	}
 }

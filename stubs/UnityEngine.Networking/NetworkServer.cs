@@ -88,16 +88,6 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public static bool SendToAll(short msgType, MessageBase msg)
-		{
-			bool result = true;
-			foreach (var conn in Snapshot())
-			{
-				result &= conn.Send(msgType, msg);
-			}
-			return result;
-		}
-
 		public static bool SendByChannelToAll(short msgType, MessageBase msg, int channelId)
 		{
 			bool result = true;
@@ -106,12 +96,6 @@ namespace UnityEngine.Networking
 				result &= conn.SendByChannel(msgType, msg, channelId);
 			}
 			return result;
-		}
-
-		public static bool SendToClient(int connectionId, short msgType, MessageBase msg)
-		{
-			var conn = Snapshot().Find(c => c.connectionId == connectionId);
-			return conn != null && conn.Send(msgType, msg);
 		}
 
 		/// <summary>

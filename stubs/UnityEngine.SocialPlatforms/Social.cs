@@ -36,14 +36,14 @@ namespace UnityEngine
 namespace UnityEngine.SocialPlatforms
 {
 	/// <summary>
-	/// Unity's default platform: one local user, achievements and scores kept in memory for the
-	/// session. Everything but Authenticate fails until the user is authenticated.
+	/// Unity's default platform: one local user, achievements kept in memory for the session
+	/// (scores are taken but not kept: nothing here reads them back). Everything but Authenticate
+	/// fails until the user is authenticated.
 	/// </summary>
 	public class Local : ISocialPlatform
 	{
 		readonly LocalUser user = new LocalUser();
 		readonly List<Achievement> achievements = new List<Achievement>();
-		readonly List<Score> scores = new List<Score>();
 
 		public ILocalUser localUser { get { return user; } }
 
@@ -54,22 +54,6 @@ namespace UnityEngine.SocialPlatforms
 			localUser.SetUserName(Environment.UserName);
 			localUser.SetUserID("1000");
 			callback?.Invoke(true);
-		}
-
-		public void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)
-		{
-			var profiles = new List<IUserProfile>();
-			if (user.authenticated)
-			{
-				foreach (var userID in userIDs)
-				{
-					if (userID == user.id)
-					{
-						profiles.Add(user);
-					}
-				}
-			}
-			callback?.Invoke(profiles.ToArray());
 		}
 
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
@@ -94,55 +78,12 @@ namespace UnityEngine.SocialPlatforms
 			callback?.Invoke(true);
 		}
 
-		public void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback) { callback?.Invoke(new IAchievementDescription[0]); }
-
 		public void LoadAchievements(Action<IAchievement[]> callback) { callback?.Invoke(user.authenticated ? achievements.ToArray() : new Achievement[0]); }
-
-		public IAchievement CreateAchievement() { return new Achievement(); }
 
 		public void ReportScore(long score, string board, Action<bool> callback)
 		{
-			if (user.authenticated)
-			{
-				scores.Add(new Score(board, score, user.id, DateTime.Now, score + " points", 0));
-			}
 			callback?.Invoke(user.authenticated);
 		}
-
-		/// <summary>
-		/// Best first, ranked from 1.
-		/// </summary>
-		public void LoadScores(string leaderboardID, Action<IScore[]> callback)
-		{
-			var result = new List<IScore>();
-			if (user.authenticated)
-			{
-				var board = scores.FindAll(s => s.leaderboardID == leaderboardID);
-				board.Sort((a, b) => b.value.CompareTo(a.value));
-				for (int i = 0; i < board.Count; i++)
-				{
-					result.Add(new Score(board[i].leaderboardID, board[i].value, board[i].userID, board[i].date, board[i].formattedValue, i + 1));
-				}
-			}
-			callback?.Invoke(result.ToArray());
-		}
-
-		public void LoadScores(ILeaderboard board, Action<bool> callback)
-		{
-			var leaderboard = (Leaderboard)board;
-			LoadScores(leaderboard.id, s => leaderboard.SetScores(s));
-			callback?.Invoke(user.authenticated);
-		}
-
-		public ILeaderboard CreateLeaderboard() { return new Leaderboard(); }
-
-		public void LoadFriends(ILocalUser user, Action<bool> callback)
-		{
-			((LocalUser)user).SetFriends(new IUserProfile[0]);
-			callback?.Invoke(this.user.authenticated);
-		}
-
-		public bool GetLoading(ILeaderboard board) { return false; }
 
 		/// <summary>
 		/// There is no platform UI here.

@@ -6,13 +6,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
-        private Color m_Color = Color.white;
-
-        public virtual Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
+        public virtual Color color { get; set; } = Color.white;
     }
 
     public abstract class MaskableGraphic : Graphic { }

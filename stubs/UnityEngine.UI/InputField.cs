@@ -10,8 +10,8 @@ namespace UnityEngine.UI
 
         private string m_Text = "";
 
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; } = new SubmitEvent();
 
         public Text textComponent { get; set; }
 

@@ -23,7 +23,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement
     {
-        public RectOffset padding { get; set; } = new RectOffset();
+        public RectOffset padding { get; } = new RectOffset();
 
         protected RectTransform rectTransform
         {
@@ -37,12 +37,7 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
-        public Vector2 spacing { get; set; } = Vector2.zero;
-
-        public override void CalculateLayoutInputHorizontal()
-        {
-            base.CalculateLayoutInputHorizontal();
-        }
+        public Vector2 spacing { get; } = Vector2.zero;
     }
 
     public static class LayoutRebuilder

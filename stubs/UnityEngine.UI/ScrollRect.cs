@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's ScrollRect (Unity engine, not served by any registry): its content and normalized scroll position, raising onValueChanged when it moves.
+// Stand-in for UnityEngine.UI's ScrollRect (Unity engine, not served by any registry): its normalized scroll position, raising onValueChanged when it moves.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -11,9 +11,7 @@ namespace UnityEngine.UI
 
         private Vector2 m_NormalizedPosition;
 
-        public RectTransform content { get; set; }
-
-        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+        public ScrollRectEvent onValueChanged { get; } = new ScrollRectEvent();
 
         /// <summary>0..1 on each axis across the scrollable range.</summary>
         public Vector2 normalizedPosition

@@ -8,10 +8,7 @@ namespace UnityEngine.UI
         public enum Mode
         {
             None = 0,
-            Horizontal = 1,
-            Vertical = 2,
             Automatic = 3,
-            Explicit = 4,
         }
 
         public Mode mode { get; set; }
@@ -27,7 +24,7 @@ namespace UnityEngine.UI
     {
         public bool interactable { get; set; } = true;
 
-        public Navigation navigation { get; set; } = Navigation.defaultNavigation;
+        public Navigation navigation { get; } = Navigation.defaultNavigation;
 
         /// <summary>
         /// interactable, and no enabled CanvasGroup on it or above it (up to one that ignores its
@@ -47,12 +44,6 @@ namespace UnityEngine.UI
                     break;
             }
             return true;
-        }
-
-        public virtual void Select()
-        {
-            if (EventSystem.current != null)
-                EventSystem.current.SetSelectedGameObject(gameObject);
         }
     }
 }

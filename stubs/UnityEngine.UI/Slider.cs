@@ -9,9 +9,9 @@ namespace UnityEngine.UI
 
         private float m_Value;
 
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
 
-        public float minValue { get; set; } = 0f;
+        public float minValue { get; } = 0f;
         public float maxValue { get; set; } = 1f;
 
         public virtual float value

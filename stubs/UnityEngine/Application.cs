@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Application
     {
         private static string s_PersistentDataPath = Path.Combine(Environment.CurrentDirectory, "data");
-        private static string s_TemporaryCachePath = Path.Combine(Path.GetTempPath(), "unity-cache");
 
         /// <summary>Where the program saves its files (created when read); the host sets it.</summary>
         public static string persistentDataPath
@@ -19,25 +18,11 @@ namespace UnityEngine
         /// <summary>The game's data folder (a folder beside the program by default; it has a parent folder).</summary>
         public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Data");
 
-        public static string temporaryCachePath
-        {
-            get { Directory.CreateDirectory(s_TemporaryCachePath); return s_TemporaryCachePath; }
-            set => s_TemporaryCachePath = value;
-        }
-
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static bool runInBackground { get; set; }
-        public static string version { get; set; } = "1.0";
-        public static string productName { get; set; } = "";
-        public static string identifier { get; set; } = "";
-        public static string unityVersion => "2018.1.0f2";
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
-        public static int targetFrameRate { get; set; } = -1;
+        public static NetworkReachability internetReachability { get; } = NetworkReachability.NotReachable;
 
         /// <summary>Logs the address (nothing is opened). The host can read the last one.</summary>
         public static void OpenURL(string url)
@@ -55,8 +40,8 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, WSAPlayerX86 = 18, WP8Player = 26, tvOS = 31, Switch = 32,
+        LinuxPlayer = 13, WP8Player = 26, tvOS = 31,
     }
 
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    public enum NetworkReachability { NotReachable = 0 }
 }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine's coroutine and yield types (Unity engine, not served by any registry): Coroutine, WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation; Engine resumes them.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -15,9 +14,9 @@ namespace UnityEngine
         internal WaitKind m_Wait;
         internal int m_ResumeFrame;
         internal float m_ResumeTime;
-        internal object m_WaitOn;                 // Coroutine or AsyncOperation waited for
+        internal Coroutine m_WaitOn;              // the coroutine waited for
 
-        internal enum WaitKind { None, NextFrame, ScaledTime, EndOfFrame, FixedUpdate, Coroutine, Operation }
+        internal enum WaitKind { None, NextFrame, ScaledTime, EndOfFrame, FixedUpdate, Coroutine }
     }
 
     public sealed class WaitForSeconds : YieldInstruction
@@ -46,28 +45,8 @@ namespace UnityEngine
         public override bool keepWaiting => Time.realtimeSinceStartup < m_Until;
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
-    /// <summary>An asynchronous engine job; the stand-in's jobs are done when they are returned.</summary>
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; } = true;
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-    }
+    /// <summary>An asynchronous engine job; the stand-in's jobs are done when they are returned, so a coroutine that yields one goes on next frame.</summary>
+    public class AsyncOperation : YieldInstruction { }
 
     public class ResourceRequest : AsyncOperation
     {

@@ -101,11 +101,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)m_Components.FirstOrDefault(c => c is T);
 
-        public Component GetComponent(string type) => m_Components.FirstOrDefault(c => c.GetType().Name == type);
-
         public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
-
-        public Component[] GetComponents(Type type) => m_Components.Where(type.IsInstanceOfType).ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
@@ -172,8 +168,5 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag)
             => Engine.LiveGameObjects.FirstOrDefault(go => go.m_Tag == tag && go.activeInHierarchy);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-            => Engine.LiveGameObjects.Where(go => go.m_Tag == tag && go.activeInHierarchy).ToArray();
     }
 }

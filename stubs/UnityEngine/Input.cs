@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Input (Unity engine, not served by any registry): mouse and key state the host sets; Down/Up are worked out at the start of each frame.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -44,8 +43,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => s_Down.Contains(MouseBase + button);
         public static bool GetMouseButtonUp(int button) => s_Up.Contains(MouseBase + button);
         public static bool GetKey(KeyCode key) => s_Prev.Contains((int)key);
-        public static bool GetKeyDown(KeyCode key) => s_Down.Contains((int)key);
-        public static bool GetKeyUp(KeyCode key) => s_Up.Contains((int)key);
         public static bool anyKey => s_Prev.Count > 0;
         public static bool anyKeyDown => s_Down.Count > 0;
     }

@@ -3,10 +3,8 @@ using System;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW
     {
-        public override bool keepWaiting => false;
         public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "").Replace("%20", "+");
-        public void Dispose() { }
     }
 }

@@ -16,19 +16,9 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
+        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, routine);
 
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, routine, null);
-
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, null, routine);
-
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, null, null);
-
-        public static void print(object message) => Debug.Log(message);
+        public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
     }
 
     public class ScriptableObject : Object

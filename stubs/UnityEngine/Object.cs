@@ -57,26 +57,10 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            T clone = (T)Cloner.Clone(original, parent, worldPositionStays);
-            return clone;
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T clone = Instantiate(original);
-            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
-
         public static Object Instantiate(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            return Cloner.Clone(original, null, true);
+            return Cloner.Clone(original);
         }
 
         // ---- Destroy ----
@@ -115,8 +99,8 @@ namespace UnityEngine
             var found = new List<Object>();
             foreach (GameObject go in Engine.LiveGameObjects)
             {
-                if (type.IsInstanceOfType(go) && go.activeInHierarchy) found.Add(go);
                 if (!go.activeInHierarchy) continue;
+                if (type.IsInstanceOfType(go)) found.Add(go);
                 foreach (Component c in go.m_Components)
                     if (type.IsInstanceOfType(c)) found.Add(c);
             }

@@ -15,39 +15,21 @@ namespace UnityEngine
             s_Names[0] = "Default"; s_Names[1] = "TransparentFX"; s_Names[2] = "Ignore Raycast"; s_Names[4] = "Water"; s_Names[5] = "UI";
         }
 
-        public int value { get; set; }
-
         /// <summary>Host hook: names a layer (8..31 are the user layers).</summary>
         public static void SetLayerName(int layer, string name) => s_Names[layer] = name;
 
         public static int NameToLayer(string layerName) => Array.IndexOf(s_Names, layerName);
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
-        }
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; set; }
-        public float distance { get; set; }
-        public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.GetComponent<Rigidbody>();
     }
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
+        public bool enabled { get; } = true;
         /// <summary>The world-space box the raycasts test.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
@@ -55,7 +37,7 @@ namespace UnityEngine
     /// <summary>A box (center and size in local space) whose world bounds enclose its eight transformed corners.</summary>
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
+        public Vector3 center { get; }
         public Vector3 size { get; set; } = Vector3.one;
 
         public override Bounds bounds => Bounds.Enclose(transform, center, size);
@@ -67,8 +49,6 @@ namespace UnityEngine
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
             => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
@@ -84,22 +64,13 @@ namespace UnityEngine
                 if (c.bounds.IntersectRay(ray, out float d) && d <= maxDistance && d < best)
                 {
                     best = d;
-                    hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+                    hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(d) };
                 }
             }
             return hitInfo.collider != null;
         }
 
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
-        {
-            var hits = new List<RaycastHit>();
-            foreach (Collider c in Colliders())
-                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.IntersectRay(ray, out float d) && d <= maxDistance)
-                    hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
-            return hits.OrderBy(h => h.distance).ToArray();
-        }
-
-        internal static IEnumerable<Collider> Colliders()
+        private static IEnumerable<Collider> Colliders()
         {
             foreach (GameObject go in Engine.LiveGameObjects.ToArray())
             {
@@ -123,7 +94,6 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public Vector3 centerOfMass { get; set; }
         public float mass { get; set; } = 1f;
-        public bool isKinematic { get; set; }
 
         /// <summary>No simulation: an impulse or velocity change goes straight into velocity; a force or acceleration over one fixed step.</summary>
         public void AddForce(Vector3 force, ForceMode mode)
@@ -136,28 +106,22 @@ namespace UnityEngine
                 default: velocity += force / mass * Time.fixedDeltaTime; break;
             }
         }
-
-        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
     }
 
     public sealed class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
         public Vector2 centerOfMass { get; set; }
-        public float mass { get; set; } = 1f;
+        public float mass { get; } = 1f;
 
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
             velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
         }
-
-        public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
     }
 
     public class Collision
     {
         public Vector3 relativeVelocity { get; internal set; }
-        public Collider collider { get; internal set; }
-        public GameObject gameObject => collider?.gameObject;
     }
 }

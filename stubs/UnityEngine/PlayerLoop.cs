@@ -18,8 +18,8 @@ namespace UnityEngine
         private static int s_BuildingAsset;
         private static bool s_InEndOfFrame;
 
-        /// <summary>Simulated length of one frame in unscaled seconds (default 1/60 s).</summary>
-        public static float FrameTime { get; set; } = 1f / 60f;
+        /// <summary>Simulated length of one frame in unscaled seconds.</summary>
+        public static float FrameTime { get; } = 1f / 60f;
 
         /// <summary>Application.Quit was called; the frame in which it was called has ended and everything was torn down.</summary>
         public static bool HasQuit { get; private set; }
@@ -74,7 +74,7 @@ namespace UnityEngine
             try { ResumeCoroutines(Coroutine.WaitKind.EndOfFrame); }
             finally { s_InEndOfFrame = false; }
             RunPendingDestroys();
-            if (QuitRequested) Teardown(true);
+            if (QuitRequested) Teardown();
         }
 
         public static void RunFrames(int frames)
@@ -117,28 +117,23 @@ namespace UnityEngine
             Time.ResetClock();
             Input.ResetState();
             Resources.ClearCache();
-            PlayerPrefs.ClearCache();
         }
 
         internal static void RequestQuit() { QuitRequested = true; }
 
-        private static void Teardown(bool quitting)
+        private static void Teardown()
         {
             foreach (MonoBehaviour b in Snapshot()) if (b.isActiveAndEnabled) SendMessage(b, "OnApplicationQuit");
-            PlayerPrefs.Save();
             DestroyAll();
-            HasQuit = quitting;
+            HasQuit = true;
         }
 
         private static void DestroyAll()
         {
             // OnDestroy may make new objects (lazy singletons); those go too, a few rounds at most.
             for (int round = 0; round < 3 && s_Objects.Count > 0; round++)
-                foreach (GameObject go in s_Objects.Where(g => g.transform.m_Parent == null).ToArray()) DestroyNow(go);
+                foreach (GameObject go in RootGameObjects) DestroyNow(go);
         }
-
-        /// <summary>Sends OnApplicationPause(paused) to the active behaviours.</summary>
-        public static void SetPaused(bool paused) { foreach (MonoBehaviour b in Snapshot()) if (b.isActiveAndEnabled) SendMessage(b, "OnApplicationPause", paused); }
 
         /// <summary>Sends OnApplicationFocus(focused) to the active behaviours.</summary>
         public static void SetFocused(bool focused) { foreach (MonoBehaviour b in Snapshot()) if (b.isActiveAndEnabled) SendMessage(b, "OnApplicationFocus", focused); }
@@ -233,11 +228,22 @@ namespace UnityEngine
                 b.m_EnableCalled = true;
                 if (b is MonoBehaviour) SendMessage(b, "OnEnable");
             }
-            else if (!want && b.m_EnableCalled)
-            {
-                b.m_EnableCalled = false;
-                if (b is MonoBehaviour) SendMessage(b, "OnDisable");
-            }
+            else if (!want) Disable(b);
+        }
+
+        /// <summary>Sends OnDisable if OnEnable was the last message sent.</summary>
+        private static void Disable(Behaviour b)
+        {
+            if (!b.m_EnableCalled) return;
+            b.m_EnableCalled = false;
+            if (b is MonoBehaviour) SendMessage(b, "OnDisable");
+        }
+
+        /// <summary>Stops the behaviour's coroutines and sends OnDestroy if it has woken.</summary>
+        private static void SendDestroy(MonoBehaviour mb)
+        {
+            StopCoroutines(mb, null);
+            if (mb.m_Awoken) SendMessage(mb, "OnDestroy");
         }
 
         /// <summary>After a SetActive or SetParent: wakes/enables or disables the subtree if its activeInHierarchy changed.</summary>
@@ -263,7 +269,7 @@ namespace UnityEngine
         {
             foreach (Component c in go.m_Components.ToArray())
             {
-                if (c is MonoBehaviour mb) StopCoroutines(mb, null, null);
+                if (c is MonoBehaviour mb) StopCoroutines(mb, null);
                 if (c is Behaviour b) SyncEnabled(b);
             }
             foreach (Transform child in go.transform.m_Children.ToArray())
@@ -315,18 +321,10 @@ namespace UnityEngine
             Subtree(go, nodes);
             foreach (GameObject n in nodes)
                 foreach (Component c in n.m_Components.ToArray())
-                    if (c is Behaviour b && b.m_EnableCalled)
-                    {
-                        b.m_EnableCalled = false;
-                        if (b is MonoBehaviour) SendMessage(b, "OnDisable");
-                    }
+                    if (c is Behaviour b) Disable(b);
             foreach (GameObject n in nodes)
                 foreach (Component c in n.m_Components.ToArray())
-                    if (c is MonoBehaviour mb)
-                    {
-                        StopCoroutines(mb, null, null);
-                        if (mb.m_Awoken) SendMessage(mb, "OnDestroy");
-                    }
+                    if (c is MonoBehaviour mb) SendDestroy(mb);
             foreach (GameObject n in nodes)
             {
                 foreach (Component c in n.m_Components)
@@ -343,15 +341,10 @@ namespace UnityEngine
         private static void DestroyComponent(Component c)
         {
             if (c.m_Destroyed) return;
-            if (c is Behaviour b && b.m_EnableCalled)
-            {
-                b.m_EnableCalled = false;
-                if (b is MonoBehaviour) SendMessage(b, "OnDisable");
-            }
+            if (c is Behaviour b) Disable(b);
             if (c is MonoBehaviour mb)
             {
-                StopCoroutines(mb, null, null);
-                if (mb.m_Awoken) SendMessage(mb, "OnDestroy");
+                SendDestroy(mb);
                 s_Behaviours.Remove(mb);
             }
             c.m_GameObject?.m_Components.Remove(c);
@@ -371,13 +364,12 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine, Coroutine coroutine)
+        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
         {
             foreach (Coroutine co in s_Coroutines.ToArray())
             {
                 if (!ReferenceEquals(co.m_Owner, owner)) continue;
                 if (routine != null && !ReferenceEquals(co.m_Routine, routine)) continue;
-                if (coroutine != null && !ReferenceEquals(co, coroutine)) continue;
                 co.m_Done = true;
                 s_Coroutines.Remove(co);
             }
@@ -430,12 +422,7 @@ namespace UnityEngine
                         co.m_Wait = Coroutine.WaitKind.Coroutine;
                         co.m_WaitOn = sub;
                         return;
-                    case AsyncOperation op:
-                        co.m_Wait = Coroutine.WaitKind.Operation;
-                        co.m_WaitOn = op;
-                        co.m_ResumeFrame = Time.frameCount + 1;
-                        return;
-                    default: // null, 0, any other object: the next frame
+                    default: // null, 0, an AsyncOperation (done when returned), any other object: the next frame
                         co.m_Wait = Coroutine.WaitKind.NextFrame;
                         co.m_ResumeFrame = Time.frameCount + 1;
                         return;
@@ -458,7 +445,7 @@ namespace UnityEngine
             return !co.m_Owner.m_Destroyed && co.m_Owner.m_GameObject != null && co.m_Owner.m_GameObject.activeInHierarchy;
         }
 
-        /// <summary>Resumes the coroutines whose wait is over. phase None = the update pass (next frame, scaled time, operations).</summary>
+        /// <summary>Resumes the coroutines whose wait is over. phase None = the update pass (next frame, scaled time).</summary>
         private static void ResumeCoroutines(Coroutine.WaitKind phase)
         {
             foreach (Coroutine co in s_Coroutines.ToArray())
@@ -470,10 +457,9 @@ namespace UnityEngine
                 {
                     case Coroutine.WaitKind.NextFrame: ready = phase == Coroutine.WaitKind.None && Time.frameCount >= co.m_ResumeFrame; break;
                     case Coroutine.WaitKind.ScaledTime: ready = phase == Coroutine.WaitKind.None && Time.time >= co.m_ResumeTime && Time.frameCount >= co.m_ResumeFrame; break;
-                    case Coroutine.WaitKind.Operation: ready = phase == Coroutine.WaitKind.None && ((AsyncOperation)co.m_WaitOn).isDone && Time.frameCount >= co.m_ResumeFrame; break;
                     case Coroutine.WaitKind.EndOfFrame: ready = phase == Coroutine.WaitKind.EndOfFrame && Time.frameCount >= co.m_ResumeFrame; break;
                     case Coroutine.WaitKind.FixedUpdate: ready = phase == Coroutine.WaitKind.FixedUpdate; break;
-                    case Coroutine.WaitKind.Coroutine: ready = ((Coroutine)co.m_WaitOn).m_Done; break;
+                    case Coroutine.WaitKind.Coroutine: ready = co.m_WaitOn.m_Done; break;
                     default: ready = false; break;
                 }
                 if (ready) Advance(co);

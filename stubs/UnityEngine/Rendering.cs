@@ -10,14 +10,11 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
+        public float orthographicSize { get; } = 5f;
+        public float fieldOfView { get; } = 60f;
+        public float nearClipPlane { get; } = 0.3f;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         /// <summary>The first enabled camera tagged "MainCamera" (or, failing that, the first enabled camera).</summary>
         public static Camera main
@@ -75,12 +72,8 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         private Material m_Material;
         public Material material { get => m_Material ?? (m_Material = new Material()); set => m_Material = value; }
-        public Material sharedMaterial { get => material; set => material = value; }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
 
         /// <summary>The world box of what is drawn (a point at the transform for renderers with no size).</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -90,8 +83,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         /// <summary>The sprite's rectangle (pixels / pixelsPerUnit, around its pivot) carried through the transform.</summary>
         public override Bounds bounds
@@ -118,7 +109,7 @@ namespace UnityEngine
 
     public sealed class Mesh : Object
     {
-        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public Vector3[] vertices { get; } = new Vector3[0];
         public Color32[] colors32 { get; set; } = new Color32[0];
         public int vertexCount => vertices.Length;
         public void MarkDynamic() { }
@@ -127,8 +118,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color { get; set; } = Color.white;
-        public Material() { }
-        public Material(Material source) { color = source.color; m_Name = source.m_Name; }
     }
 
     public class Font : Object { }
@@ -136,21 +125,17 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         // A placeholder sprite (from Resources) is 100 x 100 pixels at 100 pixels per unit, pivot in the centre.
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; } = new Rect(0, 0, 100, 100);
         /// <summary>The pivot in pixels from the rect's bottom-left corner.</summary>
         public Vector2 pivot { get; private set; } = new Vector2(50, 50);
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit, 0), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
 
-        /// <summary>pivot is relative to the rect (0..1).</summary>
+        /// <summary>pivot is relative to the rect (0..1). Nothing is drawn, so the texture is not kept.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+            => new Sprite { rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture : Object
     {
@@ -213,14 +198,6 @@ namespace UnityEngine
 
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-
-        public bool Resize(int width, int height)
-        {
-            base.width = width;
-            base.height = height;
-            m_Pixels = new Color[width * height];
-            return true;
-        }
 
         /// <summary>Reads from the screen; nothing is drawn, so the screen is black.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
@@ -383,11 +360,9 @@ namespace UnityEngine
 
     public sealed class Canvas : Behaviour
     {
-        public float scaleFactor { get; set; } = 1f;
-        public float planeDistance { get; set; } = 100f;
-        public Camera worldCamera { get; set; }
+        public float scaleFactor { get; } = 1f;
+        public float planeDistance { get; } = 100f;
         public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
-        public int sortingOrder { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -395,6 +370,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
+        public bool ignoreParentGroups { get; }
     }
 }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
@@ -28,8 +27,9 @@ namespace UnityEngine
         /// <summary>Host hook: any asset at that path (a prefab, a Sprite, a ScriptableObject...) is made by this factory, once.</summary>
         public static void Register(string path, Func<Object> build)
         {
-            s_Factories[Norm(path)] = build;
-            foreach (var key in s_Cache.Keys.Where(k => k.Item1 == Norm(path)).ToList()) s_Cache.Remove(key);
+            path = Norm(path);
+            s_Factories[path] = build;
+            foreach (var key in s_Cache.Keys.Where(k => k.Item1 == path).ToList()) s_Cache.Remove(key);
         }
 
         internal static void ClearCache() => s_Cache.Clear();
@@ -37,8 +37,6 @@ namespace UnityEngine
         private static string Norm(string path) => path.Replace('\\', '/').Trim('/');
 
         public static Object Load(string path) => Load(path, typeof(Object));
-
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -68,7 +66,7 @@ namespace UnityEngine
             if (type == typeof(TextAsset) || (type == typeof(Object) && file != null))
             {
                 if (file == null) return null;
-                return new TextAsset(File.ReadAllBytes(file)) { name = name };
+                return new TextAsset(File.ReadAllText(file)) { name = name };
             }
 
             if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
@@ -167,33 +165,16 @@ namespace UnityEngine
             return found.Where(o => o != null).Distinct().ToArray();
         }
 
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
+        public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { asset = Load(path, type) };
 
-        public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { asset = Load(path, type), isDone = true };
-
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
-
-        public static void UnloadAsset(Object assetToUnload) { }
+        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
 
     public class TextAsset : Object
     {
-        private readonly byte[] m_Bytes;
+        internal TextAsset(string text) { this.text = text; }
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
-        internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
-
-        public byte[] bytes => m_Bytes;
-
-        public string text
-        {
-            get
-            {
-                int skip = m_Bytes.Length >= 3 && m_Bytes[0] == 0xEF && m_Bytes[1] == 0xBB && m_Bytes[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
-            }
-        }
+        public string text { get; }
 
         public override string ToString() => text;
     }

@@ -9,17 +9,15 @@ namespace UnityEngine
         public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public enum ScreenOrientation { Unknown = 0, Portrait = 1, Landscape = 3 }
 
     public sealed class Screen
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get; set; } = 96f;
         public static bool fullScreen { get; set; }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Landscape;
-        public static Resolution currentResolution { get; set; } = new Resolution { width = 1280, height = 720, refreshRate = 60 };
-        public static Resolution[] resolutions { get; set; } =
+        public static Resolution currentResolution { get; } = new Resolution { width = 1280, height = 720, refreshRate = 60 };
+        public static Resolution[] resolutions { get; } =
         {
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
@@ -35,11 +33,10 @@ namespace UnityEngine
 
     public sealed class QualitySettings
     {
-        public static string[] names { get; set; } = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
+        public static string[] names { get; } = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
         private static int s_Level = 5;
         public static int vSyncCount { get; set; } = 1;
         public static int GetQualityLevel() => s_Level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_Level = Mathf.Clamp(index, 0, names.Length - 1);
-        public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
     }
 }

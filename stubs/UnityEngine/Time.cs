@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float fixedTime { get; private set; }
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;

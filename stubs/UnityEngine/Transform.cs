@@ -80,8 +80,6 @@ namespace UnityEngine
             return false;
         }
 
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
@@ -91,7 +89,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         // ---- local and world space ----
 
@@ -115,7 +112,6 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         /// <summary>Local point → world point, through this transform and all its parents.</summary>
         public Vector3 TransformPoint(Vector3 position)
@@ -131,11 +127,7 @@ namespace UnityEngine
             return new Vector3(Div(p.x, m_LocalScale.x), Div(p.y, m_LocalScale.y), Div(p.z, m_LocalScale.z));
         }
 
-        /// <summary>Turns by Euler angles in degrees about the local axes.</summary>
-        public void Rotate(float xAngle, float yAngle, float zAngle) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
-
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
     }
 
     /// <summary>A UI transform: a rectangle laid out inside its parent's rectangle (a root canvas fills the screen).</summary>
