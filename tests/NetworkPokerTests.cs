@@ -62,6 +62,21 @@ namespace BRIREVAN.Tests
             return port;
         }
 
+        /// <summary>
+        /// Frames paced in real time: the sockets deliver on their own threads, so the frames wait
+        /// for them up to ten seconds, however fast the simulated frames run.
+        /// </summary>
+        private static bool RunUntilReceived(System.Func<bool> condition)
+        {
+            var deadline = System.DateTime.UtcNow.AddSeconds(10);
+            while (!condition() && System.DateTime.UtcNow < deadline)
+            {
+                Engine.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+            return condition();
+        }
+
         [Fact]
         public void ClientMessageReachesServerHandlerAndItsReplyComesBack()
         {
@@ -82,12 +97,12 @@ namespace BRIREVAN.Tests
             {
                 controller.StartServer();
                 controller.StartClient();
-                Assert.True(Engine.RunUntil(() => controller.Participant != null, 600));
+                Assert.True(RunUntilReceived(() => controller.Participant != null));
                 Assert.Equal("P1", controller.Participant.PlayerId);
 
                 controller.SendToServer(new NetworkParticipantReadyEvent { CRC = 42 });
 
-                Assert.True(Engine.RunUntil(() => reply != null, 600));
+                Assert.True(RunUntilReceived(() => reply != null));
                 Assert.Equal("CRC 42", reply);
                 Assert.Equal(controller.Participant.Id, heardFrom);
             }
