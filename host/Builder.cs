@@ -248,11 +248,5 @@ namespace Host
                 .OrderBy(t => t.FullName, StringComparer.Ordinal)
                 .FirstOrDefault();
         }
-
-        /// <summary>Every Component of a GameObject and its children, active or not.</summary>
-        public static IEnumerable<T> InTree<T>(GameObject go)
-        {
-            return go.GetComponentsInChildren<T>(true);
-        }
     }
 }

@@ -43,13 +43,10 @@ namespace Host
     public static class Player
     {
         /// <summary>Frames run after each input line so the program settles (one simulated second).</summary>
-        public static int FramesPerLine { get; set; } = 60;
+        private const int FramesPerLine = 60;
 
         /// <summary>Where Run and Show write (the log goes to standard error).</summary>
         public static TextWriter Out { get; set; } = Console.Out;
-
-        /// <summary>The --data folder of the last Start.</summary>
-        public static string DataFolder { get; private set; }
 
         /// <summary>The --script file of the last Start, or null for standard input.</summary>
         public static string Script { get; private set; }
@@ -63,22 +60,22 @@ namespace Host
         /// </summary>
         public static void Start(string[] args)
         {
-            DataFolder = Path.Combine(Environment.CurrentDirectory, "data");
+            string dataFolder = Path.Combine(Environment.CurrentDirectory, "data");
             Script = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length)
                 {
-                    DataFolder = Path.GetFullPath(args[++i]);
+                    dataFolder = Path.GetFullPath(args[++i]);
                 }
                 else if (args[i] == "--script" && i + 1 < args.Length)
                 {
                     Script = Path.GetFullPath(args[++i]);
                 }
             }
-            Directory.CreateDirectory(DataFolder);
-            Application.persistentDataPath = DataFolder;
-            Application.dataPath = Path.Combine(DataFolder, "Data");
+            Directory.CreateDirectory(dataFolder);
+            Application.persistentDataPath = dataFolder;
+            Application.dataPath = Path.Combine(dataFolder, "Data");
             Application.platform = RuntimePlatform.LinuxPlayer;
             UnityEngine.Screen.SetResolution(1280, 720, false);
             LayerMask.SetLayerName(8, "Tokens");

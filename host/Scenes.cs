@@ -49,34 +49,7 @@ namespace Host
                 }));
             }
 
-            // The board scene is written by the Braletix board's author in host/BoardBraletixScene.cs
-            // (a static Build()); until it is there the scene holds only the objects every scene has.
-            MethodInfo board = typeof(Scenes).Assembly.GetTypes()
-                .Where(t => t.Name == "BoardBraletixScene")
-                .Select(t => t.GetMethod("Build", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null))
-                .FirstOrDefault(m => m != null);
-            if (board != null)
-            {
-                SceneManager.RegisterScene("BoardBraletix", () =>
-                {
-                    try
-                    {
-                        board.Invoke(null, null);
-                    }
-                    catch (TargetInvocationException e)
-                    {
-                        System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
-                    }
-                });
-            }
-            else
-            {
-                SceneManager.RegisterScene("BoardBraletix", () =>
-                {
-                    UnityEngine.Debug.LogWarning("Host: scene BoardBraletix has no board yet (host/BoardBraletixScene.cs is missing)");
-                    BuildSceneBase(ScreenId.Game, ScreenFlags.None, ScreenId.None);
-                });
-            }
+            SceneManager.RegisterScene(BoardBraletixScene.Name, BoardBraletixScene.Build);
         }
 
         /// <summary>
@@ -198,7 +171,7 @@ namespace Host
                 }
                 else if (typeof(Component).IsAssignableFrom(ps[0].ParameterType) && !wired.Contains(m))
                 {
-                    Component control = Builder.InTree<Component>(go).FirstOrDefault(c => ps[0].ParameterType.IsInstanceOfType(c));
+                    Component control = go.GetComponentsInChildren<Component>(true).FirstOrDefault(c => ps[0].ParameterType.IsInstanceOfType(c));
                     if (control != null)
                     {
                         AddButton(go, m.Name, names, () => m.Invoke(screen, new object[] { control }));

@@ -51,21 +51,13 @@ namespace BRIREVAN.Tiles
         /// </summary>
         /// <param name="to">New position</param>
         /// <param name="duration">Duration of move time, in seconds</param>
-        public virtual void Move(Vector3 to, float duration, AutoMotion.EaseType easeType)
+        public virtual void Move(Vector3 to, float duration, AutoMotion.EaseType easeType = AutoMotion.EaseType.Linear)
         {
             // Forced stop cancels any running move so two tweens never fight over the transform.
             // Note that Stop does nothing, and does not stop coroutines, when the state is already
             // Ready.
             Stop(/*Force*/ true);
             StartCoroutine(DoMove(to, duration, easeType));
-        }
-
-        /// <summary>
-        /// Moves the Block to a location at an even (linear) pace.
-        /// </summary>
-        public virtual void Move(Vector3 to, float duration)
-        {
-            Move(to, duration, AutoMotion.EaseType.Linear);
         }
 
         /// <summary>

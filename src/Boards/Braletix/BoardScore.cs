@@ -219,7 +219,7 @@ namespace BRIREVAN.Boards.Braletix
         /// </summary>
         protected IEnumerator Timeout(float duration)
         {
-            yield return new WaitForSeconds(duration);
+            return WaitFor.Seconds(duration);
         }
 
         /// <summary>
