@@ -11,8 +11,7 @@ namespace BRIREVAN.Tests
 {
     /// <summary>
     /// The jobs around a Braletix level as the "BoardBraletix" scene holds them, started from the
-    /// Start screen's Play: the score bark of a move, and the level-up panel of a won level with
-    /// its stars, Replay and Share.
+    /// Start screen's Play: the level-up panel of a won level with its stars, Replay and Share.
     /// </summary>
     [Collection("Player")]
     public class BoardJobTests : PlayerTest
@@ -30,19 +29,6 @@ namespace BRIREVAN.Tests
             Player.Run("drag 3 2 3 3");
             Player.Run("wait 7s");
             Assert.Equal(GameState.LevelUp, GameManager.Instance.State);
-        }
-
-        [Fact]
-        public void ScoreOfAMoveIsBarkedOnTheHud()
-        {
-            List<Coordinate> move = Board.Moves.First();
-            int number = Board.TokenAt(move[1]).Number;
-
-            Player.Run(Drag(move[0].Key, move[1].Key));
-
-            Assert.Equal(number * 2 * 10, Human.Score);
-            Assert.Equal(string.Format("{0:n0}", Human.Score), CanvasText("Bark"));
-            Assert.Equal(string.Format("{0:n0}", Human.Score), CanvasText("ScoreP1/Score"));
         }
 
         [Fact]

@@ -75,8 +75,10 @@ namespace BRIREVAN.Tests
             Assert.Equal((TokenKind.Particle, number * 2), (add.TokenNew.Kind, add.TokenNew.Number));
             // made where it landed; the refill may then move it on toward the centre
             Assert.Contains(add.TokenNew, board.Tokens.Values);
-            // a particle scores ten times its number
+            // a particle scores ten times its number, barked and shown on the HUD
             Assert.Equal(number * 2 * 10, Human.Score);
+            Assert.Equal(string.Format("{0:n0}", Human.Score), CanvasText("Bark"));
+            Assert.Equal(string.Format("{0:n0}", Human.Score), CanvasText("ScoreP1/Score"));
             Assert.Equal(BoardState.Ready, board.State);
             Assert.Equal(board.ActiveTiles.Count, board.Tokens.Count);
             Assert.Equal(2, GameManager.Instance.Campaign.Level.Turn);

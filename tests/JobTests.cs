@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using BRIREVAN.Commands;
-using BRIREVAN.Events;
 using BRIREVAN.Levels;
 using BRIREVAN.Screens;
 using BRIREVAN.UI;
@@ -13,8 +11,8 @@ namespace BRIREVAN.Tests
 {
     /// <summary>
     /// Jobs followed from the Start screen as host/ starts the program: Continue on the Play
-    /// screen, level select, the player configuration of a new game, the Start screen's tip, and
-    /// the replay of a recording on the deal it was recorded on.
+    /// screen after a restart (the checkpoint saved during the level), level select, the player
+    /// configuration of a new game and the Start screen's tip.
     /// </summary>
     [Collection("Player")]
     public class JobTests : PlayerTest
@@ -29,6 +27,7 @@ namespace BRIREVAN.Tests
             Player.Run(Drag(move[0].Key, move[1].Key));
             Player.Run("wait 1s");
             string saved = Tokens();
+            int turn = GameManager.Instance.Campaign.Level.Turn;
             Player.Run("quit");
 
             Launch();
@@ -39,6 +38,7 @@ namespace BRIREVAN.Tests
 
             Assert.Equal(ScreenId.Game, MenuManager.Instance.CurrentScene.ScreenId);
             Assert.Equal(saved, Tokens());
+            Assert.Equal(turn, GameManager.Instance.Campaign.Level.Turn);
         }
 
         [Fact]
@@ -86,22 +86,6 @@ namespace BRIREVAN.Tests
             var tip = UnityEngine.Object.FindObjectOfType<Campaigns.Braletix.CampaignTipText>();
             Assert.True(tip.transform.IsChildOf(Current.transform));
             Assert.Equal("Braletix is waiting...", tip.Text.text);
-        }
-
-        [Fact]
-        public void RecordingIsPlayedBackOnTheDealItWasRecordedOn()
-        {
-            Play();
-            string dealt = Tokens();
-            List<Coordinate> move = Board.Moves.First();
-            Player.Run(Drag(move[0].Key, move[1].Key));
-
-            EventManager.Instance.Raise(new CommandRecorderSaveEvent { Handled = false, Filename = "game" });
-            EventManager.Instance.Raise(new CommandPlayerLoadEvent { Handled = false, Filename = "game" });
-            Player.Run("wait 2s");
-
-            Assert.Equal(ApplicationMode.Playback, GameManager.Mode);
-            Assert.Equal(dealt, Tokens());
         }
     }
 }

@@ -11,7 +11,7 @@ using Xunit;
 namespace BRIREVAN.Tests
 {
     /// <summary>
-    /// Recording, playback and checkpoints as the program started by host/ runs them: a game
+    /// Recording and playback as the program started by host/ runs them: a game
     /// played with drag lines on the first level is recorded by the CommandRecorder prefab, saved
     /// and loaded the way the local social platform asks for it (CommandRecorderSaveEvent,
     /// CommandPlayerLoadEvent), and stepped with the playback HUD's buttons.
@@ -62,6 +62,7 @@ namespace BRIREVAN.Tests
         {
             Play();
             string levelId = GameManager.Instance.Campaign.Level.Id;
+            string dealt = Tokens();
             List<string> recorded = PlayMoves(3);
             var played = new List<string>();
             EventManager.Instance.AddListener<BoardMoveCommandEvent>(e =>
@@ -76,6 +77,7 @@ namespace BRIREVAN.Tests
             SaveAndLoad("game");
             Assert.Equal(ApplicationMode.Playback, GameManager.Mode);
             Assert.Equal(levelId, GameManager.Instance.Campaign.Level.Id);
+            Assert.Equal(dealt, Tokens());
             for (int i = 0; i < recorded.Count; i++)
             {
                 Step();
@@ -113,23 +115,6 @@ namespace BRIREVAN.Tests
 
             Assert.Equal(2, File.ReadAllLines(CommandRecorder.Filename).Length);
             Assert.False(File.Exists(name));
-        }
-
-        [Fact]
-        public void CheckpointSavedDuringALevelRestoresTheSameBoardAfterARestart()
-        {
-            Play();
-            PlayMoves(2);
-            string board = Tokens();
-            int turn = GameManager.Instance.Campaign.Level.Turn;
-            Player.Run("quit");
-
-            Launch();
-            Assert.True(GameManager.Instance.HasSave());
-            Player.Run("click OnPlay");
-
-            Assert.Equal(board, Tokens());
-            Assert.Equal(turn, GameManager.Instance.Campaign.Level.Turn);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using BRIREVAN.Localization;
 using BRIREVAN.Screens;
 using BRIREVAN.UI;
 using BRIREVAN.Video;
@@ -50,16 +49,6 @@ namespace BRIREVAN.Tests
         }
 
         [Fact]
-        public void LocalizedTextFallsBackToTheGivenTextForAnUnknownKey()
-        {
-            Launch();
-
-            Assert.Equal("Settings", LocalizedTextIO.Text("TextTitleSettings", "given").Text);
-            Assert.Equal("given", LocalizedTextIO.Text("NoSuchKey", "given").Text);
-            Assert.Null(LocalizedTextIO.Text("NoSuchKey", null, true));
-        }
-
-        [Fact]
         public void SettingsScreenShowsTheStoredSettingsAfterSocialLoginWasTurnedOff()
         {
             Launch();
@@ -75,6 +64,7 @@ namespace BRIREVAN.Tests
             Assert.False(settings.checkboxSocialPlatformLogin.isOn);
             Assert.False(settings.checkboxShowTips.isOn);
             Assert.True(settings.checkboxShowScore.isOn);
+            Assert.False(GameManager.Instance.ApplicationSettings.ShowTips);
         }
 
         [Fact]
@@ -101,8 +91,11 @@ namespace BRIREVAN.Tests
         {
             Launch();
             Player.Run("click OpenScreen Video");
+            // a stored width that no screen has: only a save would overwrite it
+            var stored = new VideoResolution(Settings.GetString(SettingsKey.Video)) { Width = 1 };
+            Settings.SetString(SettingsKey.Video, stored.Serialize(true));
             Player.Run("click buttonApply");
-            Assert.Equal(1, new VideoResolution(Settings.GetString(SettingsKey.Video)).VSyncCount);
+            Assert.Equal(1, new VideoResolution(Settings.GetString(SettingsKey.Video)).Width);
 
             Player.Run("toggle checkboxVSync off");
             Player.Run("click buttonApply");

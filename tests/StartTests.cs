@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using BRIREVAN.Screens;
 using BRIREVAN.UI;
@@ -7,8 +8,8 @@ using Xunit;
 namespace BRIREVAN.Tests
 {
     /// <summary>
-    /// The program started as host/ starts it: the first scene, the Start screen, and settings
-    /// that outlive a restart.
+    /// The program started as host/ starts it: the first scene and the Start screen, and the
+    /// program's own command-line flags, read from the command line of a host process.
     /// </summary>
     [Collection("Player")]
     public class StartTests : PlayerTest
@@ -24,23 +25,45 @@ namespace BRIREVAN.Tests
             Assert.True(File.Exists(Path.Combine(data, "Version.txt")));
         }
 
-        [Fact]
-        public void SettingChangedOnTheSettingsScreenIsThereAfterARestart()
+        /// <summary>Runs the host in a process of its own with these arguments and a script that quits; returns its log.</summary>
+        private string Host(params string[] args)
         {
-            Launch();
-            Player.Run("click OpenScreen Settings");
-            var settings = Assert.IsType<SettingsScreen>(Player.CurrentScreen());
-            Assert.True(settings.checkboxShowScore.isOn);
+            Directory.CreateDirectory(data);
+            string script = Path.Combine(data, "quit.txt");
+            File.WriteAllText(script, "quit\n");
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardError = true, RedirectStandardOutput = true, WorkingDirectory = data };
+            start.ArgumentList.Add(typeof(Player).Assembly.Location);
+            foreach (string arg in args)
+            {
+                start.ArgumentList.Add(arg);
+            }
+            start.ArgumentList.Add("--script");
+            start.ArgumentList.Add(script);
+            using (Process process = Process.Start(start))
+            {
+                process.StandardOutput.ReadToEndAsync();
+                string log = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+                return log;
+            }
+        }
 
-            Player.Run("toggle checkboxShowScore off");
-            Player.Run("quit");
-            Launch();
-            Player.Run("click OpenScreen Settings");
+        [Fact]
+        public void SettingsFolderFlagTakesAnExistingFolderOnlyAndVerboseLogsDebugLines()
+        {
+            string folder = Path.Combine(data, "settings");
+            Directory.CreateDirectory(folder);
 
-            settings = Assert.IsType<SettingsScreen>(Player.CurrentScreen());
-            Assert.False(settings.checkboxShowScore.isOn);
-            Assert.True(settings.checkboxShowTips.isOn);
-            Assert.False(GameManager.Instance.ApplicationSettings.ShowScore);
+            string log = Host("--data", Path.Combine(data, "a"), "--settings-folder", folder);
+            Assert.True(File.Exists(Path.Combine(folder, "Version.txt")));
+            Assert.False(File.Exists(Path.Combine(data, "a", "Version.txt")));
+            Assert.DoesNotContain("Processed desktop CLI args", log);
+
+            log = Host("--data", Path.Combine(data, "b"), "--settings-folder", Path.Combine(data, "none"), "--verbose");
+            Assert.Contains("requested settings folder " + Path.Combine(data, "none") + " does not exist", log);
+            Assert.True(File.Exists(Path.Combine(data, "b", "Version.txt")));
+            Assert.Contains("Processed desktop CLI args", log);
         }
     }
 }
