@@ -37,6 +37,7 @@ namespace Host
                 typeof(AnalyticsManager), typeof(global::Analytics), typeof(AchievementAnalytics), typeof(MenuEventsAnalytics),
                 typeof(BRIREVAN.Analytics.Braletix.GameEventsAnalytics)));
             Resources.RegisterPrefab($"{folder}/Achievements", BuildAchievements);
+            Resources.RegisterPrefab($"{folder}/UnityAds", () => Builder.Template("UnityAds", typeof(BRIREVAN.Ads.UnityAdManager)));
             Resources.RegisterPrefab($"{folder}/SpriteManager", BuildSpriteManager);
             Resources.RegisterPrefab($"{folder}/Token", BuildToken);
             // HudBark's pooled score text: a MessageText (with the TMP_Text it shows) on a RectTransform

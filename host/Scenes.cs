@@ -55,7 +55,8 @@ namespace Host
         /// <summary>
         /// The objects every full scene holds (the first scene, "Start" and the board scene): the
         /// GameManager (kept across loads; a second one removes itself) with the command player's
-        /// objects (Playback.Build), MenuManager, EventSystem,
+        /// objects (Playback.Build) and the NetworkManager (so a LAN connection outlives the scene
+        /// loads), MenuManager, EventSystem,
         /// AnimationRunner, ObjectPool, EasyTouch, the input action mapper, the main camera, "Scene"
         /// with the debug toggle and "Scene/Canvas" (holding the debug stats), the "Canvas" tagged
         /// MainCanvas, and the scene's announcer.
@@ -66,6 +67,7 @@ namespace Host
             {
                 go.AddComponent<GameManager>();
                 Playback.Build(go);
+                Builder.Child(go, "NetworkManager", typeof(BRIREVAN.Network.NetworkManager));
             });
             Builder.Root("Main Camera", go =>
             {
@@ -190,7 +192,8 @@ namespace Host
         /// template and the version label, the range of the Controls scroll slider (its default
         /// 25 inside it), the Video Apply button calling Save, the Start screen's campaign tip
         /// (a quip), the Play screen's Continue button calling ScreenActions.OnPlay, the level
-        /// list of the LevelSelect screen and the player rows of the PlayerConfig screen.
+        /// list of the LevelSelect screen, the player rows of the PlayerConfig screen, the text
+        /// the LANConfig host field shows and the StandbyAd back button calling ScreenActions.OnBack.
         /// </summary>
         private static void Author(Screen screen)
         {
@@ -218,6 +221,12 @@ namespace Host
                     break;
                 case BRIREVAN.Screens.PlayerConfigScreen playerConfig:
                     ScreenContents.PlayerConfig(playerConfig.gameObject);
+                    break;
+                case BRIREVAN.Screens.LANConfigScreen lanConfig:
+                    lanConfig.inputHost.textComponent = Builder.Child(lanConfig.inputHost.gameObject, "Text", typeof(Text)).GetComponent<Text>();
+                    break;
+                case BRIREVAN.Screens.StandbyAdScreen standbyAd:
+                    standbyAd.backButton.AddComponent<Button>().onClick.AddListener(() => Invoke(standbyAd.GetComponent<ScreenActions>().OnBack));
                     break;
             }
         }

@@ -123,6 +123,7 @@ namespace BRIREVAN.Products
       DestroyPrefab(AnalyticsManager);
       DestroyPrefab(Achievements);
       DestroyPrefab(NetworkManager);
+      DestroyPrefab(UnityAds);
       DestroyPrefab(AudioManager);
       ProductSettings = null;
       version = null;
