@@ -103,7 +103,8 @@ namespace Host
             GameObject levelName = Builder.Child(canvas, "LevelName", typeof(TextMeshProUGUI));
             Builder.Add<LevelNameDisplay>(levelName).levelName = levelName.GetComponent<TextMeshProUGUI>();
 
-            GameObject stats = Builder.Child(canvas, "BoardStats", typeof(Text));
+            // under "Scene", where DebugToggleController looks for the stats it toggles
+            GameObject stats = Builder.Child(GameObject.Find("Scene/Canvas"), "BoardStats", typeof(Text));
             Builder.Add<BoardStats>(stats).labelStats = stats.GetComponent<Text>();
 
             // the level-up panel, shown by HudActions at level up and game over

@@ -5,6 +5,7 @@ using BRIREVAN.Achievements;
 using BRIREVAN.Analytics;
 using BRIREVAN.Ads;
 using BRIREVAN.Audio;
+using BRIREVAN.Commands;
 using BRIREVAN.Network;
 using BRIREVAN.Themes;
 using BRIREVAN.Products.Zen;
@@ -63,6 +64,7 @@ namespace BRIREVAN.Products
     public NetworkManager NetworkManager     { get; set; }
     public UnityAdManager UnityAds           { get; set; }
     public AudioManager AudioManager         { get; set; }
+    public CommandRecorder CommandRecorder   { get; set; }
     // ------------------------------------------------------------
     // Instance
     // ------------------------------------------------------------
@@ -97,7 +99,7 @@ namespace BRIREVAN.Products
       // reloads them for the current ProductCode.
       Reset();
       AudioManager    = CreatePrefab("AudioManager", this.parent).GetComponent<AudioManager>();
-      CreatePrefab("CommandRecorder", this.parent);
+      CommandRecorder = CreatePrefab("CommandRecorder", this.parent).GetComponent<CommandRecorder>();
       // Analytics needs both the product flag and the application not having disabled it; the
       // other optional managers check only their flag.
       if ( ProductSettings.productFlags.HasFlag(ProductFlags.Analytics) && !settings.AnalyticsDisabled )
@@ -124,6 +126,7 @@ namespace BRIREVAN.Products
       DestroyPrefab(Achievements);
       DestroyPrefab(NetworkManager);
       DestroyPrefab(AudioManager);
+      DestroyPrefab(CommandRecorder);
       ProductSettings = null;
       version = null;
       migration = null;
