@@ -128,7 +128,7 @@ namespace Host
         /// <summary>
         /// Runs one input line, then frames until the program settles. Lines: click NAME [ARG|N],
         /// toggle NAME [N] on|off, slider NAME VALUE, dropdown NAME INDEX, tap X Y, drag X1 Y1 X2 Y2,
-        /// key KEYCODE, action NAME [VALUE], wait N | wait Ns, show, quit (N: the Nth control of
+        /// key KEYCODE, action NAME [VALUE], pad NAME [VALUE] PADNAME, wait N | wait Ns, show, quit (N: the Nth control of
         /// that name, e.g. a list's rows). Returns false once the program has quit.
         /// </summary>
         public static bool Run(string line)
@@ -181,6 +181,14 @@ namespace Host
                         break;
                     case "action":
                         Action(w[1], w.Length > 2 ? float.Parse(w[2], CultureInfo.InvariantCulture) : 1f);
+                        break;
+                    case "pad":
+                        {
+                            // pad ACTION [VALUE] NAME: the rest of the line is the pad's name
+                            float value = 1f;
+                            bool valued = w.Length > 3 && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+                            Action(w[1], valued ? value : 1f, string.Join(" ", w.Skip(valued ? 3 : 2)));
+                        }
                         break;
                     case "wait":
                         if (arg.EndsWith("s"))
@@ -354,13 +362,13 @@ namespace Host
             Engine.Step();
         }
 
-        /// <summary>Presses a Rewired action of player 0 (a value below 0 is its negative button) for one frame.</summary>
-        private static void Action(string name, float value)
+        /// <summary>Presses a Rewired action of player 0 (a value below 0 is its negative button) for one frame, on the keyboard or the pad of that name.</summary>
+        private static void Action(string name, float value, string pad = null)
         {
             Rewired.Player input = Rewired.ReInput.players.GetPlayer(0);
-            input.SetAxis(name, value);
+            input.SetAxis(name, value, pad);
             Engine.Step();
-            input.SetAxis(name, 0f);
+            input.SetAxis(name, 0f, pad);
             Engine.Step();
         }
 

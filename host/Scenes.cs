@@ -101,7 +101,7 @@ namespace Host
             });
         }
 
-        /// <summary>The "ScreenManager" scene: the ScreenController, the screen title and the hint line.</summary>
+        /// <summary>The "ScreenManager" scene: the ScreenController, the screen title, the hint line and the Menu glyph badge.</summary>
         private static void BuildScreenManager()
         {
             Builder.Root("ScreenManager", go =>
@@ -112,6 +112,8 @@ namespace Host
                 screenManager.screenController = controller.GetComponent<ScreenController>();
                 Builder.Child(go, "Title", typeof(TextMeshProUGUI), typeof(ScreenLocalizedText));
                 Builder.Child(go, "Hint", typeof(TextMeshProUGUI), typeof(MessageText), typeof(HintController));
+                // the Menu button's glyph, swapped by input mode and pad kind
+                Builder.Child(go, "UIBadgeMenu", typeof(Image), typeof(BRIREVAN.Themes.UIBadgeTheme)).GetComponent<BRIREVAN.Themes.UIBadgeTheme>().badgeKind = BRIREVAN.Themes.UIBadgeKind.Menu;
             });
         }
 

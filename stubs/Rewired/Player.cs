@@ -1,4 +1,4 @@
-// Stand-in for Rewired's Player (Rewired plug-in, not served by any registry): actions by name whose values the host sets; a change made during frame F (or between F and F+1) is seen from frame F+1, and a press's Down holds for that frame only.
+// Stand-in for Rewired's Player (Rewired plug-in, not served by any registry): actions by name whose values the host sets, from the keyboard or a named joystick; a change made during frame F (or between F and F+1) is seen from frame F+1, and a press's Down holds for that frame only.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -34,9 +34,9 @@ namespace Rewired
 
         /// <summary>
         /// Host hook: sets the action's value (-1..1; above 0 is its button, below 0 its negative
-        /// button) from the next frame on, made with the keyboard.
+        /// button) from the next frame on, made with the keyboard, or with the joystick of that name.
         /// </summary>
-        public void SetAxis(string actionName, float value)
+        public void SetAxis(string actionName, float value, string joystickName = null)
         {
             Action action;
             if (!actions.TryGetValue(actionName, out action))
@@ -58,7 +58,7 @@ namespace Rewired
             }
             action.value = value;
             action.changedFrame = Time.frameCount;
-            lastActive = Keyboard;
+            lastActive = joystickName == null ? Keyboard : new Controller(joystickName, ControllerType.Joystick);
         }
 
         // ---------------- queries ----------------

@@ -1,4 +1,4 @@
-// Stand-in for Rewired's ReInput (Rewired plug-in, not served by any registry): always ready; its players' buttons and axes are set by the host (Player.SetAxis); no controller is ever plugged in, so ControllerConnectedEvent is never raised.
+// Stand-in for Rewired's ReInput (Rewired plug-in, not served by any registry): always ready; its players' buttons and axes are set by the host (Player.SetAxis), from the keyboard or a named joystick; ControllerConnectedEvent is never raised.
 using System;
 using System.Collections.Generic;
 
@@ -7,7 +7,8 @@ namespace Rewired
     public enum ControllerType
     {
         Keyboard,
-        Mouse
+        Mouse,
+        Joystick
     }
 
     public static class ReInput
