@@ -77,7 +77,7 @@ namespace Host
             Application.persistentDataPath = dataFolder;
             Application.dataPath = Path.Combine(dataFolder, "Data");
             Application.platform = RuntimePlatform.LinuxPlayer;
-            UnityEngine.Screen.SetResolution(1280, 720, false);
+            UnityEngine.Screen.Restore(1280, 720);
             LayerMask.SetLayerName(8, "Tokens");
             LayerMask.SetLayerName(9, "Tiles");
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Screen, Resolution, ScreenOrientation and QualitySettings (Unity engine, not served by any registry): values the host sets and the program reads or changes.
+// Stand-in for UnityEngine's Screen, Resolution, ScreenOrientation and QualitySettings (Unity engine, not served by any registry): values the host sets and the program reads or changes; what SetResolution and SetQualityLevel set is kept in PlayerPrefs and comes back at the next start, as with Unity's player.
 namespace UnityEngine
 {
     public struct Resolution
@@ -28,6 +28,21 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
             fullScreen = fullscreen;
+            PlayerPrefs.SetInt("Screen.width", width);
+            PlayerPrefs.SetInt("Screen.height", height);
+            PlayerPrefs.SetInt("Screen.fullScreen", fullscreen ? 1 : 0);
+        }
+
+        /// <summary>
+        /// Host hook, at the player's start: the size, full screen mode and quality level last
+        /// set in this data folder, else a window of the given size at the highest quality.
+        /// </summary>
+        public static void Restore(int width, int height)
+        {
+            Screen.width = PlayerPrefs.GetInt("Screen.width", width);
+            Screen.height = PlayerPrefs.GetInt("Screen.height", height);
+            fullScreen = PlayerPrefs.GetInt("Screen.fullScreen", 0) != 0;
+            QualitySettings.Restore();
         }
     }
 
@@ -37,6 +52,12 @@ namespace UnityEngine
         private static int s_Level = 5;
         public static int vSyncCount { get; set; } = 1;
         public static int GetQualityLevel() => s_Level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_Level = Mathf.Clamp(index, 0, names.Length - 1);
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
+        {
+            s_Level = Mathf.Clamp(index, 0, names.Length - 1);
+            PlayerPrefs.SetInt("QualitySettings.level", s_Level);
+        }
+
+        internal static void Restore() => s_Level = PlayerPrefs.GetInt("QualitySettings.level", names.Length - 1);
     }
 }
