@@ -65,6 +65,8 @@ namespace BRIREVAN.Tests
         public void PlayerKindChosenOnThePlayerConfigScreenIsTheKindTheLevelIsPlayedWith()
         {
             Launch();
+            // C1 is a Solitaire campaign: PlayerConfig opens for a LocalPlay one
+            Campaigns.CampaignFactory.CampaignMetadata("C1").Kind = Campaigns.CampaignKind.LocalPlay;
             Player.Run("click OpenScreen Play");
             Player.Run("click OnSelectNewGame");
             Assert.IsType<PlayerConfigScreen>(Current);

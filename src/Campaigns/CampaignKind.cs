@@ -6,7 +6,7 @@ namespace BRIREVAN.Campaigns
     /// </summary>
     public enum CampaignKind
     {
-        Solitaire,
+        Solitaire = 1,
         LocalPlay,
         LANPlay,
         InternetPlay
