@@ -32,6 +32,10 @@ namespace Host
         /// <summary>Name of the level-up panel's share button (ShareButton.OnShare).</summary>
         public const string Share = "Share";
 
+        /// <summary>Names of the HUD's hint button (BoardHintButton.OnHint) and the tutorial's skip button (SkipTutorialButton.OnSkipTutorial).</summary>
+        public const string Hint = "OnHint";
+        public const string SkipTutorial = "OnSkipTutorial";
+
         public static void Build()
         {
             Scenes.BuildSceneBase(ScreenId.Game, ScreenFlags.None, ScreenId.None);
@@ -140,6 +144,17 @@ namespace Host
             hudActions.levelBadge = levelBadge;
             hudActions.levelUpPanel = panel;
             // no in-game menu panel in this scene: HudActions logs that it has none to remove
+
+            // the hint button, whose image BoardHintButton pulses, and the tutorial's skip button
+            GameObject hint = Builder.Child(canvas, Hint, typeof(Image), typeof(Button));
+            var hintButton = hint.AddComponent<BoardHintButton>();
+            hintButton.buttonImage = Builder.Child(hint, "Pulse", typeof(Image)).GetComponent<Image>();
+            hintButton.buttonImage.gameObject.SetActive(false);
+            hint.GetComponent<Button>().onClick.AddListener(hintButton.OnHint);
+            var skipButton = Builder.Child(canvas, "Tutorial").AddComponent<BRIREVAN.Tips.SkipTutorialButton>();
+            skipButton.button = Builder.Child(skipButton.gameObject, SkipTutorial, typeof(Image), typeof(Button));
+            skipButton.button.SetActive(false);
+            skipButton.button.GetComponent<Button>().onClick.AddListener(skipButton.OnSkipTutorial);
         }
 
         private static void AddPlayerScore(GameObject canvas, string playerId)

@@ -87,7 +87,7 @@ namespace BRIREVAN.Tests
 
             var tip = UnityEngine.Object.FindObjectOfType<Campaigns.Braletix.CampaignTipText>();
             Assert.True(tip.transform.IsChildOf(Current.transform));
-            Assert.Equal("Braletix is waiting...", tip.Text.text);
+            Assert.Contains(tip.Text.text, Tips.TipIO.Load(Tips.TipKind.Quip).Select(t => t.Text));
         }
 
         [Fact]

@@ -33,6 +33,15 @@ namespace BRIREVAN.Boards
             Events.RemoveListener<MoveEndEvent>(OnMoveEnd);
         }
 
+        /// <summary>
+        /// The button's click: asks for a hint on the board being played.
+        /// </summary>
+        public void OnHint()
+        {
+            var board = (Board)Game.Controller;
+            Events.Raise(new BoardHintRequestEvent() { Handled = false, Board = board, Animations = board.animations });
+        }
+
         protected virtual void OnMoveEnd(MoveEndEvent e)
         {
             Log.Debug(string.Format("BoardHintButton.OnMoveEnd()"));
