@@ -65,6 +65,8 @@ namespace BRIREVAN.Tests
         public void PlayerKindChosenOnThePlayerConfigScreenIsTheKindTheLevelIsPlayedWith()
         {
             Launch();
+            // C1 is a Solitaire campaign: PlayerConfig opens for a LocalPlay one
+            Campaigns.CampaignFactory.CampaignMetadata("C1").Kind = Campaigns.CampaignKind.LocalPlay;
             Player.Run("click OpenScreen Play");
             Player.Run("click OnSelectNewGame");
             Assert.IsType<PlayerConfigScreen>(Current);
@@ -85,7 +87,7 @@ namespace BRIREVAN.Tests
 
             var tip = UnityEngine.Object.FindObjectOfType<Campaigns.Braletix.CampaignTipText>();
             Assert.True(tip.transform.IsChildOf(Current.transform));
-            Assert.Equal("Braletix is waiting...", tip.Text.text);
+            Assert.Contains(tip.Text.text, Tips.TipIO.Load(Tips.TipKind.Quip).Select(t => t.Text));
         }
     }
 }
