@@ -54,7 +54,7 @@ namespace Host
             return go;
         }
 
-        /// <summary>AchievementManager with one child per achievement of the product (its id is the class name) and the level leaderboards loader.</summary>
+        /// <summary>AchievementManager with one child per achievement of the product (its id is the class name), the AchievementStats that set the player's flags they read, and the level leaderboards loader.</summary>
         private static GameObject BuildAchievements()
         {
             GameObject go = Builder.Template("Achievements", typeof(AchievementManager));
@@ -67,6 +67,7 @@ namespace Host
                 Builder.Fill(handler);
                 handler.description.id = t.Name;
             }
+            Builder.Child(go, "AchievementStats", typeof(BRIREVAN.Achievements.Braletix.AchievementStats));
             Builder.Fill(Builder.Child(go, "LevelLeaderboardLoader", typeof(BRIREVAN.Leaderboards.Braletix.LevelLeaderboardLoader))
                 .GetComponent<BRIREVAN.Leaderboards.Braletix.LevelLeaderboardLoader>());
             return go;

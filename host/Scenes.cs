@@ -190,7 +190,8 @@ namespace Host
         /// template and the version label, the range of the Controls scroll slider (its default
         /// 25 inside it), the Video Apply button calling Save, the Start screen's campaign tip
         /// (a quip), the Play screen's Continue button calling ScreenActions.OnPlay, the level
-        /// list of the LevelSelect screen and the player rows of the PlayerConfig screen.
+        /// list of the LevelSelect screen, the player rows of the PlayerConfig screen, the score list
+        /// of the Leaderboards screen and the stat list of the Achievements screen.
         /// </summary>
         private static void Author(Screen screen)
         {
@@ -218,6 +219,12 @@ namespace Host
                     break;
                 case BRIREVAN.Screens.PlayerConfigScreen playerConfig:
                     ScreenContents.PlayerConfig(playerConfig.gameObject);
+                    break;
+                case BRIREVAN.Screens.LeaderboardsScreen leaderboards:
+                    ScreenContents.Leaderboards(leaderboards.gameObject);
+                    break;
+                case BRIREVAN.Screens.AchievementsScreen achievements:
+                    ScreenContents.Stats(achievements.gameObject);
                     break;
             }
         }

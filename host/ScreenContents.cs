@@ -4,13 +4,17 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using BRIREVAN.Campaigns;
+using BRIREVAN.Leaderboards;
 using BRIREVAN.Levels;
+using BRIREVAN.Scrollers;
+using BRIREVAN.Stats;
 
 namespace Host
 {
     /// <summary>
-    /// What the scenes of two screens hold under the screen beyond its own fields: the level list
-    /// of LevelSelect and the player rows of PlayerConfig.
+    /// What the scenes of some screens hold under the screen beyond its own fields: the level list
+    /// of LevelSelect, the player rows of PlayerConfig, the score list of Leaderboards and the
+    /// stat list of Achievements.
     /// </summary>
     public static class ScreenContents
     {
@@ -65,6 +69,41 @@ namespace Host
                     { row.checkboxNone, row.OnCheckboxNone },
                 });
             }
+        }
+
+        /// <summary>
+        /// The LeaderboardViewController with its title and type dropdowns, its Perfect group
+        /// toggle, each calling its handler, and its scroller (which pages through the scores),
+        /// whose cell prefab is a LeaderboardCellView with its playback button calling the cell's
+        /// OnPlayback.
+        /// </summary>
+        public static void Leaderboards(GameObject screen)
+        {
+            var controller = List<LeaderboardViewController, LeaderboardCellView>(screen);
+            var cellView = (LeaderboardCellView)controller.cellViewPrefab;
+            cellView.buttonPlayback.GetComponent<Button>().onClick.AddListener((UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), cellView, nameof(LeaderboardCellView.OnPlayback)));
+            controller.dropdownTitle.onValueChanged.AddListener(v => controller.OnTitle(controller.dropdownTitle));
+            controller.dropdownType.onValueChanged.AddListener(v => controller.OnType(controller.dropdownType));
+            controller.checkboxPerfectGame.onValueChanged.AddListener(on => controller.OnLeaderboardGroupPerfect(controller.checkboxPerfectGame));
+        }
+
+        /// <summary>The StatViewController with its scroller, whose cell prefab is a StatCellView.</summary>
+        public static void Stats(GameObject screen)
+        {
+            List<StatViewController, StatCellView>(screen);
+        }
+
+        /// <summary>A list's view controller under the screen with its cell prefab, filled, the empty-list message hidden at first.</summary>
+        private static TController List<TController, TCell>(GameObject screen) where TController : ViewControllerBase where TCell : EnhancedUI.EnhancedScroller.EnhancedScrollerCellView
+        {
+            var controller = Builder.Child(screen, typeof(TController).Name).AddComponent<TController>();
+            var cellView = Builder.Template(typeof(TCell).Name, typeof(TCell)).GetComponent<TCell>();
+            cellView.cellIdentifier = typeof(TCell).Name;
+            controller.cellViewPrefab = cellView;
+            Builder.Fill(controller);
+            controller.viewControllerNoData.textNoData.gameObject.SetActive(false);
+            controller.viewControllerNoData.buttonInfo.gameObject.SetActive(false);
+            return controller;
         }
 
         /// <summary>Wires each toggle to its handler, as one toggle group: the one turned on turns the others off first.</summary>

@@ -1,118 +1,123 @@
-using System.IO;
-using System.Linq;
-using BRIREVAN.Achievements;
-using BRIREVAN.Achievements.Braletix;
-using BRIREVAN.Campaigns;
-using BRIREVAN.Events;
-using BRIREVAN.Leaderboards.Braletix;
-using BRIREVAN.SocialPlatforms;
-using BRIREVAN.Stats;
-using Newtonsoft.Json.Linq;
+using System.Collections.Generic;
+using System.Reflection;
+using BRIREVAN.Steamworks;
+using Host;
+using Steamworks;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.Impl;
 using Xunit;
 
 namespace BRIREVAN.Tests
 {
     /// <summary>
-    /// Achievements, leaderboards and stats kept by the local platform in the saved settings.
-    /// The Steam side (SteamStatManager, SteamSocialPlatform) is not tested here: both wait for
-    /// SteamManager.Initialized, which the launch check keeps false.
+    /// Achievements, stats, leaderboards and the demo, tried behind the Steam launch check: each
+    /// test makes its own SteamAPI.Init call and puts a SteamManager in the state a successful
+    /// Awake leaves, then plays the program as host/ starts it.
     /// </summary>
     [Collection("Player")]
     public class AchievementTests : PlayerTest
     {
-        private readonly ISocialPlatform activeBefore = Social.Active;
-
         public AchievementTests()
         {
-            Settings.DataPath = data;
-            Application.persistentDataPath = data;
+            Assert.True(SteamAPI.Init());
+            // a new process has no social platform yet: AchievementManager activates its own
+            Social.Active = null;
+            Launch();
+            var go = new GameObject("SteamManager");
+            go.SetActive(false);
+            var steam = go.AddComponent<SteamManager>();
+            // what Awake leaves once RestartAppIfNecessary has let it through and SteamAPI.Init succeeded
+            typeof(Behaviour).GetField("m_Awoken", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(steam, true);
+            typeof(SteamManager).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(steam, true);
+            // under the GameManager, where Product.Load puts its prefabs
+            go.transform.SetParent(GameManager.Instance.transform);
+            go.SetActive(true);
+            Player.Run("wait 3s");
+            Player.Run("click OnPlay");
         }
 
         public override void Dispose()
         {
             base.Dispose();
-            Social.Active = activeBefore;
+            SteamAPI.Shutdown();
         }
 
-        /// <summary>
-        /// A start of the game as far as achievements go: the Achievements object with one
-        /// achievement and one level leaderboard under it, its Start run, and a local platform
-        /// signed in, which loads what earlier runs saved.
-        /// </summary>
-        private static LocalSocialPlatform Start()
+        private static bool Achieved(string id)
         {
-            Host.Player.Reset();
-            var manager = new GameObject("Achievements").AddComponent<AchievementManager>();
-            var achievement = new GameObject("Triumph").AddComponent<TriumphAchievement>();
-            achievement.description = new AchievementDescriptionSerializer { id = "Triumph" };
-            achievement.transform.SetParent(manager.transform);
-            var leaderboard = new GameObject("C1L1").AddComponent<BraletixLeaderboard>();
-            leaderboard.description = new LeaderboardSerializer { id = "C1L1" };
-            leaderboard.transform.SetParent(manager.transform);
-            UnityEngine.Engine.Step();
+            Assert.True(SteamUserStats.GetAchievement(id, out bool achieved));
+            return achieved;
+        }
 
-            var platform = new GameObject("LocalSocialPlatform").AddComponent<LocalSocialPlatform>();
-            platform.Authenticate(new LocalUser(), null);
-            return platform;
+        private static int Stat(string id)
+        {
+            Assert.True(SteamUserStats.GetStat(id, out int value));
+            return value;
+        }
+
+        /// <summary>The board one move from the level's end, with these tokens besides.</summary>
+        private static void LayoutLastMove(Dictionary<string, string> tokens)
+        {
+            tokens["3:2"] = tokens["3:3"] = Particle(4);
+            Layout(c => Particle(((int)(c.Position.x + c.Position.y)) % 2 + 1), tokens, Board.MatchRegion.FindAll(k => k != "3:3"));
+        }
+
+        private static string Void(int power) => $"{{\"kind\":\"Void\",\"power\":{power}}}";
+
+        [Fact]
+        public void WonLevelSetsItsAchievementsButPerfectLevelOnlyWithoutASacrifice()
+        {
+            LayoutLastMove(new Dictionary<string, string> { { "5:2", Particle(5) }, { "5:3", Void(0) } });
+            Player.Run("drag 5 2 5 3");
+            Player.Run("drag 3 2 3 3");
+            Player.Run("wait 7s");
+            Assert.True(Achieved("SacrificeAchievement"));
+            Assert.False(Achieved("PerfectLevelAchievement"));
+            Assert.NotEqual("Perfect Game!", CanvasText("Prompt"));
+
+            Player.Run("click Replay");
+            LayoutLastMove(new Dictionary<string, string>());
+            Player.Run("drag 3 2 3 3");
+            Player.Run("wait 7s");
+            Assert.True(Achieved("PerfectLevelAchievement"));
+            Assert.True(Achieved("DesignScoreAchievement"));
+            Assert.True(Achieved("EfficiencyAchievement"));
+
+            Player.Run("click LevelSelect");
+            Player.Run("click OpenScreen Achievements");
+            string screen = Player.Show();
+            Assert.Contains("text title: \"Perfect Level\"\n  text description: \"Reached the design score with no grab and no sacrifice.\"", screen);
+            Assert.Contains("text title: \"Efficiency\"\n  text description: \"Finished a level in 8 turns or fewer.\"", screen);
         }
 
         [Fact]
-        public void ReportedAchievementIsAchievedAfterReload()
+        public void SacrificesGrabsVoidsAndLevelsStartedAreStoredAndListed()
         {
-            Start().ReportProgress("Triumph", 100, null);
-            Assert.True(File.Exists(Settings.FilenameFromKey(SettingsKey.Achievements + "Triumph")));
-
-            IAchievement[] loaded = null;
-            Start().LoadAchievements(a => loaded = a);
-
-            var achievement = Assert.IsType<Achievement>(Assert.Single(loaded));
-            Assert.Equal("Triumph", achievement.id);
-            Assert.True(achievement.completed);
+            LayoutLastMove(new Dictionary<string, string> { { "4:4", Particle(7) }, { "4:5", Particle(8) }, { "5:3", Particle(5) }, { "5:2", Void(0) },
+                { "2:5", "{\"kind\":\"Proto\",\"number\":16}" }, { "2:4", Void(20) } });
+            Player.Run("drag 4 5 4 4");
+            Player.Run("drag 5 3 5 2");
+            Player.Run("drag 2 5 2 4");
+            Player.Run("drag 3 2 3 3");
+            Player.Run("wait 7s");
+            Assert.Equal((1, 1, 1, 1), (Stat("Sacrifices"), Stat("Grabs"), Stat("VoidsCreated"), Stat("LevelsStarted")));
+            Player.Run("click LevelSelect");
+            Player.Run("click OpenScreen Achievements");
+            Assert.Contains("text textTitle: \"Sacrifices to the void\"\n  text textValue: \"1\"", Player.Show());
         }
 
         [Fact]
-        public void LevelScoreRanksAmongEarlierScores()
+        public void WonLevelsScoreIsListedAndItsRecordingPlayedBack()
         {
-            var platform = Start();
-            PlayLevel();
-            platform.ReportScore(50, "C1L1", null);
-            platform.ReportScore(80, "C1L1", null);
-            Assert.True(File.Exists(Settings.FilenameFromKey(SettingsKey.Leaderboards + "C1L1")));
+            LayoutLastMove(new Dictionary<string, string>());
+            Player.Run("drag 3 2 3 3");
+            Player.Run("wait 7s");
+            Player.Run("click LevelSelect");
+            Player.Run("click OpenScreen Leaderboards");
+            Assert.Contains($"text textRank: \"1\"\n  text textUserId: \"{System.Environment.UserName}\"\n  text textScore: \"80\"", Player.Show());
 
-            platform = Start();
-            PlayLevel();
-            platform.ReportScore(65, "C1L1", null);
-
-            IScore[] scores = null;
-            platform.LoadScores("C1L1", s => scores = s);
-            Assert.Equal(new[] { (80L, 1), (65L, 2), (50L, 3) }, scores.Cast<Score>().Select(s => (s.value, s.rank)));
-        }
-
-        /// <summary>
-        /// The game is at the first level of its campaign when a level score is reported.
-        /// </summary>
-        private void PlayLevel()
-        {
-            WriteCampaign("{ \"id\": \"C1\", \"kind\": \"Solitaire\", \"players\": [ { \"id\": \"P1\", \"kind\": \"Local\" }, { \"id\": \"B\", \"kind\": \"AI\" } ],"
-                + " \"levels\": [ { \"id\": \"C1L1\", \"number\": 1, \"className\": \"BRIREVAN.Levels.Braletix.LevelC5L3\", \"seed\": \"1\" } ] }");
-            Singleton<GameManager>.Instance.Campaign = CampaignFactory.Create("C1");
-        }
-
-        [Fact]
-        public void StatIncrementedByStatManagerIsSaved()
-        {
-            var manager = new GameObject("StatManager").AddComponent<StatManager>();
-            UnityEngine.Engine.RunSeconds(1f);
-            var stat = manager.Stats.Single(s => s.Id == "LevelsStarted");
-            int before = int.Parse(stat.Value);
-
-            EventManager.Instance.Raise(new GameStateEvent { State = GameState.NewLevel });
-
-            var saved = JObject.Parse(File.ReadAllText(Settings.FilenameFromKey(SettingsKey.StatsOverall + "LevelsStarted")));
-            Assert.Equal(before + 1, (int)saved["intValue"]);
+            Player.Run("click buttonPlayback");
+            Assert.Equal(ApplicationMode.Playback, GameManager.Mode);
+            Player.Run("click OnPlay");
+            Assert.Contains("Progress: \"1/1\"", Player.Show());
         }
     }
 }

@@ -13,18 +13,26 @@ namespace Steamworks
 		static ulong lastCall;
 
 		/// <summary>
-		/// Queues a result for every registered Callback&lt;T&gt;.
+		/// Queues a result for every registered Callback&lt;T&gt;; before Init nothing is queued.
 		/// </summary>
 		internal static void Post<T>(T result)
 		{
-			queue.Enqueue(() => Callback<T>.Dispatch(result));
+			if (SteamAPI.initialized)
+			{
+				queue.Enqueue(() => Callback<T>.Dispatch(result));
+			}
 		}
 
 		/// <summary>
-		/// Queues the result of one API call for the CallResult&lt;T&gt; set on its handle.
+		/// Queues the result of one API call for the CallResult&lt;T&gt; set on its handle; before
+		/// Init there is no call, and the handle is the invalid 0.
 		/// </summary>
 		internal static SteamAPICall_t PostCallResult<T>(T result, bool ioFailure = false)
 		{
+			if (!SteamAPI.initialized)
+			{
+				return new SteamAPICall_t();
+			}
 			var call = new SteamAPICall_t(++lastCall);
 			queue.Enqueue(() => CallResult<T>.Dispatch(call, result, ioFailure));
 			return call;

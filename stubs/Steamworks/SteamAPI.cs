@@ -1,4 +1,5 @@
 // Stand-in for Steamworks.NET's SteamAPI and client helpers (Valve's Steam client, not served by any registry): a local, in-memory Steam client that did not launch this game.
+// Before Init (and after Shutdown) it answers as a client the game is not connected to: it records nothing and returns false, empty or an invalid call.
 using System;
 using System.IO;
 using System.Text;
@@ -7,14 +8,10 @@ namespace Steamworks
 {
 	public delegate void SteamAPIWarningMessageHook_t(int nSeverity, StringBuilder pchDebugText);
 
-	/// <summary>
-	/// The stand-in answers interface calls whether or not Init ran: the program runs here without
-	/// SteamManager (its launch check refuses), and the Steam calls outside that manager's guard
-	/// (an earned achievement) go to this in-memory client.
-	/// </summary>
 	public static class SteamAPI
 	{
 		internal static AppId_t appId;
+		internal static bool initialized;
 
 		/// <summary>
 		/// This client did not start the game, so it always asks for a relaunch through Steam.
@@ -36,6 +33,7 @@ namespace Steamworks
 				uint.TryParse(File.ReadAllText("steam_appid.txt").Trim(), out id);
 			}
 			appId = new AppId_t(id);
+			initialized = true;
 			return true;
 		}
 
@@ -48,11 +46,15 @@ namespace Steamworks
 		}
 
 		/// <summary>
-		/// Pending results are dropped; stats, boards and files stay, as they live on the Steam side.
+		/// Pending results are dropped, and with them what this client held: it has no Steam
+		/// servers behind it, so its stats, boards and files live as long as the API.
 		/// </summary>
 		public static void Shutdown()
 		{
+			initialized = false;
 			CallbackDispatcher.Clear();
+			SteamUserStats.Clear();
+			SteamRemoteStorage.Clear();
 		}
 	}
 
@@ -89,7 +91,7 @@ namespace Steamworks
 		/// </summary>
 		public static bool BLoggedOn()
 		{
-			return true;
+			return SteamAPI.initialized;
 		}
 
 		internal static readonly CSteamID localUser = new CSteamID(76561197960265729UL);
@@ -110,7 +112,7 @@ namespace Steamworks
 		/// </summary>
 		public static string GetFriendPersonaName(CSteamID steamIDFriend)
 		{
-			return steamIDFriend.m_SteamID == SteamUser.localUser.m_SteamID ? Environment.UserName : string.Empty;
+			return SteamAPI.initialized && steamIDFriend.m_SteamID == SteamUser.localUser.m_SteamID ? Environment.UserName : string.Empty;
 		}
 	}
 }

@@ -28,21 +28,27 @@ namespace Steamworks
 			return (ulong)files.Where(f => f.Key != except).Sum(f => (long)f.Value.Length);
 		}
 
+		internal static void Clear()
+		{
+			files.Clear();
+			shared.Clear();
+		}
+
 		public static bool IsCloudEnabledForAccount()
 		{
-			return true;
+			return SteamAPI.initialized;
 		}
 
 		public static bool IsCloudEnabledForApp()
 		{
-			return true;
+			return SteamAPI.initialized;
 		}
 
 		public static bool GetQuota(out ulong pnTotalBytes, out ulong puAvailableBytes)
 		{
-			pnTotalBytes = quota;
-			puAvailableBytes = quota - Used();
-			return true;
+			pnTotalBytes = SteamAPI.initialized ? quota : 0;
+			puAvailableBytes = pnTotalBytes - Used();
+			return SteamAPI.initialized;
 		}
 
 		/// <summary>
@@ -50,7 +56,7 @@ namespace Steamworks
 		/// </summary>
 		public static bool FileWrite(string pchFile, byte[] pvData, int cubData)
 		{
-			if (string.IsNullOrEmpty(pchFile) || pvData == null || cubData < 0 || cubData > pvData.Length || (ulong)cubData > quota - Used(pchFile))
+			if (!SteamAPI.initialized || string.IsNullOrEmpty(pchFile) || pvData == null || cubData < 0 || cubData > pvData.Length || (ulong)cubData > quota - Used(pchFile))
 			{
 				return false;
 			}

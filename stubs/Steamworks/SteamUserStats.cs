@@ -46,8 +46,21 @@ namespace Steamworks
 
 		#region stats and achievements
 
+		internal static void Clear()
+		{
+			stats.Clear();
+			achieved.Clear();
+			unstoredAchievements.Clear();
+			boards.Clear();
+			downloads.Clear();
+		}
+
 		public static bool RequestCurrentStats()
 		{
+			if (!SteamAPI.initialized)
+			{
+				return false;
+			}
 			CallbackDispatcher.Post(new UserStatsReceived_t { m_nGameID = GameID, m_eResult = EResult.k_EResultOK });
 			return true;
 		}
@@ -57,6 +70,10 @@ namespace Steamworks
 		/// </summary>
 		public static bool StoreStats()
 		{
+			if (!SteamAPI.initialized)
+			{
+				return false;
+			}
 			CallbackDispatcher.Post(new UserStatsStored_t { m_nGameID = GameID, m_eResult = EResult.k_EResultOK });
 			foreach (var name in unstoredAchievements)
 			{
@@ -68,7 +85,7 @@ namespace Steamworks
 
 		public static bool SetStat(string pchName, int nData)
 		{
-			if (string.IsNullOrEmpty(pchName) || stats.TryGetValue(pchName, out object current) && !(current is int))
+			if (!SteamAPI.initialized || string.IsNullOrEmpty(pchName) || stats.TryGetValue(pchName, out object current) && !(current is int))
 			{
 				return false;
 			}
@@ -92,7 +109,7 @@ namespace Steamworks
 		static bool GetStat<T>(string pchName, out T pData)
 		{
 			pData = default;
-			if (string.IsNullOrEmpty(pchName))
+			if (!SteamAPI.initialized || string.IsNullOrEmpty(pchName))
 			{
 				return false;
 			}
@@ -109,7 +126,7 @@ namespace Steamworks
 
 		public static bool SetAchievement(string pchName)
 		{
-			if (string.IsNullOrEmpty(pchName))
+			if (!SteamAPI.initialized || string.IsNullOrEmpty(pchName))
 			{
 				return false;
 			}
@@ -122,8 +139,8 @@ namespace Steamworks
 
 		public static bool GetAchievement(string pchName, out bool pbAchieved)
 		{
-			pbAchieved = !string.IsNullOrEmpty(pchName) && achieved.Contains(pchName);
-			return !string.IsNullOrEmpty(pchName);
+			pbAchieved = SteamAPI.initialized && !string.IsNullOrEmpty(pchName) && achieved.Contains(pchName);
+			return SteamAPI.initialized && !string.IsNullOrEmpty(pchName);
 		}
 
 		#endregion
@@ -143,7 +160,7 @@ namespace Steamworks
 
 		public static SteamAPICall_t FindOrCreateLeaderboard(string pchLeaderboardName, ELeaderboardSortMethod eLeaderboardSortMethod, ELeaderboardDisplayType eLeaderboardDisplayType)
 		{
-			if (string.IsNullOrEmpty(pchLeaderboardName))
+			if (!SteamAPI.initialized || string.IsNullOrEmpty(pchLeaderboardName))
 			{
 				return CallbackDispatcher.PostCallResult(new LeaderboardFindResult_t());
 			}

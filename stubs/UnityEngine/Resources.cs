@@ -59,7 +59,7 @@ namespace UnityEngine
                 if (made != null) made.name = name; // an asset is named after its file
                 if (made != null && type.IsInstanceOfType(made)) return made;
                 if (made is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
-                return null;
+                if (made != null) return null; // a factory that makes nothing leaves the path to its file
             }
 
             string file = FindFile(path);
