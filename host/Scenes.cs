@@ -101,7 +101,7 @@ namespace Host
             });
         }
 
-        /// <summary>The "ScreenManager" scene: the ScreenController, the screen title and the hint line.</summary>
+        /// <summary>The "ScreenManager" scene: the ScreenController with the Playback screen, the screen title and the hint line.</summary>
         private static void BuildScreenManager()
         {
             Builder.Root("ScreenManager", go =>
@@ -110,6 +110,14 @@ namespace Host
                 var screenManager = go.AddComponent<ScreenManager>();
                 var controller = Builder.Child(go, "ScreenController", typeof(ScreenController));
                 screenManager.screenController = controller.GetComponent<ScreenController>();
+                // the Playback screen MenuManager opens on a Playback scene: a bare screen, as the
+                // playback controls are the HUD that Playback.Build puts under the GameManager
+                GameObject playback = Builder.Child(controller, ScreenId.Playback.ToString(), typeof(RectTransform));
+                playback.SetActive(false);
+                var screen = Builder.Add<Screen>(playback);
+                screen.id = ScreenId.Playback;
+                screen.animator.MapBoolToState("Open", false, "Closed");
+                screen.animator.MapBoolToState("Open", true, "Open");
                 Builder.Child(go, "Title", typeof(TextMeshProUGUI), typeof(ScreenLocalizedText));
                 Builder.Child(go, "Hint", typeof(TextMeshProUGUI), typeof(MessageText), typeof(HintController));
             });

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using BRIREVAN.Steamworks;
+using BRIREVAN.UI;
 using Host;
 using Steamworks;
 using UnityEngine;
@@ -53,11 +55,20 @@ namespace BRIREVAN.Tests
             return value;
         }
 
-        /// <summary>The board one move from the level's end, with these tokens besides.</summary>
-        private static void LayoutLastMove(Dictionary<string, string> tokens)
+        /// <summary>
+        /// Plays the level to its end from a board one move from it, with these tokens besides
+        /// and these moves first; the last move is worth 80 points.
+        /// </summary>
+        private static void PlayLevel(Dictionary<string, string> tokens, params string[] moves)
         {
             tokens["3:2"] = tokens["3:3"] = Particle(4);
             Layout(c => Particle(((int)(c.Position.x + c.Position.y)) % 2 + 1), tokens, Board.MatchRegion.FindAll(k => k != "3:3"));
+            foreach (string move in moves)
+            {
+                Player.Run(move);
+            }
+            Player.Run("drag 3 2 3 3");
+            Player.Run("wait 7s");
         }
 
         private static string Void(int power) => $"{{\"kind\":\"Void\",\"power\":{power}}}";
@@ -65,18 +76,13 @@ namespace BRIREVAN.Tests
         [Fact]
         public void WonLevelSetsItsAchievementsButPerfectLevelOnlyWithoutASacrifice()
         {
-            LayoutLastMove(new Dictionary<string, string> { { "5:2", Particle(5) }, { "5:3", Void(0) } });
-            Player.Run("drag 5 2 5 3");
-            Player.Run("drag 3 2 3 3");
-            Player.Run("wait 7s");
+            PlayLevel(new Dictionary<string, string> { { "5:2", Particle(5) }, { "5:3", Void(0) } }, "drag 5 2 5 3");
             Assert.True(Achieved("SacrificeAchievement"));
             Assert.False(Achieved("PerfectLevelAchievement"));
             Assert.NotEqual("Perfect Game!", CanvasText("Prompt"));
 
             Player.Run("click Replay");
-            LayoutLastMove(new Dictionary<string, string>());
-            Player.Run("drag 3 2 3 3");
-            Player.Run("wait 7s");
+            PlayLevel(new Dictionary<string, string>());
             Assert.True(Achieved("PerfectLevelAchievement"));
             Assert.True(Achieved("DesignScoreAchievement"));
             Assert.True(Achieved("EfficiencyAchievement"));
@@ -91,14 +97,10 @@ namespace BRIREVAN.Tests
         [Fact]
         public void SacrificesGrabsVoidsAndLevelsStartedAreStoredAndListed()
         {
-            LayoutLastMove(new Dictionary<string, string> { { "4:4", Particle(7) }, { "4:5", Particle(8) }, { "5:3", Particle(5) }, { "5:2", Void(0) },
-                { "2:5", "{\"kind\":\"Proto\",\"number\":16}" }, { "2:4", Void(20) } });
-            Player.Run("drag 4 5 4 4");
-            Player.Run("drag 5 3 5 2");
-            Player.Run("drag 2 5 2 4");
-            Player.Run("drag 3 2 3 3");
-            Player.Run("wait 7s");
+            PlayLevel(new Dictionary<string, string> { { "4:4", Particle(7) }, { "4:5", Particle(8) }, { "5:3", Particle(5) }, { "5:2", Void(0) },
+                { "2:5", "{\"kind\":\"Proto\",\"number\":16}" }, { "2:4", Void(20) } }, "drag 4 5 4 4", "drag 5 3 5 2", "drag 2 5 2 4");
             Assert.Equal((1, 1, 1, 1), (Stat("Sacrifices"), Stat("Grabs"), Stat("VoidsCreated"), Stat("LevelsStarted")));
+
             Player.Run("click LevelSelect");
             Player.Run("click OpenScreen Achievements");
             Assert.Contains("text textTitle: \"Sacrifices to the void\"\n  text textValue: \"1\"", Player.Show());
@@ -107,9 +109,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void WonLevelsScoreIsListedAndItsRecordingPlayedBack()
         {
-            LayoutLastMove(new Dictionary<string, string>());
-            Player.Run("drag 3 2 3 3");
-            Player.Run("wait 7s");
+            PlayLevel(new Dictionary<string, string>());
             Player.Run("click LevelSelect");
             Player.Run("click OpenScreen Leaderboards");
             Assert.Contains($"text textRank: \"1\"\n  text textUserId: \"{System.Environment.UserName}\"\n  text textScore: \"80\"", Player.Show());
@@ -118,6 +118,24 @@ namespace BRIREVAN.Tests
             Assert.Equal(ApplicationMode.Playback, GameManager.Mode);
             Player.Run("click OnPlay");
             Assert.Contains("Progress: \"1/1\"", Player.Show());
+        }
+
+        [Fact]
+        public void IdleStartScreenPlaysTheWonLevelBackUntilAnAction()
+        {
+            PlayLevel(new Dictionary<string, string>());
+            Player.Run("click LevelSelect");
+            Player.Run("click OpenScreen Start");
+            string saved = File.ReadAllText(Path.Combine(data, "Game.txt"));
+
+            Player.Run("wait 181s");
+            Assert.Equal(ApplicationMode.Playback, GameManager.Mode);
+            Assert.Contains("scene: Playback\nscreen: Playback (Screen)\ntext GameManager/PlaybackHud/Controls/Progress", Player.Show());
+
+            Player.Run("action Action1");
+            Assert.Equal(ScreenId.Start, MenuManager.Instance.CurrentScene.ScreenId);
+            Assert.Equal(ApplicationMode.Normal, GameManager.Mode);
+            Assert.Equal(saved, File.ReadAllText(Path.Combine(data, "Game.txt")));
         }
     }
 }

@@ -111,14 +111,14 @@ namespace BRIREVAN.Commands
         protected virtual void OnScreenOpen(BRIREVAN.Events.UI.ScreenOpenEvent e)
         {
             Log.Debug(string.Format("CommandPlayerDemo.OnScreenOpen({0})", e));
-            // Each time the start screen opens, a new idle wait begins; any other screen ends the
-            // demo.
+            // Each time the start screen opens, a new idle wait begins; any other screen but the
+            // replay's own Playback screen ends the demo.
             if (e.Screen.id == ScreenId.Start)
             {
                 Reset();
                 StartCoroutine(WaitForIdleTimeout());                
             }
-            else
+            else if (e.Screen.id != ScreenId.Playback)
             {
                 State = CommandPlayerDemoState.Disabled;
             }
@@ -134,8 +134,10 @@ namespace BRIREVAN.Commands
                     break;
 
                 // Leaving for the game scene cancels a demo that is still only waiting, but not
-                // one that is loading or playing, since replays run in that scene.
+                // one that is loading or playing, since replays run in that scene (announced as
+                // Playback while a recording plays).
                 case ScreenId.Game:
+                case ScreenId.Playback:
                     if (State == CommandPlayerDemoState.Waiting)
                     {
                         State = CommandPlayerDemoState.Disabled;
