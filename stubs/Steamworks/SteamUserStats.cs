@@ -139,7 +139,7 @@ namespace Steamworks
 
 		public static bool GetAchievement(string pchName, out bool pbAchieved)
 		{
-			pbAchieved = SteamAPI.initialized && !string.IsNullOrEmpty(pchName) && achieved.Contains(pchName);
+			pbAchieved = !string.IsNullOrEmpty(pchName) && achieved.Contains(pchName);
 			return SteamAPI.initialized && !string.IsNullOrEmpty(pchName);
 		}
 
