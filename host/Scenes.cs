@@ -103,7 +103,7 @@ namespace Host
             });
         }
 
-        /// <summary>The "ScreenManager" scene: the ScreenController, the screen title, the hint line and the Menu glyph badge.</summary>
+        /// <summary>The "ScreenManager" scene: the ScreenController with the Playback screen, the screen title, the hint line and the Menu glyph badge.</summary>
         private static void BuildScreenManager()
         {
             Builder.Root("ScreenManager", go =>
@@ -112,6 +112,14 @@ namespace Host
                 var screenManager = go.AddComponent<ScreenManager>();
                 var controller = Builder.Child(go, "ScreenController", typeof(ScreenController));
                 screenManager.screenController = controller.GetComponent<ScreenController>();
+                // the Playback screen MenuManager opens on a Playback scene: a bare screen, as the
+                // playback controls are the HUD that Playback.Build puts under the GameManager
+                GameObject playback = Builder.Child(controller, ScreenId.Playback.ToString(), typeof(RectTransform));
+                playback.SetActive(false);
+                var screen = Builder.Add<Screen>(playback);
+                screen.id = ScreenId.Playback;
+                screen.animator.MapBoolToState("Open", false, "Closed");
+                screen.animator.MapBoolToState("Open", true, "Open");
                 Builder.Child(go, "Title", typeof(TextMeshProUGUI), typeof(ScreenLocalizedText));
                 Builder.Child(go, "Hint", typeof(TextMeshProUGUI), typeof(MessageText), typeof(HintController));
                 // the Menu button's glyph, swapped by input mode and pad kind
@@ -195,7 +203,8 @@ namespace Host
         /// 25 inside it), the Video Apply button calling Save, the Start screen's campaign tip
         /// (a quip), the Play screen's Continue button calling ScreenActions.OnPlay, the level
         /// list of the LevelSelect screen, the player rows of the PlayerConfig screen, the text
-        /// the LANConfig host field shows and the StandbyAd back button calling ScreenActions.OnBack.
+        /// the LANConfig host field shows, the StandbyAd back button calling ScreenActions.OnBack,
+        /// the score list of the Leaderboards screen and the stat list of the Achievements screen.
         /// </summary>
         private static void Author(Screen screen)
         {
@@ -229,6 +238,12 @@ namespace Host
                     break;
                 case BRIREVAN.Screens.StandbyAdScreen standbyAd:
                     standbyAd.backButton.AddComponent<Button>().onClick.AddListener(() => Invoke(standbyAd.GetComponent<ScreenActions>().OnBack));
+                    break;
+                case BRIREVAN.Screens.LeaderboardsScreen leaderboards:
+                    ScreenContents.Leaderboards(leaderboards.gameObject);
+                    break;
+                case BRIREVAN.Screens.AchievementsScreen achievements:
+                    ScreenContents.Stats(achievements.gameObject);
                     break;
             }
         }
