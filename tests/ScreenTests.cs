@@ -135,9 +135,9 @@ namespace BRIREVAN.Tests
         }
 
         [Fact]
-        public void FiveAction4PressesToggleDebugModeAndTheStatsOverlay()
+        public void FiveAction4PressesToggleDebugModeAndTheStatsOverlays()
         {
-            Launch();
+            Play();
             Assert.False(GameManager.Instance.DebugMode);
 
             for (int i = 0; i < 5; i++)
@@ -147,6 +147,7 @@ namespace BRIREVAN.Tests
 
             Assert.True(GameManager.Instance.DebugMode);
             Assert.StartsWith("FPS", Find<UnityEngine.UI.Text>("DebugStats").text);
+            Assert.StartsWith("G:Ready", Find<UnityEngine.UI.Text>("BoardStats").text);
 
             for (int i = 0; i < 4; i++)
             {

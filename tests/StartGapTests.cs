@@ -3,26 +3,17 @@ using System.IO;
 using System.Linq;
 using BRIREVAN.Commands;
 using Host;
-using UnityEngine;
 using Xunit;
 
 namespace BRIREVAN.Tests
 {
     /// <summary>
     /// Start-side jobs of the program started as host/ starts it: the recorder across a reload
-    /// of the product's prefabs, the board stats shown by the debug toggle.
+    /// of the product's prefabs.
     /// </summary>
     [Collection("Player")]
     public class StartGapTests : PlayerTest
     {
-        private readonly DebugFlags debugFlagsBefore = ApplicationManager<GameManager>.DebugFlags;
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            ApplicationManager<GameManager>.DebugFlags = debugFlagsBefore;
-        }
-
         [Fact]
         public void MoveIsRecordedOnceAfterUsageStatsAreTurnedOffAndOn()
         {
@@ -37,19 +28,6 @@ namespace BRIREVAN.Tests
             Player.Run(Drag(move[0].Key, move[1].Key));
 
             Assert.Single(File.ReadLines(CommandRecorder.Filename), line => line.StartsWith("{\"turn\""));
-        }
-
-        [Fact]
-        public void FiveAction4PressesOnTheBoardShowTheBoardStats()
-        {
-            Play();
-
-            for (int i = 0; i < 5; i++)
-            {
-                Player.Run("action Action4");
-            }
-
-            Assert.StartsWith("G:Ready", GameObject.Find("Scene/Canvas/BoardStats").GetComponent<UnityEngine.UI.Text>().text);
         }
     }
 }
