@@ -25,18 +25,10 @@ namespace Host
         /// </summary>
         public static void LevelSelect(GameObject screen)
         {
-            GameObject go = Builder.Child(screen, "LevelSelectViewController");
-            var controller = go.AddComponent<LevelSelectViewController>();
-
-            GameObject cell = Builder.Template("LevelSelectCellView", typeof(LevelSelectCellView));
-            var cellView = cell.GetComponent<LevelSelectCellView>();
-            cellView.cellIdentifier = "LevelSelectCellView";
+            var controller = List<LevelSelectViewController, LevelSelectCellView>(screen);
+            var cellView = (LevelSelectCellView)controller.cellViewPrefab;
             // a delegate on the cell itself, so each copy of the prefab calls its own OnPlay
             cellView.buttonPlay.GetComponent<Button>().onClick.AddListener((UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), cellView, nameof(LevelSelectCellView.OnPlay)));
-            controller.cellViewPrefab = cellView;
-            Builder.Fill(controller);
-            controller.viewControllerNoData.textNoData.gameObject.SetActive(false);
-            controller.viewControllerNoData.buttonInfo.gameObject.SetActive(false);
 
             ToggleGroup(new Dictionary<Toggle, UnityAction<bool>>
             {
