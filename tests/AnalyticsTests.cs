@@ -20,20 +20,10 @@ namespace BRIREVAN.Tests
             return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
         }
 
-        /// <summary>Takes the Start screen's Play and wins the first level with its last move.</summary>
-        private static void WinLevel()
-        {
-            Player.Run("click OnPlay");
-            LayoutLastMove();
-            Player.Run("drag 3 2 3 3");
-            Player.Run("wait 7s");
-            Assert.Equal(GameState.LevelUp, GameManager.Instance.State);
-        }
-
         [Fact]
         public void WonLevelIsSentAsHitsOfCategoryLevelUp()
         {
-            Launch();
+            Play();
             WinLevel();
 
             var levelUp = Hits().Where(h => h.StartsWith("v=1&t=event&ec=LevelUp&"));
@@ -48,6 +38,7 @@ namespace BRIREVAN.Tests
             Player.Run("toggle checkboxAllowAnonymousUsageStats off");
             int recorded = Hits().Length;
             Player.Run("click OnBack");
+            Player.Run("click OnPlay");
 
             WinLevel();
 

@@ -21,16 +21,6 @@ namespace BRIREVAN.Tests
             Play();
         }
 
-        /// <summary>Wins the level with its last move; then waits for the panel's three stars.</summary>
-        private static void WinLevel()
-        {
-            LayoutLastMove();
-
-            Player.Run("drag 3 2 3 3");
-            Player.Run("wait 7s");
-            Assert.Equal(GameState.LevelUp, GameManager.Instance.State);
-        }
-
         [Fact]
         public void WonLevelShowsThePanelWithItsStarsAndReplayStartsTheLevelAgain()
         {

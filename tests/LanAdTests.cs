@@ -34,11 +34,8 @@ namespace BRIREVAN.Tests
             Assert.True(server.IsServer);
 
             var output = new StringBuilder();
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = AppContext.BaseDirectory };
-            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", Path.Combine(data, "client") })
-            {
-                start.ArgumentList.Add(arg);
-            }
+            ProcessStartInfo start = HostProcess("--data", Path.Combine(data, "client"));
+            start.RedirectStandardInput = true;
             using var client = Process.Start(start);
             client.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
             client.ErrorDataReceived += (s, e) => { };

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -61,6 +62,18 @@ namespace BRIREVAN.Tests
         {
             Launch();
             Player.Run("click OnPlay");
+        }
+
+        /// <summary>A host process of its own (Program.Main, then Player.Start) with these arguments, its output and log redirected.</summary>
+        protected static ProcessStartInfo HostProcess(params string[] args)
+        {
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = AppContext.BaseDirectory };
+            start.ArgumentList.Add(typeof(Player).Assembly.Location);
+            foreach (string arg in args)
+            {
+                start.ArgumentList.Add(arg);
+            }
+            return start;
         }
 
         /// <summary>
@@ -135,6 +148,15 @@ namespace BRIREVAN.Tests
         {
             List<string> visited = Board.MatchRegion.Where(k => k != "3:3").ToList();
             Layout(c => Particle(((int)(c.Position.x + c.Position.y)) % 2 + 1), new Dictionary<string, string> { { "3:2", Particle(4) }, { "3:3", Particle(4) } }, visited);
+        }
+
+        /// <summary>Wins the level being played with its last move (LayoutLastMove); then waits for the level-up panel's three stars.</summary>
+        protected static void WinLevel()
+        {
+            LayoutLastMove();
+            Player.Run("drag 3 2 3 3");
+            Player.Run("wait 7s");
+            Assert.Equal(GameState.LevelUp, GameManager.Instance.State);
         }
     }
 }

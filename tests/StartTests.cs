@@ -31,12 +31,7 @@ namespace BRIREVAN.Tests
             Directory.CreateDirectory(data);
             string script = Path.Combine(data, "quit.txt");
             File.WriteAllText(script, "quit\n");
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardError = true, RedirectStandardOutput = true, WorkingDirectory = data };
-            start.ArgumentList.Add(typeof(Player).Assembly.Location);
-            foreach (string arg in args)
-            {
-                start.ArgumentList.Add(arg);
-            }
+            ProcessStartInfo start = HostProcess(args);
             start.ArgumentList.Add("--script");
             start.ArgumentList.Add(script);
             using (Process process = Process.Start(start))

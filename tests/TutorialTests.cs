@@ -20,9 +20,7 @@ namespace BRIREVAN.Tests
         public void PlayAfterAFinishedLevelOpensLevelSelect()
         {
             Play();
-            LayoutLastMove();
-            Player.Run("drag 3 2 3 3");
-            Player.Run("wait 7s");
+            WinLevel();
 
             Launch();
             Player.Run("click OnPlay");
