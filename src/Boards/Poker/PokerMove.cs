@@ -130,12 +130,12 @@ namespace BRIREVAN.Boards.Poker
             // Logging is turned off for the side-region scores, which run many HandEvaluate calls.
             // checkOppMatch is still false here, so no reply is simulated.
             quiet = true;
-            xA1 = evaluatePlusMinusRegion(tokenSerializers, regionAPlusTo, ToPlus.Key, To.Key, holeCard);
-            xMin1 = evaluatePlusMinusRegion(tokenSerializers, regionAPlusFrom, FromPlus.Key, From.Key, holeCard);
-            xA2 = evaluatePlusMinusRegion(tokenSerializers, regionAMinusTo, ToMinus.Key, To.Key, holeCard);
-            xMin2 = evaluatePlusMinusRegion(tokenSerializers, regionAMinusFrom, FromMinus.Key, From.Key, holeCard);
-            xOpposite2 = evaluatePlusMinusRegion(tokenSerializers, regionBMinusFrom, FromMinusB.Key, From.Key, holeCard);
-            xOpposite = evaluatePlusMinusRegion(tokenSerializers, regionCPlusTo, ToPlusC.Key, To.Key, holeCard);
+            xA1 = evaluatePlusMinusRegion(tokenSerializers, regionAPlusTo, ToPlus == null ? null : ToPlus.Key, To.Key, holeCard);
+            xMin1 = evaluatePlusMinusRegion(tokenSerializers, regionAPlusFrom, FromPlus == null ? null : FromPlus.Key, From.Key, holeCard);
+            xA2 = evaluatePlusMinusRegion(tokenSerializers, regionAMinusTo, ToMinus == null ? null : ToMinus.Key, To.Key, holeCard);
+            xMin2 = evaluatePlusMinusRegion(tokenSerializers, regionAMinusFrom, FromMinus == null ? null : FromMinus.Key, From.Key, holeCard);
+            xOpposite2 = evaluatePlusMinusRegion(tokenSerializers, regionBMinusFrom, FromMinusB == null ? null : FromMinusB.Key, From.Key, holeCard);
+            xOpposite = evaluatePlusMinusRegion(tokenSerializers, regionCPlusTo, ToPlusC == null ? null : ToPlusC.Key, To.Key, holeCard);
             quiet = false;
 
             // Evaluate additional weight for claiming high value cards
@@ -717,10 +717,9 @@ namespace BRIREVAN.Boards.Poker
 
                     if (orderedNumbers.Count() >= 4)
                     {
-                        // The loop stops at Count-4, so a window starting on the last four
-                        // distinct numbers is never tried. With exactly four distinct numbers, the
-                        // loop does not run.
-                        for (int i = 0; i < orderedNumbers.Count() - 4; i++)
+                        // The loop tries every window of four distinct numbers, including the
+                        // last four and the case of exactly four distinct numbers.
+                        for (int i = 0; i < orderedNumbers.Count() - 3; i++)
                         {
                             hasMaybeStraight = orderedNumbers.ElementAt(i).Number - orderedNumbers.ElementAt(i + 3).Number == 3;
                             if (hasMaybeStraight)
