@@ -496,7 +496,7 @@ namespace BRIREVAN.Campaigns
                     IPlayer _player = PlayerFactory.Create();
                     
                     // result stays false after any player fails, but the rest are still copied.
-                    result = result && _player.Deserialize(JsonMapper.ToJson(players[i])); 
+                    result = _player.Deserialize(JsonMapper.ToJson(players[i])) && result; 
 
                     // get a handle to the actual player
                     IPlayer existingPlayer = Players.Find(p => p.Id == _player.Id);                     
