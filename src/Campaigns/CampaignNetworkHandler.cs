@@ -219,6 +219,10 @@ namespace BRIREVAN.Campaigns {
         if (crcMatch) {
           // 1. Route to Board Server or Remote
           foreach (NetworkParticipant p in NetworkManager.NetworkController.Participants) {
+            // the originating participant has already applied the move locally
+            if (p.PlayerId == e.PlayerId) {
+              continue;
+            }
             IPlayer player = Game.Campaign.Players.Find(candidate => { return candidate.Id == p.PlayerId; });
             if (player != null) {
               if (NetworkManager.IsOwner(player)) {
