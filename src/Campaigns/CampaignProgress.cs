@@ -58,8 +58,8 @@ namespace BRIREVAN.Campaigns {
         #endregion // Properties
 
         /// <summary>
-        /// The finalizer runs Dispose, which clears the static instance even if a newer instance
-        /// set it.
+        /// The finalizer runs Dispose unless Dispose was already called; the static instance is
+        /// cleared only if it is this instance.
         /// </summary>
         ~CampaignProgress() {
             Log.Debug($"CampaignProgress.Finalize()");
@@ -230,8 +230,11 @@ namespace BRIREVAN.Campaigns {
         public void Dispose() {
             Log.Debug($"CampaignProgress.Dispose()");
             UnsubscribeEvents();
-            // Clears the static instance, so Instance returns null until another is created.
-            instance = null;
+            // Clears the static instance if it is this one, so Instance returns null until another is created.
+            if (instance == this) {
+                instance = null;
+            }
+            GC.SuppressFinalize(this);
         }
         #endregion // IDispoable
 
