@@ -66,10 +66,11 @@ namespace BRIREVAN.Colors
                 meshFilter = GetComponent<MeshFilter>();
             }
 
-            if (meshFilter != null)
+            if (meshFilter != null && meshFilter.sharedMesh != null
+                && (meshFilter.sharedMesh.hideFlags & HideFlags.DontSave) == HideFlags.DontSave)
             {
-                // Takes the mesh currently on the filter rather than the field, and destroys it
-                // with asset destruction allowed.
+                // Takes the mesh currently on the filter rather than the field when it is an
+                // instanced copy, and destroys it with asset destruction allowed.
                 mesh = meshFilter.sharedMesh;
             }
 
