@@ -73,7 +73,7 @@ namespace BRIREVAN.Colors
         protected void Initialize()
         {
             Log.Debug($"VoxelColorable.Initialize() color {color}, targetColor {targetColor}");
-            if (Volume)
+            if (volume)
             {
                 foreach (var frame in Volume.Frames)
                 {
