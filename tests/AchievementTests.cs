@@ -137,5 +137,18 @@ namespace BRIREVAN.Tests
             Assert.Equal(ApplicationMode.Normal, GameManager.Mode);
             Assert.Equal(saved, File.ReadAllText(Path.Combine(data, "Game.txt")));
         }
+
+        [Fact]
+        public void IdleStartScreenPlaysBackTheOnlyScore()
+        {
+            // won below the design score: no Perfect score, so the level's score is the only one
+            GameManager.Instance.Campaign.Level.DesignScore = 100;
+            PlayLevel(new Dictionary<string, string>());
+            Player.Run("click LevelSelect");
+            Player.Run("click OpenScreen Start");
+
+            Player.Run("wait 181s");
+            Assert.Equal(ApplicationMode.Playback, GameManager.Mode);
+        }
     }
 }

@@ -267,9 +267,8 @@ namespace BRIREVAN.Commands
             {
                 yield return null;
 
-                // A count of exactly one is treated as empty and reloads, so the last remaining
-                // score is never picked.
-                if (Scores.Count > 1)
+                // An empty list reloads; otherwise one of the remaining scores is picked.
+                if (Scores.Count > 0)
                 {
                     Scores.Shuffle();
 
