@@ -108,16 +108,16 @@ namespace BRIREVAN.Commands
 
         protected virtual void HandleInput()
         {
-            // GetKey is true on every frame the key is held, so holding F8 raises a step event
-            // each frame.
-            if (Input.GetKey(KeyCode.F8))
+            // GetKeyDown is true only on the frame the key is pressed, so holding F8 raises one
+            // step event.
+            if (Input.GetKeyDown(KeyCode.F8))
             {
                 Events.Raise(new CommandPlayerStepEvent()
                 {
                     Handled = false,
                 });
             }
-            else if (Input.GetKey(KeyCode.F9))
+            else if (Input.GetKeyDown(KeyCode.F9))
             {
                 Events.Raise(new CommandPlayerPlayEvent()
                 {

@@ -42,7 +42,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => s_Prev.Contains(MouseBase + button);
         public static bool GetMouseButtonDown(int button) => s_Down.Contains(MouseBase + button);
         public static bool GetMouseButtonUp(int button) => s_Up.Contains(MouseBase + button);
-        public static bool GetKey(KeyCode key) => s_Prev.Contains((int)key);
+        public static bool GetKeyDown(KeyCode key) => s_Down.Contains((int)key);
         public static bool anyKey => s_Prev.Count > 0;
         public static bool anyKeyDown => s_Down.Count > 0;
     }
