@@ -35,6 +35,15 @@ namespace BRIREVAN.Commands
 
             // Disable initially, it will be enabled once a state event is received
             CommandPlayerVisible = false;
+
+            // Start does not run again on re-enable, so ask for the state here
+            if (initialized)
+            {
+                Events.Raise(new CommandPlayerStateEvent(this)
+                {
+                    Handled = false,
+                });
+            }
         }
 
         public void Start()
