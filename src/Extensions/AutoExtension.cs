@@ -26,9 +26,8 @@ namespace BRIREVAN.Extensions
 			// and stops when it is zero.
 			var elapsed = 0f;
 			var volume = audioSource.volume;
-			// A fade up always starts from silence, whatever the current volume; a fade down to
-			// zero starts from the current volume.
-			var start = target > 0 ? 0 : volume;
+			// The fade always starts from the current volume, whether it goes up or down.
+			var start = volume;
 			// Example: fading down from a volume of 0.8 to a target of 0.2 gives a range of -0.6.
 			var range = target - start;
 			
