@@ -21,6 +21,13 @@ namespace BRIREVAN.Tests
         public AchievementTests()
         {
             Assert.True(SteamAPI.Init());
+            LaunchWithSteam();
+            Player.Run("click OnPlay");
+        }
+
+        /// <summary>A fresh process on the same data folder, with the running Steam client.</summary>
+        private void LaunchWithSteam()
+        {
             // a new process has no social platform yet: AchievementManager activates its own
             Social.Active = null;
             Launch();
@@ -34,7 +41,6 @@ namespace BRIREVAN.Tests
             go.transform.SetParent(GameManager.Instance.transform);
             go.SetActive(true);
             Player.Run("wait 3s");
-            Player.Run("click OnPlay");
         }
 
         public override void Dispose()
@@ -118,6 +124,11 @@ namespace BRIREVAN.Tests
             Assert.Equal(ApplicationMode.Playback, GameManager.Mode);
             Player.Run("click OnPlay");
             Assert.Contains("Progress: \"1/1\"", Player.Show());
+
+            // the score read back from the saved leaderboard keeps its move count
+            LaunchWithSteam();
+            Player.Run("click OpenScreen Leaderboards");
+            Assert.Contains("text textPlayback: \"1\"", Player.Show());
         }
 
         [Fact]

@@ -296,8 +296,8 @@ namespace BRIREVAN.Leaderboards
         {
             Log.Verbose($"LeaderboardScore.Serialize()");
 
-            // Keys are case-sensitive. ID and Details are capitalized here, but Deserialize reads
-            // "ID" and "details".
+            // Keys are case-sensitive. ID and Details are capitalized here, and Deserialize reads
+            // "ID" and either "Details" or "details".
             var pair = new
             {
                 ID = ID,
@@ -374,9 +374,10 @@ namespace BRIREVAN.Leaderboards
                     Date = DateTime.ParseExact((string)jsonData["date"], dateTimeFormat, CultureInfo.InvariantCulture);
                 }
 
-                if (jsonData.Keys.Contains("details"))
+                var detailsKey = jsonData.Keys.Contains("Details") ? "Details" : "details";
+                if (jsonData.Keys.Contains(detailsKey))
                 {
-                    var details = jsonData["details"];
+                    var details = jsonData[detailsKey];
 
                     // Although details.Count may be less than maxDetails, create the list as though
                     // it will eventually get to maxDetails
