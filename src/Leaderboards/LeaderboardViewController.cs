@@ -303,7 +303,7 @@ namespace BRIREVAN.Leaderboards
                             scroller.ReloadData(0);
 
                             int startIndex = 0;
-                            if (e.Leaderboard.scores.Count > 0)
+                            if ((e.Leaderboard.scores.Count > 0) && (e.Leaderboard.kind != LeaderboardKind.Friends))
                             {
                                 // For GlobalMe the first score returned may be far down, so the
                                 // view jumps to that rank rather than to the top.
