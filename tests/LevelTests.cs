@@ -52,6 +52,19 @@ namespace BRIREVAN.Tests
         }
 
         [Fact]
+        public void LevelC4L2SavesWhatEachOfItsBagsHasDealt()
+        {
+            var metadata = new LevelMetadata { Id = "C4L2", Seed = "42" };
+            var level = new LevelC4L2(metadata);
+            level.ShuffleBagNorthLL.Next();
+
+            var resumed = new LevelC4L2(metadata);
+            resumed.Deserialize(level.Serialize());
+
+            Assert.Equal(level.ShuffleBagNorthLL.contents.Count, resumed.ShuffleBagNorthLL.contents.Count);
+        }
+
+        [Fact]
         public void SavedProgressIsReadBackFromTheProgressFile()
         {
             new UnityEngine.GameObject("Cloud").AddComponent<Cloud.Local.CloudManager>();

@@ -53,13 +53,14 @@ namespace BRIREVAN.Levels.Braletix
             this.ShuffleBags.Add (bag);
             ShuffleBagNorthCL = bag;
 
-            // Unlike the other bags, the NorthLL bag built from this list is not added to
+            // Like the other bags, the NorthLL bag built from this list is added to
             // ShuffleBags.
             list = new List<int>{14,14,13,13,12,12,11,11,10,10,9,9};
             bag = ShuffleBagSequence (list, "WestTT");
             this.ShuffleBags.Add (bag);
             ShuffleBagWestTT = bag;
             bag = ShuffleBagSequence (list, "NorthLL");
+            this.ShuffleBags.Add (bag);
             ShuffleBagNorthLL = bag;
 
             // South and east points use a second cycle, which starts 13,13,14,14 and then runs
