@@ -232,6 +232,8 @@ namespace BRIREVAN.Levels
                     }
                 }
 
+                texture.Apply(updateMipmaps: false, makeNoLongerReadable: false);
+
                 // fill each block
                 for (int row = (rows - 1); row >= 0; row--)
                 {
