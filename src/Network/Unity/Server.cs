@@ -122,9 +122,11 @@ namespace BRIREVAN.Network.Unity
         {
             Log.Debug("Network.Unity.Server.OnConnect(msg: {0})", msg.Inspect(), gameObject);
             int count = Connections.Count;
-            // Ids are numbered from the current count. For example, with 2 connections the next
-            // one becomes "P3".
+            // Ids are numbered from the current count, skipping ids still in use. For example, with
+            // 2 connections the next one becomes "P3".
             string playerId = string.Format("P{0}", (count + 1).ToString());
+            while (Connections.ContainsKey(playerId))
+                playerId = string.Format("P{0}", (++count + 1).ToString());
 
             // Send the connected event to all clients, so they get updated participant lists.
             Send(new NetworkParticipantConnectedEvent { ConnectionId = msg.conn.connectionId.ToString(), Address = msg.conn.address, PlayerId = playerId });
@@ -140,7 +142,8 @@ namespace BRIREVAN.Network.Unity
             // For an unknown connection, FirstOrDefault yields a default pair whose Key is null.
             var pair = Connections.FirstOrDefault(c => c.Value == msg.conn);
 
-            Connections.Remove(pair.Key);
+            if (pair.Key != null)
+                Connections.Remove(pair.Key);
 
             Send(new NetworkParticipantDisconnectedEvent { ConnectionId = msg.conn.connectionId.ToString(), PlayerId = pair.Key });
         }
