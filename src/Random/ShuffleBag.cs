@@ -230,6 +230,7 @@ namespace BRIREVAN.Random
 
 			// try to consolidate contents
 			List<TokenSerializer> combined = new List<TokenSerializer>();
+			List<int> counts = new List<int>();
 			int i = 0;
 			// This merges only adjacent runs of the same instance (reference equality), so the
 			// order [A,A,B,A] is written as A×2, B×1, A×1. It also overwrites Count on the shared
@@ -250,7 +251,7 @@ namespace BRIREVAN.Random
 						break;
 					}
 				}
-				foo.Count = count;
+				counts.Add(count);
 				combined.Add(foo);
 				i = i + count;
 			}
@@ -258,8 +259,10 @@ namespace BRIREVAN.Random
 			writer.WritePropertyName("contents");
 			writer.WriteArrayStart();
 			
-			foreach (var s in combined)
+			for (int k = 0; k < combined.Count; k++)
 			{
+				var s = combined[k];
+				s.Count = counts[k];
 				writer.WriteObjectStart();
 				writer = s.Writer(writer);
 				writer.WriteObjectEnd();
