@@ -67,9 +67,9 @@ namespace BRIREVAN.Screens
         {
             Log.Debug(string.Format("LANConfigScreen.OnConnect()"));
             NetworkManager.Mode = NetworkMode.Client;
-            // The address is read from the field's displayed text component rather than from
-            // inputHost.text.
-            NetworkManager.NetworkController.ServerAddress = inputHost.textComponent.text;
+            // The address is read from inputHost.text rather than from the field's displayed
+            // text component.
+            NetworkManager.NetworkController.ServerAddress = inputHost.text;
 
             Events.Raise(new BRIREVAN.Events.UI.MenuOpenEvent() {ScreenId = ScreenId.LANLauncher});
         }
