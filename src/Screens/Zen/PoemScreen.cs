@@ -180,12 +180,14 @@ namespace BRIREVAN.Screens.Zen
             var index = CampaignPoetry.Instance.Poems.FindIndex(i => i.number == poem.number);
             Log.Debug($"PoemScreen.OnNext poem index= {index}");
 
-            // The loop condition i != index ends the search after one full lap; after a wrap it is
-            // checked again from index 0.
+            // The loop condition i != index ends the search after one full lap; after a wrap to
+            // index 0 the same check is made inside the body.
             for (var i = index + 1; i != index; i++)
             {
                 if (i >= CampaignPoetry.Instance.Poems.Count)
                     i = 0;
+                if (i == index)
+                    break;
 
                 if (CampaignPoetry.Instance.Poems[i].enabled)
                 {
@@ -212,6 +214,8 @@ namespace BRIREVAN.Screens.Zen
             {
                 if (i < 0)
                     i = CampaignPoetry.Instance.Poems.Count - 1;
+                if (i == index)
+                    break;
 
                 if (CampaignPoetry.Instance.Poems[i].enabled)
                 {
