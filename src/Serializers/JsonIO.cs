@@ -18,9 +18,9 @@ namespace BRIREVAN.Serializers
             Log.Debug($"JsonIO.Save(value: {value}, filename: {filename}, prettyPrint: {prettyPrint})");
             // serialize the data
             fsData data;
-            // AssertSuccessWithoutWarnings is applied to the result before Failed is checked here.
-            fsResult r = serializer.TrySerialize(value, out data).AssertSuccessWithoutWarnings();
-            if (r.Failed)
+            // A failed result or one with warnings is reported as a failed save.
+            fsResult r = serializer.TrySerialize(value, out data);
+            if (r.Failed || r.HasWarnings)
             {
                 Log.Error($"JsonIO.Save() failed with {r.ToString()}");
                 return false;

@@ -23,6 +23,9 @@ namespace FullSerializer
 
         public bool Failed => _failed;
 
+        /// <summary>This stand-in raises no warnings.</summary>
+        public bool HasWarnings => false;
+
         public Exception AsException
         {
             get
@@ -33,16 +36,6 @@ namespace FullSerializer
                 }
                 return new Exception(_message);
             }
-        }
-
-        /// <summary>Throws if the result failed (this stand-in raises no warnings); returns itself otherwise.</summary>
-        public fsResult AssertSuccessWithoutWarnings()
-        {
-            if (_failed)
-            {
-                throw AsException;
-            }
-            return this;
         }
 
         public override string ToString()
