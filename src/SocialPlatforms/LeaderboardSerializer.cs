@@ -87,6 +87,9 @@ namespace BRIREVAN.SocialPlatforms {
 					JsonData jd = JsonMapper.ToObject(json);
 					if (jd.Keys.Contains("id")) {
 						var jsonId = (string)jd["id"];
+						if (string.IsNullOrEmpty(this.id)) {
+							this.id = jsonId;
+						}
 						// Thrown inside the try, so it only turns into a false return.
 						if (jsonId != this.id) {
 							throw new System.InvalidOperationException("loading data for wrong leaderboard");
