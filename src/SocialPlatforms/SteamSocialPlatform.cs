@@ -195,7 +195,7 @@ namespace BRIREVAN.SocialPlatforms {
                 }
 
                 SteamLeaderboard leaderboardToRetrieve = leaderboards.Find(l => l.id == e.Id);
-                if(leaderboardToRetrieve != null) {
+                if(statsReceieved && leaderboardToRetrieve != null && leaderboardToRetrieve.State == LeaderboardState.Ready) {
                     int rangeStart = e.StartRange;
                     int rangeEnd = e.EndRange;
                     // The kind is stored on the shared leaderboard object so the download callback
