@@ -205,9 +205,9 @@ namespace BRIREVAN.Steamworks
         {
             Log.Debug($"SteamStatManager.SaveStat(stat: {stat}, settingsKey: {settingsKey}");
 
-            // In offline mode the stat is neither sent to Steam nor saved through the base class
-            // for any settings key.
-            if (!SteamManager.Online)
+            // In offline mode overall stats are not sent to Steam; other settings keys still use
+            // the base platform storage.
+            if (!SteamManager.Online && settingsKey == SettingsKey.StatsOverall)
             {
                 Log.Warning($"SteamStatManager.SaveState() Steam is in offline mode, skipping");
                 return;
