@@ -43,7 +43,8 @@ namespace BRIREVAN.Tiles
 
         private void Start()
         {
-            State = BlockState.Ready;
+            if (State == BlockState.New)
+                State = BlockState.Ready;
         }
 
         /// <summary>
