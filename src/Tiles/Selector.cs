@@ -230,11 +230,8 @@ namespace BRIREVAN.Tiles
             Renderer spriteRenderer = sprite.GetComponent<Renderer>();
             if (visible)
             {
-                // Visible and not needed leaves the renderer as it is rather than disabling it.
-                if (NeedsSelector)
-                {
-                    spriteRenderer.enabled = true;
-                }
+                // Visible and not needed disables the renderer.
+                spriteRenderer.enabled = NeedsSelector;
             }
             else
             {
