@@ -72,7 +72,8 @@ namespace BRIREVAN.UI
                 Image[] images = GetComponentsInChildren<Image>(true);
                 foreach (Image image in images)
                 {
-                    crumbs.Add(image);
+                    if (image.gameObject != gameObject)
+                        crumbs.Add(image);
                 }
             }
             return crumbs;
