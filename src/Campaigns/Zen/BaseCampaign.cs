@@ -106,7 +106,7 @@ namespace BRIREVAN.Campaigns.Zen
                     IPlayer _player = PlayerFactory.Create();
                     // Once any player fails, ok stays false, but the remaining players are still
                     // processed.
-                    ok = ok && _player.Deserialize(JsonMapper.ToJson(_players[i]));
+                    ok = _player.Deserialize(JsonMapper.ToJson(_players[i])) && ok;
                     //  Set new players model
                     IPlayer player = this.Players.Find(p => p.Id == _player.Id);
                     // The stored player is updated in place by round-tripping the freshly read
