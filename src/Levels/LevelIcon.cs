@@ -3,7 +3,6 @@ using BRIREVAN.Sprites;
 using System.Collections.Generic;
 using System.Linq;
 using BRIREVAN.Tokens;
-using Cd = LitJson.JsonData;
 using System;
 using BRIREVAN.Tokens.Braletix;
 using BRIREVAN.Campaigns;
@@ -177,7 +176,7 @@ namespace BRIREVAN.Levels
                 // if the json exists either way, use it to build the icon
                 if (!string.IsNullOrEmpty(json))
                 {
-                    Cd data = LitJson.JsonMapper.ToObject(json);
+                    LitJson.JsonData data = LitJson.JsonMapper.ToObject(json);
                     // Without a "tokens" object the icon is background only.
                     if (data.Keys.Contains("tokens"))
                     {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Rival = System.Random;
 using BRIREVAN.Tokens;
 
 namespace BRIREVAN.Levels.Braletix {

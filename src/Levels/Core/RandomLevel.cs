@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
-using Rival = System.Random;
 using BRIREVAN.Tokens;
 
 namespace BRIREVAN.Levels.Core {
