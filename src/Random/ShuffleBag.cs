@@ -164,13 +164,13 @@ namespace BRIREVAN.Random
 			}
 
 			// random draw
-			int i1 = (int)prng.Random(0, contents.Count-1);
-			tokenSerializer = contents[i1];
+			int drawIndex = (int)prng.Random(0, contents.Count-1);
+			tokenSerializer = contents[drawIndex];
 
 			// don't repeat tokens
 			if (mode != ShuffleBagMode.SequenceRepeat)
 			{
-				contents.RemoveAt(i1);
+				contents.RemoveAt(drawIndex);
 			}
 
 			return tokenSerializer;
@@ -237,12 +237,12 @@ namespace BRIREVAN.Random
 			// token objects.
 			while (i < contents.Count)
 			{
-				TokenSerializer foo = contents[i];
+				TokenSerializer token = contents[i];
 				int count = 1;
 				for (int j = i + 1; j < contents.Count; j++)
 				{
-					TokenSerializer bar = contents[j];
-					if (bar == foo)
+					TokenSerializer next = contents[j];
+					if (next == token)
 					{
 						count++;
 					}
@@ -252,7 +252,7 @@ namespace BRIREVAN.Random
 					}
 				}
 				counts.Add(count);
-				combined.Add(foo);
+				combined.Add(token);
 				i = i + count;
 			}
 			

@@ -155,48 +155,48 @@ public class Record : IJsonSerializable, IResetable
             
             try
             {
-                JsonData foo = JsonMapper.ToObject(json);
+                JsonData jsonData = JsonMapper.ToObject(json);
 
                 // "turn" is required. A missing key or a non-integer value throws and returns
                 // false, and fields set before it in this call are kept.
-                Turn = (int)foo["turn"];
+                Turn = (int)jsonData["turn"];
 
-                if (foo.Keys.Contains("timestamp") &&
-                    foo["timestamp"] != null)
+                if (jsonData.Keys.Contains("timestamp") &&
+                    jsonData["timestamp"] != null)
                 {
-                    Timestamp = (string)foo["timestamp"];
-                }
-
-                if (foo.Keys.Contains("from") &&
-                    foo["from"] != null)
-                {
-                    From = new Coordinate((string)foo["from"]);
-                }
-                
-                if (foo.Keys.Contains("to") &&
-					foo["to"] != null)
-                {
-                    To = new Coordinate((string)foo["to"]);
+                    Timestamp = (string)jsonData["timestamp"];
                 }
 
-                if (foo.Keys.Contains("levelNumber") &&
-                    foo["levelNumber"] != null)
+                if (jsonData.Keys.Contains("from") &&
+                    jsonData["from"] != null)
                 {
-                    LevelNumber = (int)foo["levelNumber"];
+                    From = new Coordinate((string)jsonData["from"]);
                 }
                 
-				if (foo.Keys.Contains("campaignId") &&
-                    foo["campaignId"] != null)
+                if (jsonData.Keys.Contains("to") &&
+					jsonData["to"] != null)
                 {
-                    CampaignId = (string)foo["campaignId"];
+                    To = new Coordinate((string)jsonData["to"]);
+                }
+
+                if (jsonData.Keys.Contains("levelNumber") &&
+                    jsonData["levelNumber"] != null)
+                {
+                    LevelNumber = (int)jsonData["levelNumber"];
                 }
                 
-                if (foo.Keys.Contains("snapshot") &&
-                    foo["snapshot"] != null)
+				if (jsonData.Keys.Contains("campaignId") &&
+                    jsonData["campaignId"] != null)
+                {
+                    CampaignId = (string)jsonData["campaignId"];
+                }
+                
+                if (jsonData.Keys.Contains("snapshot") &&
+                    jsonData["snapshot"] != null)
                 {
                     // The nested snapshot object is stored back as a JSON string, which mirrors
                     // how Writer embeds it.
-                    Snapshot = JsonMapper.ToJson(foo["snapshot"]);
+                    Snapshot = JsonMapper.ToJson(jsonData["snapshot"]);
                 }
 
                 result = true;
