@@ -182,7 +182,7 @@ namespace BRIREVAN.Campaigns
 
             foreach (IPlayer p in Players) 
             {
-                ((IResetable)p).Reset();
+                p.Reset();
             }
 
             Player = Players.First();
@@ -295,7 +295,7 @@ namespace BRIREVAN.Campaigns
                 {
                     foreach (IPlayer p in Players)
                     {
-                        ((IResetable)p).Reset();
+                        p.Reset();
 
                         Events.Raise(new BoardScoreEvent() 
                         {
@@ -359,7 +359,7 @@ namespace BRIREVAN.Campaigns
             
             foreach (IPlayer p in Players) 
             {
-                ((IResetable)p).Reset();
+                p.Reset();
             }
 
             Player = Players.First();
@@ -389,7 +389,7 @@ namespace BRIREVAN.Campaigns
             
             foreach (IPlayer p in Players) 
             {
-                ((IResetable)p).Reset();
+                p.Reset();
             }
 
             Player = Players.First();

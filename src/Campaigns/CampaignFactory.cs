@@ -229,9 +229,9 @@ namespace BRIREVAN.Campaigns {
     public static ICampaign Create(string id) {
       Log.Debug("CampaignFactory.Create(id: " + id + ")");
 
-      Type Ctype = TypeOf(id);
-      Log.Debug("CampaignFactory.Create(id: " + id + ") productCode=" + productCode + ", TypeOf" + id + "=" + Ctype);
-      ICampaign campaign = (ICampaign)Activator.CreateInstance(Ctype);
+      Type campaignType = TypeOf(id);
+      Log.Debug("CampaignFactory.Create(id: " + id + ") productCode=" + productCode + ", TypeOf" + id + "=" + campaignType);
+      ICampaign campaign = (ICampaign)Activator.CreateInstance(campaignType);
       return campaign;
     }
 

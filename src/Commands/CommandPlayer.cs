@@ -763,8 +763,7 @@ namespace BRIREVAN.Commands {
         /// <param name="source">raw script</param>
         /// <returns>compiled script</returns>
         public string CompileScript(string source) {
-            string s = source;
-            return s;
+            return source;
         }
 
         /// <summary>

@@ -210,10 +210,10 @@ namespace BRIREVAN.Commands
                     // prefix.
                     if (Path.IsPathRooted(name))
                     {
-                        string fullPath = Path.GetDirectoryName(name);
-                        if (!Directory.Exists(fullPath))
+                        string directory = Path.GetDirectoryName(name);
+                        if (!Directory.Exists(directory))
                         {
-                            Directory.CreateDirectory(fullPath);
+                            Directory.CreateDirectory(directory);
                         }
 
                         File.WriteAllText(name, text);
@@ -287,14 +287,13 @@ namespace BRIREVAN.Commands
                 Save("autosave", null);
             }
 
-            string fullPath = Path.GetDirectoryName(Filename);
-            if (!Directory.Exists(fullPath))
+            string directory = Path.GetDirectoryName(Filename);
+            if (!Directory.Exists(directory))
             {
-                Directory.CreateDirectory(fullPath);
+                Directory.CreateDirectory(directory);
             }
 
-            string text = string.Empty;
-            File.WriteAllText(Filename, text);
+            File.WriteAllText(Filename, string.Empty);
         }
 
         protected virtual JsonSerializerSettings GetSerializerSettings()

@@ -86,9 +86,9 @@ namespace BRIREVAN.UI
 
             // True means the screen wants a background; the image is shown and styled only in that
             // case.
-            bool result = !(e.Screen.Flags.HasFlag(ScreenFlags.NoBackground));
+            bool showBackground = !(e.Screen.Flags.HasFlag(ScreenFlags.NoBackground));
 
-            if (result)
+            if (showBackground)
             {
                 // A screen may supply its own sprite and color; otherwise the product theme's
                 // background is used.
@@ -106,9 +106,9 @@ namespace BRIREVAN.UI
 
             // Writes enabled only when it changes, so an image already in the right state is left
             // untouched.
-            if (image.enabled != result)
+            if (image.enabled != showBackground)
             {
-                image.enabled = result;
+                image.enabled = showBackground;
             }
         }
         #endregion

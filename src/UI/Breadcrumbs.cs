@@ -118,7 +118,7 @@ namespace BRIREVAN.UI
             Crumbs.Clear();
             for (int i = 0; i < count; i++)
             {
-                GameObject go = Instantiate(crumbPrefab) as GameObject;
+                GameObject go = Instantiate(crumbPrefab);
                 go.name = string.Format("Crumb ({0})", i);
                 go.transform.SetParent(transform);
                 // SetParent keeps world scale by default, so the local scale is reset to one to

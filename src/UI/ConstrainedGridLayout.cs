@@ -43,9 +43,7 @@ namespace BRIREVAN.UI
 
 			// Width 300, 3 columns, spacing.x 10 and no padding give (300 - 20) / 3 ≈ 93.3 per
 			// cell.
-			Vector2 size = new Vector2(fWidth / cols, fHeight / rows);
-
-			cellSize = size;
+			cellSize = new Vector2(fWidth / cols, fHeight / rows);
 			Log.Debug(string.Format("ConstrainedGridLayout.CalculateLayoutInputHorizontal() cellSize={0}, fHeight={1}, fWidth={2}", cellSize, fHeight, fWidth ));
 		}
 

@@ -63,9 +63,7 @@ namespace BRIREVAN.UI
 			float cellHeight = (rectTransform.rect.height - ((rowCount - 1) * spacing.y) - (padding.top + padding.bottom)) / rowCount;
 			float cellWidth = (rectTransform.rect.width - ((columnCount - 1) * spacing.x) - (padding.right + padding.left)) / columnCount;
 
-			Vector2 cellSize = new Vector2(cellWidth, cellHeight);
-
-		    this.cellSize = cellSize;
+			cellSize = new Vector2(cellWidth, cellHeight);
 		}
 
 		bool GetIsVertical()

@@ -62,8 +62,8 @@ namespace BRIREVAN.UI
 
             // Keeps the last path segment, then drops everything from the first dot. For example
             // "Assets/Scenes/Menu.unity" gives "Menu", and "a/b.c.d" gives "b".
-            var temp = Path.Split('/').Last();
-            return temp.Split('.').First();
+            var fileName = Path.Split('/').Last();
+            return fileName.Split('.').First();
         }
 
         /// <summary>
