@@ -670,8 +670,8 @@ namespace BRIREVAN.Boards
                 else
                 {
                     filename = String.Join("/", new List<string> { Campaign.Path, Level.Layout }.ToArray());
-                    var el = (TextAsset)Resources.Load(filename, typeof(TextAsset));
-                    filedata = el.text;
+                    var layoutAsset = (TextAsset)Resources.Load(filename, typeof(TextAsset));
+                    filedata = layoutAsset.text;
                 }
 
                 if (!string.IsNullOrEmpty(filedata))
@@ -1030,10 +1030,10 @@ namespace BRIREVAN.Boards
             Ranks = new List<List<string>>();
 
             // an rank is a horizontal row of tiles
-            for (var y = 0; y < 8; y++)
+            for (var y = 0; y < height; y++)
             {
                 List<string> rank = new List<string>();
-                for (var x = 0; x < 8; x++)
+                for (var x = 0; x < width; x++)
                 {
                     string key = string.Format("{0}:{1}", x, y);
 
@@ -1057,10 +1057,10 @@ namespace BRIREVAN.Boards
             Files = new List<List<string>>();
 
             // an file is a vertical column of tiles
-            for (var x = 0; x < 8; x++)
+            for (var x = 0; x < width; x++)
             {
                 List<string> file = new List<string>();
-                for (var y = 0; y < 8; y++)
+                for (var y = 0; y < height; y++)
                 {
                     string key = string.Format("{0}:{1}", x, y);
 
@@ -2508,9 +2508,8 @@ namespace BRIREVAN.Boards
             Token from_token = Tokens[from.ToString()];
             Token to_token = Tokens[to.ToString()];
 
-            Token shuffle = to_token;
             Tokens[to.ToString()] = Tokens[from.ToString()];
-            Tokens[from.ToString()] = shuffle;
+            Tokens[from.ToString()] = to_token;
 
             // lastMove controls which axis Matches checks first on the next resolve.
             if (to.Position.x - from.Position.x == 0)
@@ -3637,8 +3636,7 @@ namespace BRIREVAN.Boards
                         Token token = TokenAt(e.From);
                         if (token != null)
                         {
-                            BoardAnimations animations = e.BoardAnimations;
-                            StartCoroutine(SimulateDragToken(token: token, from: e.From, to: e.To, mapPlane: MapPlane.XY, boardAnimations: animations));
+                            StartCoroutine(SimulateDragToken(token: token, from: e.From, to: e.To, mapPlane: MapPlane.XY, boardAnimations: e.BoardAnimations));
                         }
                         else
                         {

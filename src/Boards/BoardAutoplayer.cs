@@ -170,9 +170,9 @@ namespace BRIREVAN.Boards {
                             }
                         }
                     }
-                    var move2 = moves[moveIndex];
-                    from = move2.First();
-                    to = move2.Last();
+                    var chosenMove = moves[moveIndex];
+                    from = chosenMove.First();
+                    to = chosenMove.Last();
                     Log.Debug(
                         String.Format(
                             "BoardAutoplayer.AnimateAutoplay() making move candidate from={0}, to={1} at moveIndex={2}",

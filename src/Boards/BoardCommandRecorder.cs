@@ -210,9 +210,9 @@ namespace BRIREVAN.Boards
 				{
 					// Line 1, not line 0, holds the snapshot, because the version line is written
 					// first.
-					string firstLine2 = lines[1];
-					var firstLineJson2 = JObject.Parse(firstLine2);
-					string levelId = (string)firstLineJson2["game"]["campaign"]["level"]["id"];
+					string snapshotLine = lines[1];
+					var snapshotJson = JObject.Parse(snapshotLine);
+					string levelId = (string)snapshotJson["game"]["campaign"]["level"]["id"];
 					if (levelId != id)
 					{
 						result = false;

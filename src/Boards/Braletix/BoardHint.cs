@@ -198,17 +198,17 @@ namespace BRIREVAN.Boards.Braletix
             bool sameTip = false;
             string checkFrom = TutorialTips[TutorialTipIndex].CheckFrom;
             string checkTo = TutorialTips[TutorialTipIndex].CheckTo;
-            bool logicCheck = false;
+            bool skipLogicCheck = false;
 
             // A check pair of "0:0" and "0:0" skips the turn, already-viewed and move checks, and
             // the tip is shown unconditionally.
             if (checkFrom == "0:0" && checkTo == "0:0")
             {
                 // legacy: do not do a logic check - old tip from a previous version xml file
-                logicCheck = true;
+                skipLogicCheck = true;
             }
 
-            if (!logicCheck)
+            if (!skipLogicCheck)
             {
                 // Unlike the token handlers, this uses the current turn without +1, because a hint
                 // request does not come from a move in progress.
@@ -379,15 +379,15 @@ namespace BRIREVAN.Boards.Braletix
             string tipId = TutorialTips[TutorialTipIndex].Id;
             string checkFrom = TutorialTips[TutorialTipIndex].CheckFrom;
             string checkTo = TutorialTips[TutorialTipIndex].CheckTo;
-            bool logicCheck = false;
+            bool skipLogicCheck = false;
 
             if (checkFrom == "0:0" && checkTo == "0:0")
             {
                 // legacy: do not do a logic check - old tip from a previous version xml file
-                logicCheck = true;
+                skipLogicCheck = true;
             }
 
-            if (!logicCheck)
+            if (!skipLogicCheck)
             {
                 string tipTurn = TutorialTips[TutorialTipIndex].Turn;
                 if (tipTurn == null || tipTurn == string.Empty)
@@ -512,15 +512,15 @@ namespace BRIREVAN.Boards.Braletix
             string tipId = TutorialTips[TutorialTipIndex].Id;
             string checkFrom = TutorialTips[TutorialTipIndex].CheckFrom;
             string checkTo = TutorialTips[TutorialTipIndex].CheckTo;
-            bool logicCheck = false;
+            bool skipLogicCheck = false;
 
             if (checkFrom == "0:0" && checkTo == "0:0")
             {
                 // legacy: do not do a logic check - old tip from a previous version xml file
-                logicCheck = true;
+                skipLogicCheck = true;
             }
 
-            if (!logicCheck)
+            if (!skipLogicCheck)
             {
                 string tipTurn = TutorialTips[TutorialTipIndex].Turn;
                 if (tipTurn == null || tipTurn == string.Empty)

@@ -264,15 +264,13 @@ namespace BRIREVAN.Boards.Braletix
                     break;
                 case BoardState.LevelBonus:
                     Log.Debug(string.Format("Braletix.BoardScore.OnBoardState() LevelBonus"));
-                    IPlayer playerBon = e.Campaign.Player;
                     // Level bonus passes setScore true so the bonus is applied and animated.
                     // Resolved only raises the preview target score.
-                    StartCoroutine(CalculateTotalScore(e.Board, e.Campaign, playerBon, true));
+                    StartCoroutine(CalculateTotalScore(e.Board, e.Campaign, e.Campaign.Player, true));
                     break;
                 case BoardState.Resolved:
                     Log.Debug(string.Format("Braletix.BoardScore.OnBoardState() Resolved"));
-                    IPlayer playerRes = e.Campaign.Player;
-                    StartCoroutine(CalculateTotalScore(e.Board, e.Campaign, playerRes));
+                    StartCoroutine(CalculateTotalScore(e.Board, e.Campaign, e.Campaign.Player));
                     break;
                 default:
                     break;

@@ -446,8 +446,7 @@ namespace BRIREVAN.Boards.Poker {
 
 				var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		        RaycastHit hit;
-				var mask = layerMask;
-				if(Physics.Raycast(ray, out hit, Mathf.Infinity, mask)) { 
+				if(Physics.Raycast(ray, out hit, Mathf.Infinity, layerMask)) { 
 					token = hit.collider.GetComponent<Token>();
 					if(token != null) {
 						Log.Debug(string.Format("Poker.Board.HandleInput() token={0}", token));

@@ -46,7 +46,7 @@ namespace BRIREVAN.Boards.Poker {
             TokenSerializer highCard = cardsByDescendingNumber.First();
             // A straight needs five distinct numbers spanning exactly 4, e.g. 10 to 14; only a
             // high run counts, so an ace-low run does not.
-            bool isStraight = numberSet.Count() == 5 && cardsByDescendingNumber.First().Number - cardsByDescendingNumber.Last().Number == 4;
+            bool isStraight = numberSet.Count() == Hand.handSize && cardsByDescendingNumber.First().Number - cardsByDescendingNumber.Last().Number == 4;
             // The order of checks sets precedence: matches of 4 or more and full house win over
             // flush, and flush and straight win over three of a kind and pairs.
             if (numberSet.Count() == 1) {

@@ -301,8 +301,8 @@ namespace BRIREVAN.Boards.Poker
 
             int idx = 0;
             bool hasTo = false;
-            float fromSum = 0;
-            float toSum = 0;
+            float xSum = 0;
+            float ySum = 0;
 
             int count = 0;
             List<TokenSerializer> group = new List<TokenSerializer>();
@@ -343,15 +343,15 @@ namespace BRIREVAN.Boards.Poker
                     }
                     // Sums are not reset between groups, so a later group's average includes the
                     // earlier ones.
-                    fromSum += group[c].Coordinate.Position.x;
-                    toSum += group[c].Coordinate.Position.y;
+                    xSum += group[c].Coordinate.Position.x;
+                    ySum += group[c].Coordinate.Position.y;
                     if (group[c].Coordinate == To)
                         hasTo = true;
                 }
 
                 // Evaluate stamp average and add to result
-                fromSum /= group.Count();
-                toSum /= group.Count();
+                xSum /= group.Count();
+                ySum /= group.Count();
                 if (hasTo)
                 {
                     hasTo = false;
@@ -364,12 +364,12 @@ namespace BRIREVAN.Boards.Poker
                         {
                             // For a vertical move, the bonus needs To on the From side of the
                             // group's average row. The horizontal case is the same, using columns.
-                            if (To.Position.y < toSum)
+                            if (To.Position.y < ySum)
                                 result += 10;
                         }
                         else
                         {
-                            if (To.Position.y > toSum)
+                            if (To.Position.y > ySum)
                                 result += 10;
                         }
                     }
@@ -377,12 +377,12 @@ namespace BRIREVAN.Boards.Poker
                     {
                         if (To.Position.x > From.Position.x)
                         {
-                            if (To.Position.x < fromSum)
+                            if (To.Position.x < xSum)
                                 result += 10;
                         }
                         else
                         {
-                            if (To.Position.x > fromSum)
+                            if (To.Position.x > xSum)
                                 result += 10;
                         }
                     }
@@ -700,12 +700,12 @@ namespace BRIREVAN.Boards.Poker
                     if (orderedNumbers.Count() == 4)
                     {
                         int start = orderedNumbers.First().Number;
-                        int len = orderedNumbers.ElementAt(3).Number;
+                        int lowNumber = orderedNumbers.ElementAt(3).Number;
                         // Four distinct numbers spanning 3 are four in a row (9,8,7,6). A span of
                         // 4 leaves one gap (9,8,6,5). Either one counts as a possible straight.
-                        hasMaybeStraight = (start - len) == 3;
+                        hasMaybeStraight = (start - lowNumber) == 3;
                         if (!hasMaybeStraight)
-                            hasMaybeStraight = (start - len) == 4;
+                            hasMaybeStraight = (start - lowNumber) == 4;
 
                         hasMaybeStraightFlush = hasMaybeFlush && hasMaybeStraight;
                     }
@@ -826,7 +826,7 @@ namespace BRIREVAN.Boards.Poker
                                 crucialEndPos = 6;
                         }
                     }
-                    // PipConfigEvaluation treats 4 as the full count and the subtraction below
+                    // PipConfigEvaluation treats 4 as the full count and the weight below
                     // assumes at most 4 (4 × 0.25 = 1), so the count is capped.
                     if (crucialCardCount > 4)
                         crucialCardCount = 4;
@@ -902,10 +902,9 @@ namespace BRIREVAN.Boards.Poker
                 Debug.Log(String.Format("PokerMove.HandEvaluate(result: {0})", result));
 
             // result for opponent
-            float subtraction = 1;
+            float weight = 1;
             int totalPlayer = cards.Where(c => !String.IsNullOrEmpty(c.Owner)).Count();
-            // Despite its name, this counts the current player's own cards.
-            int opponentCount = cards.Where(c => c.Owner == Player.Id).Count();
+            int ownCount = cards.Where(c => c.Owner == Player.Id).Count();
 
             if (isOpponent)
             {
@@ -913,12 +912,12 @@ namespace BRIREVAN.Boards.Poker
                 // 3 owned cards give 0.75 × result. At 5 or more, the full result is kept.
                 if (totalPlayer <= 4)
                 {
-                    subtraction = totalPlayer * 0.25f;
+                    weight = totalPlayer * 0.25f;
                 }
 
                 if (!quiet)
-                    Debug.Log(String.Format("PokerMove.HandEvaluate other player adjusted result: {0})", result * subtraction));
-                return result * subtraction;
+                    Debug.Log(String.Format("PokerMove.HandEvaluate other player adjusted result: {0})", result * weight));
+                return result * weight;
             }
 
             // Below here we're calculating for our AI as player is isOpponent and we're leaving this function
@@ -930,17 +929,17 @@ namespace BRIREVAN.Boards.Poker
             // others 0.065. Example: 2 own and 1 other give 0.315.
             if (crucialCardCount > 0)
             {
-                subtraction = crucialCardCount * 0.25f;
+                weight = crucialCardCount * 0.25f;
             }
             else if (totalPlayer < cards.Count)
             {
-                subtraction = opponentCount * 0.125f + ((totalPlayer - opponentCount) * 0.065f);
+                weight = ownCount * 0.125f + ((totalPlayer - ownCount) * 0.065f);
             }
 
             if (!quiet)
-                Debug.Log(String.Format("PokerMove.HandEvaluate adjusted (by {0}) result: {1})", subtraction, result));
+                Debug.Log(String.Format("PokerMove.HandEvaluate adjusted (by {0}) result: {1})", weight, result));
 
-            return result * subtraction + correctPlayers - playerCountTotal;
+            return result * weight + correctPlayers - playerCountTotal;
         }
 
         /////////////////////////////////////////////////////////////////////

@@ -48,7 +48,7 @@ namespace BRIREVAN.Campaigns.Poker {
 
         private int HandsInFullBag() {
             // subtract 48 oo account for braletix half deck and cheated draw
-            int hands = (int)(Math.Round(((double)Level.ShuffleBag.fullBag.Count - 48) / 5));
+            int hands = (int)(Math.Round(((double)Level.ShuffleBag.fullBag.Count - 48) / Boards.Poker.Hand.handSize));
             Log.Debug($"Poker.Hud.HandsInFullBag() returning {hands}");
             return hands;
         }
@@ -56,7 +56,7 @@ namespace BRIREVAN.Campaigns.Poker {
         private int HandsInBag() {
             // Same five-per-hand rounding on what is left, but without the 48 subtraction, so
             // played hands can come out negative early in a level.
-            int hands = (int)(Math.Round((double)Level.ShuffleBag.contents.Count / 5));
+            int hands = (int)(Math.Round((double)Level.ShuffleBag.contents.Count / Boards.Poker.Hand.handSize));
             Log.Debug($"Poker.Hud.HandsInBag() returning {hands}");
             return hands;
         }
