@@ -270,7 +270,7 @@ namespace BRIREVAN.Leaderboards
         {
             // A new random ID is generated here, and Deserialize replaces it when the JSON carries
             // one.
-            ID = Random.LUID.Generate(8);
+            ID = Random.LUID.Generate();
             LeaderboardID = string.Empty;
             UserID = string.Empty;
             Rank = 0;

@@ -173,7 +173,7 @@ namespace BRIREVAN.Levels
         {
             // Every call produces a new 8-character id. JSON without "id" therefore gives the
             // level a fresh random Id.
-            Id = LUID.Generate(8);
+            Id = LUID.Generate();
             Kind = LevelKind.Campaign;
             Number = 0;
             ClassName = String.Empty;

@@ -139,8 +139,7 @@ namespace BRIREVAN.Levels
             AssignStars(campaignId, level.Id);
 
             // enable button
-            bool interactable = true;
-            buttonPlay.Interactable = interactable;
+            buttonPlay.Interactable = true;
         }
 
         /// <summary>

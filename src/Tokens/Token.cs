@@ -290,7 +290,7 @@ namespace BRIREVAN.Tokens {
         if (Input.GetMouseButtonUp(0)) {
           tokenTouchUpEvent.Token = this;
           tokenTouchUpEvent.PointerLocation = Input.mousePosition;
-          Events.Raise((BRIREVAN.Events.Event) tokenTouchUpEvent);
+          Events.Raise(tokenTouchUpEvent);
         }
 
         // translate pointer into world position
@@ -299,8 +299,7 @@ namespace BRIREVAN.Tokens {
         // When the ray is parallel to the plane, the distance is 0 and the token snaps to the ray
         // origin.
         plane.Raycast(ray, out distance);
-        Vector3 vector3 = ray.GetPoint(distance);
-        transform.position = vector3;
+        transform.position = ray.GetPoint(distance);
         yield return null;
       }
     }
@@ -721,11 +720,10 @@ namespace BRIREVAN.Tokens {
     }
 
     // bottleneck to build a token consistent with rule constraints (consistent)
-    protected virtual TokenSerializer BuildToken(TokenSerializer oldValue) {
+    protected virtual TokenSerializer BuildToken(TokenSerializer value) {
       // Rules are checked in order: a Void kind wins over everything, then Omega, then Pi numbers,
       // then the Pi and Omega flavours. For example, Number 17 becomes Kind Proto with Flavor
       // PiLemon. Flavor PiCherry with Number 3 becomes Number 16.
-      TokenSerializer value = oldValue;
       // if the Kind is void, Number is 0
       if (value.Kind == TokenKind.Void) {
         value.Flavor = TokenFlavor.None;
@@ -896,7 +894,7 @@ namespace BRIREVAN.Tokens {
 
       // raise event setOwner
       tokenSetOwnerEvent.Token = this;
-      Events.Raise((BRIREVAN.Events.Event) tokenSetOwnerEvent);
+      Events.Raise(tokenSetOwnerEvent);
     }
 
     // pulse ---------------------------------------------------

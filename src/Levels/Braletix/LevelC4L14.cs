@@ -18,7 +18,7 @@ namespace BRIREVAN.Levels.Braletix
             base.Build();
             ShuffleBags = new List<ShuffleBag>();
             List<int> bakedShuffle;
-            ShuffleBag outputBagId;
+            ShuffleBag bag;
 
             // Every spawn point gets the same four-number order, 8, 1, 6, 1.
             bakedShuffle = new List<int> { 8, 1, 6, 1};
@@ -26,9 +26,9 @@ namespace BRIREVAN.Levels.Braletix
             {
                 // Each call builds a separate bag named after the spawn point's Id, so the spawn
                 // points do not share draws.
-                outputBagId = ShuffleBagSequence(bakedShuffle, spawnPoint.Id);
-                ShuffleBags.Add(outputBagId);
-                spawnPoint.ShuffleBag = outputBagId;
+                bag = ShuffleBagSequence(bakedShuffle, spawnPoint.Id);
+                ShuffleBags.Add(bag);
+                spawnPoint.ShuffleBag = bag;
             }
             
             return this;

@@ -391,7 +391,7 @@ namespace BRIREVAN.Tokens.Braletix
                 case TokenKind.Void:
                     // Swaps between the normal and hot claw sprites on the threshold of 20, the
                     // same one SetPower uses.
-                    if (Power >= 20)
+                    if (Power >= Boards.Braletix.Board.HotPower)
                     {
                         if(sprite.name == "TokensClaw")
                         {
