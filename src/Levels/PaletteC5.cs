@@ -11,9 +11,9 @@ namespace BRIREVAN.Levels
     namespace Braletix
     {
         /// <summary>
-        /// First stage of the chapter. The four north bags and four east bags get the same six
-        /// numbers with the same shapes, but each is wired to a south or east slot other than its
-        /// own name. The north and west slots draw from four shared single-number supplies.
+        /// First stage of the chapter. Eight bags get the same six numbers with the same shapes,
+        /// each wired to a south or east slot. The north and west slots draw from four shared
+        /// single-number supplies.
         /// </summary>
         public class LevelC5L1 : BaseLevel
         {
@@ -42,38 +42,38 @@ namespace BRIREVAN.Levels
 
                 ShuffleBags = new List<ShuffleBag>();
 
-                ShuffleBag northRR = new ShuffleBag(Prng);
-                northRR.Id = "Bag1";
-                ShuffleBags.Add(northRR);
+                ShuffleBag bag1 = new ShuffleBag(Prng);
+                bag1.Id = "Bag1";
+                ShuffleBags.Add(bag1);
 
 
-                ShuffleBag northCR = new ShuffleBag(Prng);
-                northCR.Id = "Bag2";
-                ShuffleBags.Add(northCR);
+                ShuffleBag bag2 = new ShuffleBag(Prng);
+                bag2.Id = "Bag2";
+                ShuffleBags.Add(bag2);
 
-                ShuffleBag northCL = new ShuffleBag(Prng);
-                northCL.Id = "Bag3";
-                ShuffleBags.Add(northCL);
+                ShuffleBag bag3 = new ShuffleBag(Prng);
+                bag3.Id = "Bag3";
+                ShuffleBags.Add(bag3);
 
-                ShuffleBag northLL = new ShuffleBag(Prng);
-                northLL.Id = "Bag4";
-                ShuffleBags.Add(northLL);
+                ShuffleBag bag4 = new ShuffleBag(Prng);
+                bag4.Id = "Bag4";
+                ShuffleBags.Add(bag4);
 
-                ShuffleBag eastTT = new ShuffleBag(Prng);
-                eastTT.Id = "Bag5";
-                ShuffleBags.Add(eastTT);
+                ShuffleBag bag5 = new ShuffleBag(Prng);
+                bag5.Id = "Bag5";
+                ShuffleBags.Add(bag5);
 
-                ShuffleBag eastCT = new ShuffleBag(Prng);
-                eastCT.Id = "Bag6";
-                ShuffleBags.Add(eastCT);
+                ShuffleBag bag6 = new ShuffleBag(Prng);
+                bag6.Id = "Bag6";
+                ShuffleBags.Add(bag6);
 
-                ShuffleBag eastCB = new ShuffleBag(Prng);
-                eastCB.Id = "Bag7";
-                ShuffleBags.Add(eastCB);
+                ShuffleBag bag7 = new ShuffleBag(Prng);
+                bag7.Id = "Bag7";
+                ShuffleBags.Add(bag7);
 
-                ShuffleBag eastBB = new ShuffleBag(Prng);
-                eastBB.Id = "Bag8";
-                ShuffleBags.Add(eastBB);
+                ShuffleBag bag8 = new ShuffleBag(Prng);
+                bag8.Id = "Bag8";
+                ShuffleBags.Add(bag8);
 
                 List<TokenFlavor> flavors = new List<TokenFlavor>() { TokenFlavor.Circle, TokenFlavor.Square, TokenFlavor.Triangle };
                 List<int> numbers = new List<int>() { 1, 2, 3, 4, 5, 6 };
@@ -86,38 +86,36 @@ namespace BRIREVAN.Levels
                     // Add would give the bags different shapes and use eight times as many Prng
                     // values.
                     int flavorIndex = (int)Prng.Random(0, 2);
-                    northRR.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
-                    northCR.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
-                    northCL.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
-                    northLL.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
-                    eastTT.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
-                    eastCT.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
-                    eastCB.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
-                    eastBB.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
+                    bag1.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
+                    bag2.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
+                    bag3.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
+                    bag4.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
+                    bag5.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
+                    bag6.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
+                    bag7.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
+                    bag8.Add(new TokenSerializer() { Kind = TokenKind.Particle, Flavor = flavors[flavorIndex], Number = numbers[k] });
                 }
 
                 // All eight bags repeat their 1..6 sequence.
-                northRR.mode = ShuffleBagMode.SequenceRepeat;
-                northCR.mode = ShuffleBagMode.SequenceRepeat;
-                northCL.mode = ShuffleBagMode.SequenceRepeat;
-                northLL.mode = ShuffleBagMode.SequenceRepeat;
-                eastTT.mode = ShuffleBagMode.SequenceRepeat;
-                eastCT.mode = ShuffleBagMode.SequenceRepeat;
-                eastCB.mode = ShuffleBagMode.SequenceRepeat;
-                eastBB.mode = ShuffleBagMode.SequenceRepeat;
+                bag1.mode = ShuffleBagMode.SequenceRepeat;
+                bag2.mode = ShuffleBagMode.SequenceRepeat;
+                bag3.mode = ShuffleBagMode.SequenceRepeat;
+                bag4.mode = ShuffleBagMode.SequenceRepeat;
+                bag5.mode = ShuffleBagMode.SequenceRepeat;
+                bag6.mode = ShuffleBagMode.SequenceRepeat;
+                bag7.mode = ShuffleBagMode.SequenceRepeat;
+                bag8.mode = ShuffleBagMode.SequenceRepeat;
 
-                // The mapping is crossed on purpose by the shown names. The bag built as northRR
-                // feeds SouthLL, northCR feeds EastTT, and so on. Renaming or reordering these
-                // lines changes which slot sees which sequence. Since every bag holds the same
-                // numbers and shapes, only the bag Id differs between slots.
-                ShuffleBagSouthLL = northRR;
-                ShuffleBagEastTT = northCR;
-                ShuffleBagSouthCL = northCL;
-                ShuffleBagEastCT = northLL;
-                ShuffleBagSouthCR = eastTT;
-                ShuffleBagEastCB = eastCT;
-                ShuffleBagSouthRR = eastCB;
-                ShuffleBagEastBB = eastBB;
+                // Every bag holds the same numbers and shapes, so only the bag Id differs between
+                // slots.
+                ShuffleBagSouthLL = bag1;
+                ShuffleBagEastTT = bag2;
+                ShuffleBagSouthCL = bag3;
+                ShuffleBagEastCT = bag4;
+                ShuffleBagSouthCR = bag5;
+                ShuffleBagEastCB = bag6;
+                ShuffleBagSouthRR = bag7;
+                ShuffleBagEastBB = bag8;
 
                 // Reuses the numbers list. Each pass below makes four tokens of the same number,
                 // each with its own random shape draw.
