@@ -114,8 +114,8 @@ namespace BRIREVAN.Achievements
                 {
                     sprite = spriteHidden;
 
-                LocalizedText leaderboardTitle = LocalizedTextIO.Text(LocalizationKey.AchievementHiddenTitle, "Hidden");
-                    title.text = leaderboardTitle.Text;
+                LocalizedText hiddenTitle = LocalizedTextIO.Text(LocalizationKey.AchievementHiddenTitle, "Hidden");
+                    title.text = hiddenTitle.Text;
 
                 LocalizedText desc = LocalizedTextIO.Text(LocalizationKey.AchievementHiddenDescription, "Keep playing to discover");
                     description.text = desc.Text;

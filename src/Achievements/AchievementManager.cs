@@ -532,7 +532,7 @@ namespace BRIREVAN.Achievements
 
         Canvas canvas = go.GetComponent<Canvas> ();
 
-        GameObject prefab = GameObject.Instantiate (prefabBadge) as GameObject;;
+        GameObject prefab = GameObject.Instantiate (prefabBadge);
         AchievementBadge badge = prefab.GetComponent<AchievementBadge> ();
         RectTransform rectTransform = prefab.GetComponent<RectTransform> ();
 

@@ -298,7 +298,7 @@ namespace BRIREVAN.Leaderboards
 
             // Keys are case-sensitive. ID and Details are capitalized here, and Deserialize reads
             // "ID" and either "Details" or "details".
-            var pair = new
+            var fields = new
             {
                 ID = ID,
                 leaderboardID = LeaderboardID,
@@ -312,9 +312,8 @@ namespace BRIREVAN.Leaderboards
 
             LitJson.JsonWriter jsonWriter = new LitJson.JsonWriter();
             jsonWriter.PrettyPrint = prettyPrint;
-            LitJson.JsonMapper.ToJson(pair, jsonWriter);
-            var json = jsonWriter.ToString();
-            return json;
+            LitJson.JsonMapper.ToJson(fields, jsonWriter);
+            return jsonWriter.ToString();
         }
 
         public bool Deserialize(string json)

@@ -109,8 +109,8 @@ namespace BRIREVAN.Leaderboards
             // no leaderboards at all leaderboardId stays null and index 0 is kept.
             if (string.IsNullOrEmpty(leaderboardId))
             {
-                LeaderboardSerializer handler = Leaderboards.FirstOrDefault();
-                if (handler != null)
+                LeaderboardSerializer firstLeaderboard = Leaderboards.FirstOrDefault();
+                if (firstLeaderboard != null)
                 {
                     leaderboardId = Leaderboards.First().id;
                     Log.Warning(string.Format("LeaderboardViewController.Initialize() assigning default leaderboardId {0} because current level doesn't have a LeaderboardId", leaderboardId));
@@ -129,7 +129,7 @@ namespace BRIREVAN.Leaderboards
             if (SteamManager.Online)
             {
                 // default to Global Leaderboard up when connected to Steam backend
-                leaderboardTypeIndex = 1;
+                leaderboardTypeIndex = (int)LeaderboardKind.Global;
             }
             // Set after the options are rebuilt, since the shown value indexes that option list.
             dropdownType.value = leaderboardTypeIndex;

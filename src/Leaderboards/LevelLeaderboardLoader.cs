@@ -56,7 +56,7 @@ namespace BRIREVAN.Leaderboards
                 Log.Debug(string.Format("LevelLeaderboardLoader.CreateLeaderboards() loaded campaignMetadata={0}", campaignMetadata));
                 // Counters run per kind, so captions number each kind apart: D1, D2, W1, C1 and so
                 // on, in metadata order.
-                int dailyCount = 0, deckCount = 0, campaignCount = 0;
+                int dailyCount = 0, workshopCount = 0, campaignCount = 0;
                 foreach(LevelMetadata meta in campaignMetadata.Levels)
                 {
                     Log.Verbose(string.Format("LevelLeaderboardLoader.CreateLeaderboards() metadata: {0}", meta));
@@ -78,8 +78,8 @@ namespace BRIREVAN.Leaderboards
                                 lbHandler.description.caption = string.Format("D{0} - {1}", dailyCount, meta.Caption);
                                 break;
                             case LevelKind.Workshop:
-                                deckCount++;
-                                lbHandler.description.caption = string.Format("W{0} - {1}", deckCount, meta.Caption);
+                                workshopCount++;
+                                lbHandler.description.caption = string.Format("W{0} - {1}", workshopCount, meta.Caption);
                                 break;
                             case LevelKind.Campaign:
                                 campaignCount++;

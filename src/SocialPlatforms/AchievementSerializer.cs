@@ -47,7 +47,7 @@ namespace BRIREVAN.SocialPlatforms {
 		public string Serialize(bool prettyPrint = true)
 		{
 			Log.Verbose(string.Format("AchievementSerializer.Serialize()"));
-			var someNamedType = new {
+			var fields = new {
 				id = id,
 				percentCompleted = percentCompleted,
 				completed = completed,
@@ -56,7 +56,7 @@ namespace BRIREVAN.SocialPlatforms {
 			};
 			JsonWriter jw = new JsonWriter();
 			jw.PrettyPrint = prettyPrint;
-			JsonMapper.ToJson(someNamedType, jw);
+			JsonMapper.ToJson(fields, jw);
 
 			return jw.ToString();
 		}

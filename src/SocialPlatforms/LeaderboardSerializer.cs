@@ -66,10 +66,10 @@ namespace BRIREVAN.SocialPlatforms {
 				string json = scores[i].Serialize(false);
 				jsonScores[i] = JsonMapper.ToObject(json);
 			}
-			var someNamedType = new { id = id, title = title, scores = jsonScores };
+			var fields = new { id = id, title = title, scores = jsonScores };
 			JsonWriter jw = new JsonWriter();
 			jw.PrettyPrint = prettyPrint;
-			JsonMapper.ToJson(someNamedType, jw);
+			JsonMapper.ToJson(fields, jw);
 
 			return jw.ToString();
 		}

@@ -434,10 +434,10 @@ namespace BRIREVAN.SocialPlatforms
                         // Remove all scores that over the max rank
                         try
                         {
-                            string fr = scoreList[i].FilenameRecording;
-                            if (System.IO.File.Exists(fr))
+                            string recordingFile = scoreList[i].FilenameRecording;
+                            if (System.IO.File.Exists(recordingFile))
                             {
-                                System.IO.File.Delete(fr);
+                                System.IO.File.Delete(recordingFile);
                             }
                         }
                         catch (Exception ex)

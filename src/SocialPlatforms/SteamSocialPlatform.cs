@@ -501,15 +501,15 @@ namespace BRIREVAN.SocialPlatforms {
                     
                     // Listeners get a copy with its own score list, so the next download's Clear
                     // does not empty what they hold.
-                    SteamLeaderboard leaderboardToRetrieve = new SteamLeaderboard();
-                    leaderboardToRetrieve.steamLeaderboard = leaderboard.steamLeaderboard;
-                    leaderboardToRetrieve.id = leaderboard.id;
-                    leaderboardToRetrieve.title = leaderboard.title;
-                    leaderboardToRetrieve.kind = leaderboard.kind;
+                    SteamLeaderboard leaderboardCopy = new SteamLeaderboard();
+                    leaderboardCopy.steamLeaderboard = leaderboard.steamLeaderboard;
+                    leaderboardCopy.id = leaderboard.id;
+                    leaderboardCopy.title = leaderboard.title;
+                    leaderboardCopy.kind = leaderboard.kind;
                     foreach(ILeaderboardScore score in leaderboard.scores) {
-                        leaderboardToRetrieve.scores.Add(score);
+                        leaderboardCopy.scores.Add(score);
                     }
-                    e.Leaderboard = leaderboardToRetrieve;
+                    e.Leaderboard = leaderboardCopy;
                     Events.Raise(e);
                 }
                 else {

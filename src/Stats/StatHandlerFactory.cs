@@ -27,17 +27,17 @@ namespace BRIREVAN.Stats {
 
       try {
         // Find all stat handlers in this assembly
-        var itemSettingTypes = Assembly.GetExecutingAssembly().GetTypes().Where(type => typeof(StatHandler).IsAssignableFrom(type))
+        var statHandlerTypes = Assembly.GetExecutingAssembly().GetTypes().Where(type => typeof(StatHandler).IsAssignableFrom(type))
           .Where(type => !type.IsAbstract && !type.IsInterface)
           .Select(type => new { type, attributes = type.GetCustomAttributes(typeof(StatHandlerAttribute), false) })
           .Select(a => new { a, attribute = a.attributes[0] as StatHandlerAttribute })
-          .Select(a => new { type = a.a.type, attribute = a.attribute.Id, productCode = a.attribute.ProductCode, a.attribute.Kind, a.attribute.Title })
+          .Select(a => new { type = a.a.type, id = a.attribute.Id, productCode = a.attribute.ProductCode, a.attribute.Kind, a.attribute.Title })
           .Where(s => s.productCode == Product.ProductCode || s.productCode == ProductCode.None);
 
-        foreach (var stat in itemSettingTypes) {
+        foreach (var stat in statHandlerTypes) {
           stats.Add(
             new Stat {
-              Id = stat.attribute,
+              Id = stat.id,
               StatHandlerType = stat.type,
               Kind = stat.Kind,
               Title = stat.Title

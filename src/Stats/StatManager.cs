@@ -176,15 +176,15 @@ namespace BRIREVAN.Stats {
 		public virtual void LoadStat(Stat stat, SettingsKey settingsKey) {
 			Log.Debug($"{nameof(StatManager)}.{nameof(LoadStat)}(stat: {stat}, settingsKey: {settingsKey}");
 
-			var json = new JsonSerializer();
+			var serializer = new JsonSerializer();
 			try {
 				// An enum added to a string uses its name, so a stat with Id 3 reads
 				// "StatsOverall3".
-				var populate = Settings.GetString(settingsKey + stat.Id);
+				var storedJson = Settings.GetString(settingsKey + stat.Id);
 				// An empty string means nothing is stored, and the stat keeps its current values.
-				if (populate != string.Empty) {
+				if (storedJson != string.Empty) {
 					// Populate overwrites only the properties found in the JSON.
-					json.Populate(new System.IO.StringReader(populate), stat);
+					serializer.Populate(new System.IO.StringReader(storedJson), stat);
 				}
 			}
 			catch (System.Exception e) {

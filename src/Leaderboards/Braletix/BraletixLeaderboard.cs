@@ -29,7 +29,7 @@ namespace BRIREVAN.Leaderboards.Braletix
                 {
                     Log.Debug($"Braletix.BraletixLeaderboard.OnBoardScore(e: {e}) Braletix Won levelNumber {levelNumber}");
                     // Only the second player's score, Braletix's, is reported to this leaderboard.
-                    Achievements.ReportScore((long)player1.Score, description.id);
+                    Achievements.ReportScore(player1.Score, description.id);
                 }
             }
         }

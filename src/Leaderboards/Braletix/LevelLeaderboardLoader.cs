@@ -29,7 +29,7 @@ namespace BRIREVAN.Leaderboards.Braletix
                 if (bHumanWon == true)
                 {
                     Log.Debug($"Braletix.LevelLeaderboardLoader.OnBoardScore(e: {e}) leaderboardId {leaderboardId}");
-                    Achievements.ReportScore((long)player0.Score, leaderboardId);
+                    Achievements.ReportScore(player0.Score, leaderboardId);
 
                     // Perfect game is score >= design score, no grab, no sacrifice
                     if (player0.PlayerStats.HasFlag(BRIREVAN.Players.Braletix.PlayerStats.Grab) == false && player0.PlayerStats.HasFlag(BRIREVAN.Players.Braletix.PlayerStats.Sacrifice) == false && player0.Score >= e.Campaign.Level.DesignScore)
