@@ -131,12 +131,12 @@ namespace BRIREVAN.Huds {
       if (e.GameObject != null) {
         // is score, hand, match
         Log.Debug($"HudBark.OnBoardScore({e}) GameObject.transform.localPosition={e.GameObject.transform.localPosition}");
-        var buf = ObjectPool.Spawn(MessageTextAsset).GetComponent<MessageText>();
-        buf.transform.SetParent(mainCanvas.gameObject.transform);
+        var scorePopup = ObjectPool.Spawn(MessageTextAsset).GetComponent<MessageText>();
+        scorePopup.transform.SetParent(mainCanvas.gameObject.transform);
         
-        buf.transform.localScale    = Vector3.one;
-        buf.transform.localRotation = Quaternion.identity;
-        var rt = (RectTransform)buf.transform;
+        scorePopup.transform.localScale    = Vector3.one;
+        scorePopup.transform.localRotation = Quaternion.identity;
+        var rt = (RectTransform)scorePopup.transform;
         rt.anchorMin        = new Vector2(0.5f, 0.5f);
         rt.anchorMax        = new Vector2(0.5f, 0.5f);
         rt.pivot            = new Vector2(0.5f, 0.5f);
@@ -145,13 +145,13 @@ namespace BRIREVAN.Huds {
         rt.anchoredPosition = mainCanvas.WorldToCanvasAnchoredPosition(e.GameObject.transform.position);
         
         var str = string.Format(scoreFormat, e.Score);
-        buf.Color = e.Player.Color;
+        scorePopup.Color = e.Player.Color;
         Vector3 scorePosition;
         var scoreText = mainCanvas.GetComponentInChildren<ScoreText>();
         if (scoreText != null) {
           // The float targets the ScoreText's canvas position. Without a ScoreText it targets the
           // canvas center.
-          scorePosition = (Vector3) mainCanvas.WorldToCanvasAnchoredPosition(scoreText.transform.position);
+          scorePosition = mainCanvas.WorldToCanvasAnchoredPosition(scoreText.transform.position);
         }
         else {
           scorePosition = Vector3.zero;
@@ -160,14 +160,14 @@ namespace BRIREVAN.Huds {
         // The move lasts 1.5 times the text's fade cycle. For example, 0.25 + 1 + 0.25 = 1.5 s
         // gives a 2.25 s move, while Recycle returns the object to the pool after the unscaled 1.5
         // s.
-        var duration = buf.animationConfiguration.fadeInDuration + 
-                       buf.animationConfiguration.holdDuration +
-                       buf.animationConfiguration.fadeOutDuration;
+        var duration = scorePopup.animationConfiguration.fadeInDuration + 
+                       scorePopup.animationConfiguration.holdDuration +
+                       scorePopup.animationConfiguration.fadeOutDuration;
         duration *= 1.5f;
-        buf.OnUpdate(str);
-        buf.transform.DOLocalMove(scorePosition, duration);
-        Log.Verbose($"HudBark.OnBoardScore() fadeInDuration {buf.animationConfiguration.fadeInDuration}, holdDuration {buf.animationConfiguration.holdDuration}, fadeOutDuration {buf.animationConfiguration.fadeOutDuration}");
-        StartCoroutine(Recycle(buf));
+        scorePopup.OnUpdate(str);
+        scorePopup.transform.DOLocalMove(scorePosition, duration);
+        Log.Verbose($"HudBark.OnBoardScore() fadeInDuration {scorePopup.animationConfiguration.fadeInDuration}, holdDuration {scorePopup.animationConfiguration.holdDuration}, fadeOutDuration {scorePopup.animationConfiguration.fadeOutDuration}");
+        StartCoroutine(Recycle(scorePopup));
       } else {
         scoreDisplayQueue.Enqueue(e);
       }

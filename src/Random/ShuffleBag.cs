@@ -323,7 +323,7 @@ namespace BRIREVAN.Random
 				{
 					// The mode is stored as its enum name and parsed case-insensitively. An
 					// unknown name throws, and the catch turns that into a false return.
-					mode = (ShuffleBagMode)((int)Enum.Parse(typeof(ShuffleBagMode), (string)jsonData["mode"], true));
+					mode = (ShuffleBagMode)Enum.Parse(typeof(ShuffleBagMode), (string)jsonData["mode"], true);
 				}
 
 				contents.Clear();

@@ -104,16 +104,14 @@ namespace BRIREVAN.Screens
         // ------------------------------------------------------------------
         private float ScaleSlider(float value)
         {
-            double newValue = Math.Pow(value, scalingExp);
-            return (float)newValue;
+            return (float)Math.Pow(value, scalingExp);
         }
 
         private float UnScaleSlider(float value)
         {
 
 
-            double newValue = Math.Pow(value, 1f / scalingExp);
-            return (float)newValue;
+            return (float)Math.Pow(value, 1f / scalingExp);
         }
         #endregion
         // ------------------------------------------------------------------

@@ -34,15 +34,15 @@ namespace BRIREVAN.Screens.Zen
             dynamicText.commentary.Hide();
             dynamicText.title.Hide();
 
-            var e = MenuManager.Instance.MenuOpenParameters;
+            var parameters = MenuManager.Instance.MenuOpenParameters;
             // Falls back to poem 1 when the menu was opened without a "poemNumber" parameter.
             var poemNumber = 1;
 
-            if (e != null && e.ContainsKey("poemNumber"))
+            if (parameters != null && parameters.ContainsKey("poemNumber"))
             {
                 // Int32.Parse throws on a non-numeric parameter, so a malformed value stops
                 // OnEnable before any poem is shown.
-                poemNumber = Int32.Parse(e["poemNumber"]);
+                poemNumber = Int32.Parse(parameters["poemNumber"]);
                 Log.Debug($"PoemScreen.OnEnable() poemNumber={poemNumber}");
             }
             else if (UnityEngine.Application.isEditor)
@@ -177,7 +177,7 @@ namespace BRIREVAN.Screens.Zen
         public void OnNext()
         {
             Log.Debug($"PoemScreen.OnNext()");
-            var index = CampaignPoetry.Instance.Poems.FindIndex(i => i.number == poem.number);
+            var index = CampaignPoetry.Instance.Poems.FindIndex(p => p.number == poem.number);
             Log.Debug($"PoemScreen.OnNext poem index= {index}");
 
             // The loop condition i != index ends the search after one full lap; after a wrap to
