@@ -136,17 +136,17 @@ namespace BRIREVAN
                     {
                         string a = SL1[i].ToString().Trim();
                         string b = SL2[i].ToString().Trim();
-                        var z = a.Length - a.TrimStart('0').Length;
-                        var x1 = b.Length - b.TrimStart('0').Length;
+                        var leadingZerosA = a.Length - a.TrimStart('0').Length;
+                        var leadingZerosB = b.Length - b.TrimStart('0').Length;
                         // For different values, the run with more leading zeros sorts first,
                         // before the values are compared.
-                        if (z > x1)
+                        if (leadingZerosA > leadingZerosB)
                         {
                             RV = -1;
                         }
                         else
                         {
-                            if (z < x1)
+                            if (leadingZerosA < leadingZerosB)
                             {
                                 RV = 1;
                             }

@@ -1186,7 +1186,7 @@ namespace BRIREVAN
                 if (Product.Instance.Theme.prefabs.productBackgroundAnimation != null)
                 {
                     Log.Debug("ApplicationManager.SetShowBackgroundAnimations() loading animation prefab");
-                    var go = Instantiate(Product.Instance.Theme.prefabs.productBackgroundAnimation) as GameObject;
+                    var go = Instantiate(Product.Instance.Theme.prefabs.productBackgroundAnimation);
                     go.transform.parent = this.transform;
                     go.transform.position = transform.position;
                     backgroundAnimation = go.GetComponentInChildren<BackgroundAnimation>();

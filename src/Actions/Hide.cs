@@ -28,11 +28,11 @@ namespace BRIREVAN.Actions
                 }
                 else
                 {
-                    CanvasGroup y = item.GetComponent<CanvasGroup>();
-                    if (y != null)
+                    CanvasGroup canvasGroup = item.GetComponent<CanvasGroup>();
+                    if (canvasGroup != null)
                     {
                         // Fades to 0 alpha; the object stays active.
-                        y.DOFade(0.0f, Duration);
+                        canvasGroup.DOFade(0.0f, Duration);
                     }
                     else
                     {

@@ -27,10 +27,10 @@ namespace BRIREVAN.Actions
                 }
                 else
                 {
-                    CanvasGroup y = item.GetComponent<CanvasGroup>();
-                    if (y != null)
+                    CanvasGroup canvasGroup = item.GetComponent<CanvasGroup>();
+                    if (canvasGroup != null)
                     {
-                        y.DOFade(1.0f, Duration);
+                        canvasGroup.DOFade(1.0f, Duration);
                     }
                     else
                     {

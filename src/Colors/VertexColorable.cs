@@ -47,7 +47,7 @@ namespace BRIREVAN.Colors
 
                 // Each component edits its own copy, so recoloring leaves the shared asset and
                 // other objects untouched. DontSave keeps the copy out of saved scenes.
-                mesh = Instantiate(meshAsset) as Mesh;
+                mesh = Instantiate(meshAsset);
                 mesh.MarkDynamic();
                 mesh.hideFlags = HideFlags.DontSave;
                 mesh.name = meshAsset.name;

@@ -59,7 +59,7 @@ namespace BRIREVAN.Colors
                     for (int i = 0; i < frame.Voxels.Length; i++)
                     {
                         // Tests the TargetColor bit set by Initialize.
-                        if ((frame.Voxels[i].Value & 1) == 1)
+                        if ((frame.Voxels[i].Value & (byte)VoxelFlags.TargetColor) == (byte)VoxelFlags.TargetColor)
                         {
                             frame.Voxels[i].Color = Color;
                         }
@@ -83,7 +83,7 @@ namespace BRIREVAN.Colors
                         if ((targetColor == Color.black) || (frame.Voxels[i].Color == targetColor))
                         {
                             // Replaces the whole Value byte with 1, clearing any other bits.
-                            frame.Voxels[i].Value = 1;
+                            frame.Voxels[i].Value = (byte)VoxelFlags.TargetColor;
                         }
                     }
                 }

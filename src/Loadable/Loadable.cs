@@ -62,12 +62,12 @@ namespace BRIREVAN.Loadable
                     string jsonUnhashed = DoSerialize(null, true); // json with no hash value assigned
                     // The hash covers the JSON without its hash field, which is the same form
                     // Serialize hashes. Matching hashes mean the children already match the file.
-                    string serializedUnhashed = jsonUnhashed.CRC().ToString(); // hash of unhashed json...
+                    string hash = jsonUnhashed.CRC().ToString(); // hash of unhashed json...
                     // Children are replaced only when the hash or product differs; a matching file
                     // leaves the current objects untouched.
-                    if (!ValidateHash(serializedUnhashed, prefabDescription.text))
+                    if (!ValidateHash(hash, prefabDescription.text))
                     {
-                        Log.Debug($"Loadable.Load() loading JSON from {path}, json.Hash={serializedUnhashed}", gameObject);
+                        Log.Debug($"Loadable.Load() loading JSON from {path}, json.Hash={hash}", gameObject);
                         Unload();
                         Deserialize(prefabDescription.text);
                         loaded = true;
@@ -126,10 +126,10 @@ namespace BRIREVAN.Loadable
         public string Serialize(bool prettyPrint = true)
         {
             string jsonUnhashed = DoSerialize(null, prettyPrint); // json with no hash value assigned
-            string serializedUnhashed = jsonUnhashed.CRC().ToString(); // hash of unhashed json...
+            string hash = jsonUnhashed.CRC().ToString(); // hash of unhashed json...
             // The JSON is serialized twice. The second pass adds the hash of the first pass, and
             // that is the value ValidateHash compares later.
-            string jsonWithHash = DoSerialize(serializedUnhashed, prettyPrint); // now that we have a hash, plug it into json and return it.
+            string jsonWithHash = DoSerialize(hash, prettyPrint); // now that we have a hash, plug it into json and return it.
             return jsonWithHash;
         }
 

@@ -75,10 +75,8 @@ namespace BRIREVAN.Players
             else
             {
                 gameObject.SetActive(player.Kind != PlayerKind.None);
-                Log.Debug(string.Format("PlayerScore.OnGameReady() setting badge.color={0}, playerId={1}", ((IColorable)player).Color, playerId));
-                // Badge colour comes from IColorable, so the player object must implement it or
-                // the cast throws.
-                badge.color = ((IColorable)player).Color;
+                Log.Debug(string.Format("PlayerScore.OnGameReady() setting badge.color={0}, playerId={1}", player.Color, playerId));
+                badge.color = player.Color;
             }
             if (gameObject.activeSelf && player != null)
             {

@@ -251,7 +251,7 @@ namespace BRIREVAN.Scrollers
             {
                 CellViewBase cellView = e.Sender.GetComponentInParent<CellViewBase>();
                 // Tween time in seconds for the one-row reveal jump.
-                var d = 0.05f;
+                var jumpDuration = 0.05f;
                 if (cellView != null)
                 {
                     Log.Debug($"ViewControllerBase.OnSelect() cell {cellView}, scroller.StartDataIndex {scroller.StartDataIndex}, scroller.StartCellViewIndex {scroller.StartCellViewIndex}, scroller.EndDataIndex {scroller.EndDataIndex}, scroller.EndCellViewIndex {scroller.EndCellViewIndex}, scroller.NumberOfCells {scroller.NumberOfCells}");
@@ -265,7 +265,7 @@ namespace BRIREVAN.Scrollers
                             // becomes the jump target.
                             if (jumpToIndex < scroller.NumberOfCells - 1)
                             {
-                                scroller.JumpToDataIndex(jumpToIndex, 0, 0, false, EnhancedScroller.TweenType.easeInCubic, d);
+                                scroller.JumpToDataIndex(jumpToIndex, 0, 0, false, EnhancedScroller.TweenType.easeInCubic, jumpDuration);
                                 StartCoroutine(ForceScrollerRedraw());
                             }
                         }
@@ -276,7 +276,7 @@ namespace BRIREVAN.Scrollers
                         Log.Debug($"ViewControllerBase.OnSelect() reveal north, jumpToIndex {jumpToIndex}");
                         if (jumpToIndex < scroller.NumberOfCells - 1)
                         {
-                            scroller.JumpToDataIndex(jumpToIndex, 0, 0, false, EnhancedScroller.TweenType.easeInCubic, d);
+                            scroller.JumpToDataIndex(jumpToIndex, 0, 0, false, EnhancedScroller.TweenType.easeInCubic, jumpDuration);
                             StartCoroutine(ForceScrollerRedraw());
                         }
                     }

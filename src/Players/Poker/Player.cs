@@ -57,8 +57,7 @@ namespace BRIREVAN.Players.Poker
                 var hands = (string)data["hands"];
                 if (!string.IsNullOrEmpty(hands))
                 {
-                    var handNames = hands.Split(',').Select<string, string>(h => h).ToList();
-                    foreach (var h in handNames)
+                    foreach (var h in hands.Split(','))
                     {
                         Hands.Add((PokerHand)System.Enum.Parse(typeof(PokerHand), h, true));
                     }
