@@ -34,7 +34,7 @@ namespace BRIREVAN.Products
     public string Serialize(bool prettyPrint = true)
     {
       // The product code goes first, ahead of the version fields.
-      var odict = new io<string, string, string, string, string, string>(
+      var odict = new VersionFields<string, string, string, string, string, string>(
         Product.ProductCode.ToString(),         
         version,
         label,
@@ -153,8 +153,8 @@ namespace BRIREVAN.Products
     public override string ToString()
     {
       // The label is optional; without one the "-" separator is left out.
-      string scolonlabel = (String.IsNullOrEmpty(label)) ? string.Empty : "-" + label;
-      return $"{version}{scolonlabel}+{code.ToString()}.{build}.{unity}";
+      string labelSuffix = (String.IsNullOrEmpty(label)) ? string.Empty : "-" + label;
+      return $"{version}{labelSuffix}+{code.ToString()}.{build}.{unity}";
     }
   }
 }

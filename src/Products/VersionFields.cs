@@ -7,9 +7,9 @@ namespace BRIREVAN.Products
    * product, version, label, code, build, unity. JsonMapper.ToJson
    * writes it as one JSON object with the keys in that order.
    * ---------------------------------------------------------------*/
-  public class io<TProduct, TVersion, TLabel, TCode, TBuild, TUnity> : OrderedDictionary
+  public class VersionFields<TProduct, TVersion, TLabel, TCode, TBuild, TUnity> : OrderedDictionary
   {
-    public io(TProduct product, TVersion version, TLabel label, TCode code, TBuild build, TUnity unity)
+    public VersionFields(TProduct product, TVersion version, TLabel label, TCode code, TBuild build, TUnity unity)
     {
       Add("product", product);
       Add("version", version);
