@@ -93,7 +93,7 @@ namespace EnhancedUI.EnhancedScroller
                 cellView.gameObject.SetActive(true);
                 return cellView;
             }
-            var go = Instantiate(cellPrefab.gameObject) as GameObject;
+            var go = Instantiate(cellPrefab.gameObject);
             go.transform.SetParent(transform, false);
             go.SetActive(true);
             return go.GetComponent<EnhancedScrollerCellView>();

@@ -234,7 +234,7 @@ namespace Steamworks
 			}
 
 			List<Entry> ranked = board.Ranked();
-			int user = ranked.FindIndex(e => e.user.m_SteamID == SteamUser.localUser.m_SteamID);
+			int userIndex = ranked.FindIndex(e => e.user.m_SteamID == SteamUser.localUser.m_SteamID);
 			int first, last;
 			switch (eLeaderboardDataRequest)
 			{
@@ -243,12 +243,12 @@ namespace Steamworks
 					last = nRangeEnd - 1;
 					break;
 				case ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser:
-					first = user < 0 ? 0 : Math.Max(user + nRangeStart, 0);
-					last = user < 0 ? -1 : user + nRangeEnd;
+					first = userIndex < 0 ? 0 : Math.Max(userIndex + nRangeStart, 0);
+					last = userIndex < 0 ? -1 : userIndex + nRangeEnd;
 					break;
 				default:
-					first = user;
-					last = user;
+					first = userIndex;
+					last = userIndex;
 					break;
 			}
 			last = Math.Min(last, ranked.Count - 1);

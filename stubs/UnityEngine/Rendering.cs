@@ -258,7 +258,7 @@ namespace UnityEngine
 
         private static uint ReadBE(byte[] b, int at) => (uint)(b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3]);
 
-        private static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+        private static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
 
         internal static byte[] Encode(int width, int height, Color[] pixels)
         {
@@ -270,7 +270,7 @@ namespace UnityEngine
                 for (int x = 0; x < width; x++)
                 {
                     Color c = pixels[y * width + x];
-                    raw[o++] = B(c.r); raw[o++] = B(c.g); raw[o++] = B(c.b); raw[o++] = B(c.a);
+                    raw[o++] = ToByte(c.r); raw[o++] = ToByte(c.g); raw[o++] = ToByte(c.b); raw[o++] = ToByte(c.a);
                 }
             }
             var ms = new MemoryStream();
