@@ -104,7 +104,7 @@ namespace BRIREVAN.Tests
         public void SacrificesGrabsVoidsAndLevelsStartedAreStoredAndListed()
         {
             PlayLevel(new Dictionary<string, string> { { "4:4", Particle(7) }, { "4:5", Particle(8) }, { "5:3", Particle(5) }, { "5:2", Void(0) },
-                { "2:5", "{\"kind\":\"Proto\",\"number\":16}" }, { "2:4", Void(20) } }, "drag 4 5 4 4", "drag 5 3 5 2", "drag 2 5 2 4");
+                { "2:5", "{\"kind\":\"Proto\",\"number\":16}" }, { "2:4", Void(Boards.Braletix.Board.HotPower) } }, "drag 4 5 4 4", "drag 5 3 5 2", "drag 2 5 2 4");
             Assert.Equal((1, 1, 1, 1), (Stat("Sacrifices"), Stat("Grabs"), Stat("VoidsCreated"), Stat("LevelsStarted")));
 
             Player.Run("click LevelSelect");

@@ -101,7 +101,7 @@ namespace BRIREVAN.Tests
         [Fact]
         public void PieIntoAHotVoidIsGrabbedAndItsPointsGoToBraletix()
         {
-            Layout(c => OmegaWhite, new Dictionary<string, string> { { "3:2", "{\"kind\":\"Proto\",\"number\":16}" }, { "3:3", Void(20) } });
+            Layout(c => OmegaWhite, new Dictionary<string, string> { { "3:2", "{\"kind\":\"Proto\",\"number\":16}" }, { "3:3", Void(Board.HotPower) } });
             Human.Score = 200000;
 
             Player.Run(Drag("3:2", "3:3"));

@@ -12,7 +12,7 @@ namespace BRIREVAN.Tests
     /// of the product's prefabs.
     /// </summary>
     [Collection("Player")]
-    public class StartGapTests : PlayerTest
+    public class RecorderReloadTests : PlayerTest
     {
         [Fact]
         public void MoveIsRecordedOnceAfterUsageStatsAreTurnedOffAndOn()
