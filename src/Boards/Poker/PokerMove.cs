@@ -130,12 +130,12 @@ namespace BRIREVAN.Boards.Poker
             // Logging is turned off for the side-region scores, which run many HandEvaluate calls.
             // checkOppMatch is still false here, so no reply is simulated.
             quiet = true;
-            xA1 = evaluatePlusMinusRegion(tokenSerializers, regionAPlusTo, ToPlus == null ? null : ToPlus.Key, To.Key, holeCard);
-            xMin1 = evaluatePlusMinusRegion(tokenSerializers, regionAPlusFrom, FromPlus == null ? null : FromPlus.Key, From.Key, holeCard);
-            xA2 = evaluatePlusMinusRegion(tokenSerializers, regionAMinusTo, ToMinus == null ? null : ToMinus.Key, To.Key, holeCard);
-            xMin2 = evaluatePlusMinusRegion(tokenSerializers, regionAMinusFrom, FromMinus == null ? null : FromMinus.Key, From.Key, holeCard);
-            xOpposite2 = evaluatePlusMinusRegion(tokenSerializers, regionBMinusFrom, FromMinusB == null ? null : FromMinusB.Key, From.Key, holeCard);
-            xOpposite = evaluatePlusMinusRegion(tokenSerializers, regionCPlusTo, ToPlusC == null ? null : ToPlusC.Key, To.Key, holeCard);
+            xA1 = evaluatePlusMinusRegion(tokenSerializers, regionAPlusTo, ToPlus?.Key, To.Key, holeCard);
+            xMin1 = evaluatePlusMinusRegion(tokenSerializers, regionAPlusFrom, FromPlus?.Key, From.Key, holeCard);
+            xA2 = evaluatePlusMinusRegion(tokenSerializers, regionAMinusTo, ToMinus?.Key, To.Key, holeCard);
+            xMin2 = evaluatePlusMinusRegion(tokenSerializers, regionAMinusFrom, FromMinus?.Key, From.Key, holeCard);
+            xOpposite2 = evaluatePlusMinusRegion(tokenSerializers, regionBMinusFrom, FromMinusB?.Key, From.Key, holeCard);
+            xOpposite = evaluatePlusMinusRegion(tokenSerializers, regionCPlusTo, ToPlusC?.Key, To.Key, holeCard);
             quiet = false;
 
             // Evaluate additional weight for claiming high value cards
