@@ -258,8 +258,6 @@ namespace UnityEngine
 
         private static uint ReadBE(byte[] b, int at) => (uint)(b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3]);
 
-        private static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-
         internal static byte[] Encode(int width, int height, Color[] pixels)
         {
             var raw = new byte[height * (width * 4 + 1)];
@@ -269,8 +267,8 @@ namespace UnityEngine
                 raw[o++] = 0;
                 for (int x = 0; x < width; x++)
                 {
-                    Color c = pixels[y * width + x];
-                    raw[o++] = ToByte(c.r); raw[o++] = ToByte(c.g); raw[o++] = ToByte(c.b); raw[o++] = ToByte(c.a);
+                    Color32 c = pixels[y * width + x];
+                    raw[o++] = c.r; raw[o++] = c.g; raw[o++] = c.b; raw[o++] = c.a;
                 }
             }
             var ms = new MemoryStream();
