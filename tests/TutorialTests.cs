@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BRIREVAN.Events;
 using BRIREVAN.Screens;
 using BRIREVAN.Tips;
@@ -52,6 +53,20 @@ namespace BRIREVAN.Tests
             Assert.Equal(TipIO.Tip("AbandonLearning").Text, CanvasText("Prompt"));
             Assert.Null(UnityEngine.GameObject.Find(Skip));
             Player.Run("drag 6 3 5 3");
+            Assert.NotEqual(TipIO.Tip("C1L1Void").Text, CanvasText("Prompt"));
+        }
+
+        [Fact]
+        public void SacrificeAfterTheTutorialIsSkippedShowsNoTutorialTip()
+        {
+            Play();
+            Player.Run("drag 5 4 5 3");
+            Player.Run("click OnSkipTutorial");
+            // the move that the skipped tutorial's next tip checks for, as a sacrifice
+            Layout(c => "{\"kind\":\"Proto\",\"number\":19}", new Dictionary<string, string> { { "6:3", Particle(5) }, { "5:3", "{\"kind\":\"Void\",\"power\":0}" } });
+
+            Player.Run("drag 6 3 5 3");
+
             Assert.NotEqual(TipIO.Tip("C1L1Void").Text, CanvasText("Prompt"));
         }
 

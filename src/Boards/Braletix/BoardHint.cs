@@ -798,9 +798,9 @@ namespace BRIREVAN.Boards.Braletix
         {
             Log.Debug(string.Format("Braletix.BoardHint.OnTokenSacrifice({0})", e));
 
-            // The generic sacrifice tips appear only when no tutorial tip or quit notice handled
-            // the event.
-            if (!ShowTutorialTipSacrificeToken(e))
+            // The tutorial tips are tried only on a learning level while the tutorial runs; the
+            // generic sacrifice tips appear when no tutorial tip or quit notice handled the event.
+            if (Game.Campaign.Level.LevelDifficulty != LevelDifficulty.Learning || !IsTutorialActive() || !ShowTutorialTipSacrificeToken(e))
             {
                 ShowTip(new string[] { "Sacrifice1", "Sacrifice2" });
             }
