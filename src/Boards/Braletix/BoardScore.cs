@@ -188,13 +188,13 @@ namespace BRIREVAN.Boards.Braletix
                 if (grow != null) yield return grow;
                 grow = StartCoroutine(token.ScaleBy(flareScale,scaleUpDur,easeType));
                 if (shrink != null) yield return shrink;
-                // Both coroutines run at once, so the shrink by the negated scale and the grow
-                // overlap on the same token. Each token waits for the previous token's grow and
-                // shrink before starting its own.
-                shrink = StartCoroutine(token.ScaleBy(flareScale*-1,scaleDownDur,easeType));
 
                 yield return grow;
                 yield return WaitRealtimeFor(delay);
+                // The shrink by the negated scale starts once the grow and the delay are over.
+                // Each token waits for the previous token's grow and shrink before starting its
+                // own.
+                shrink = StartCoroutine(token.ScaleBy(flareScale*-1,scaleDownDur,easeType));
                 yield return shrink;
 
             }
