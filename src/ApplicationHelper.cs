@@ -73,9 +73,13 @@ namespace BRIREVAN {
 			get {
 				PlatformFlags platformFlags = PlatformFlags.None;
 
-				platformFlags |= PlatformFlags.Standalone;
+				if ( IsDesktop() ) {
+					platformFlags |= PlatformFlags.Standalone;
+				}
 
-				platformFlags |= PlatformFlags.StandaloneWin;
+				if ( Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor ) {
+					platformFlags |= PlatformFlags.StandaloneWin;
+				}
 
 				return platformFlags;
 			}
