@@ -136,14 +136,14 @@ namespace BRIREVAN.Controllers
                     else if (Gravity.normalized == Vector3.right)
                     {
                         // Gravity pointing right swaps the axes: stick (1,0) becomes movement
-                        // (0,-1).
-                        movement = new Vector3(inputVector.y, -inputVector.x, 0.0f);
+                        // (0,1), and stick down (0,-1) becomes (1,0), along gravity.
+                        movement = new Vector3(-inputVector.y, inputVector.x, 0.0f);
                     }
                     else
                     {
                         // Reached for gravity to the left and for every direction the branches
                         // above do not match.
-                        movement = new Vector3(-inputVector.y, inputVector.x, 0.0f);
+                        movement = new Vector3(inputVector.y, -inputVector.x, 0.0f);
                     }
 
                     // Converts from the player's local frame to world space, so the body's own
