@@ -72,14 +72,14 @@ namespace BRIREVAN.UI.Zen
             {
                 int i = this.index - 1;
                 // An index greater than Poems.Count throws here. Poems that are not yet earned are
-                // still shown, but are not dimmed.
+                // still shown, but dimmed.
                 this.poem = CampaignPoetry.Instance.Poems[i];
                 if (this.poem != null)
                 {
                     this.text.text = $"{this.poem.number}";
-                    if (this.poem.enabled)
+                    if (!this.poem.enabled)
                     {
-                        // Earned poems are drawn at 25% opacity.
+                        // Poems not yet earned are drawn at 25% opacity.
                         this.image.color = new UnityEngine.Color(1.0f, 1.0f, 1.0f, 0.25f);
                     }
                 }
