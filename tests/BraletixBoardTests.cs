@@ -85,6 +85,30 @@ namespace BRIREVAN.Tests
         }
 
         [Fact]
+        public void ClickOnATokenThenOnTheTokenItGoesOntoMakesTheMove()
+        {
+            List<Coordinate> move = board.Moves.First();
+
+            Player.Run("tap " + move[0].Key.Replace(':', ' '));
+            Player.Run("tap " + move[1].Key.Replace(':', ' '));
+
+            Assert.IsType<TokenAddEvent>(Assert.Single(heard));
+        }
+
+        [Fact]
+        public void LevelWhoseLayoutNamesNoFileStartsOnItsSpawnedTokens()
+        {
+            Levels.ILevel next = GameManager.Instance.Campaign.Levels[1];
+            next.Layout = "Missing";
+
+            board.StartCoroutine(board.GotoLevelId(next.Id));
+            Player.Run("wait 3s");
+
+            Assert.Equal(BoardState.Ready, board.State);
+            Assert.All(board.ActiveTiles, key => Assert.NotNull(board.TokenAt(new Coordinate(key))));
+        }
+
+        [Fact]
         public void DiagonalMoveIsInvalid()
         {
             Token from = board.TokenAt(new Coordinate("3:3"));
@@ -144,6 +168,33 @@ namespace BRIREVAN.Tests
             Assert.Equal(1, GameManager.Instance.Campaign.Level.MagicSquares);
             Assert.Equal(80, Human.Score);
             Assert.Contains("Level over. All tiles visited.", prompts);
+        }
+
+        [Fact]
+        public void LevelBonusFlaresEachBonusToken()
+        {
+            LayoutLastMove();
+            Token omega = board.TokenAt(new Coordinate("4:4"));
+            omega.Number = 19;
+            var watch = new UnityEngine.GameObject("Watch").AddComponent<LargestScale>();
+            watch.watched = omega.transform;
+
+            Player.Run("drag 3 2 3 3");
+
+            // the grow by flareScaleAmount is over before the shrink starts
+            Assert.True(watch.largest > 2f, $"largest scale {watch.largest}");
+        }
+
+        /// <summary>The largest x scale that the watched transform has shown at a frame's Update.</summary>
+        private class LargestScale : UnityEngine.MonoBehaviour
+        {
+            public UnityEngine.Transform watched;
+            public float largest;
+
+            private void Update()
+            {
+                largest = System.Math.Max(largest, watched.localScale.x);
+            }
         }
 
         [Fact]

@@ -660,7 +660,7 @@ namespace BRIREVAN.Boards
                 string filedata = null;
                 // Level.Layout is first treated as a path on disk and otherwise as a TextAsset
                 // under the campaign's Resources path. A missing resource gives null from
-                // Resources.Load here.
+                // Resources.Load here, which leaves filedata empty and logs the error below.
                 if (File.Exists(filename))
                 {
                     filedata = File.ReadAllText(filename);
@@ -671,7 +671,10 @@ namespace BRIREVAN.Boards
                 {
                     filename = String.Join("/", new List<string> { Campaign.Path, Level.Layout }.ToArray());
                     var layoutAsset = (TextAsset)Resources.Load(filename, typeof(TextAsset));
-                    filedata = layoutAsset.text;
+                    if (layoutAsset != null)
+                    {
+                        filedata = layoutAsset.text;
+                    }
                 }
 
                 if (!string.IsNullOrEmpty(filedata))
@@ -725,8 +728,8 @@ namespace BRIREVAN.Boards
         {
             Log.Debug(String.Format("Board.Randomize()"));
 
-            // Keys stay fixed and only the token objects move. The loop variable is reassigned but
-            // not written back to Tokens.
+            // Keys stay fixed and only the token objects move: each key takes the shuffled token
+            // that moves onto it.
             Dictionary<string, Token> shuffled = Tokens.Shuffle();
             for (var i = 0; i < Tokens.Count; i++)
             {
@@ -736,6 +739,7 @@ namespace BRIREVAN.Boards
 
                 // we need to swap the tokens, and not move the keys
                 token = shuffled.Values.ElementAt(i);
+                Tokens[key] = token;
 
                 Coordinate atPosition = new Coordinate(key);
                 ChangeTokenAlpha(token, atPosition, true);
@@ -3577,15 +3581,15 @@ namespace BRIREVAN.Boards
 
                 token.Release();
 
-                // With no cursor, the cursor is snapped back onto the marker. Calling
-                // SelectedCoordinate on the selected coordinate toggles it.
+                // With no cursor, the cursor is snapped back onto the marker; the selection
+                // stays, so a second click can make the move.
                 if (NeedsCursor == false )
                 {
                     // snap the visible selection to the same point as the marker selection
                     Coordinate coordinate = SelectedCoordinate();
                     if (coordinate != null)
                     {
-                        SelectedCoordinate(coordinate);
+                        Cursor.Coordinate = coordinate;
                     }
                 }
             }
