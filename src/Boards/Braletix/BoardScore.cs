@@ -185,10 +185,7 @@ namespace BRIREVAN.Boards.Braletix
 
             foreach (var token in tokens)
             {
-                if (grow != null) yield return grow;
                 grow = StartCoroutine(token.ScaleBy(flareScale,scaleUpDur,easeType));
-                if (shrink != null) yield return shrink;
-
                 yield return grow;
                 yield return WaitRealtimeFor(delay);
                 // The shrink by the negated scale starts once the grow and the delay are over.
