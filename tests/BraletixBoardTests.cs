@@ -49,13 +49,6 @@ namespace BRIREVAN.Tests
 
         private static Players.IPlayer Braletix => GameManager.Instance.Campaign.Players.Last();
 
-        private const string OmegaWhite = "{\"kind\":\"Proto\",\"number\":19}";
-
-        private static string Void(int power)
-        {
-            return $"{{\"kind\":\"Void\",\"power\":{power}}}";
-        }
-
         [Fact]
         public void ValidMoveOfTheLevelAddsTheTokenItMakesAndScoresIt()
         {

@@ -121,6 +121,13 @@ namespace BRIREVAN.Tests
             return $"{{\"kind\":\"Particle\",\"flavor\":\"Circle\",\"number\":{number}}}";
         }
 
+        protected const string OmegaWhite = "{\"kind\":\"Proto\",\"number\":19}";
+
+        protected static string Void(int power)
+        {
+            return $"{{\"kind\":\"Void\",\"power\":{power}}}";
+        }
+
         /// <summary>
         /// Loads a board: every tile holds filler(key) unless tokens names it; highlighted are the
         /// tiles already visited.

@@ -63,7 +63,7 @@ namespace BRIREVAN.Tests
             Player.Run("drag 5 4 5 3");
             Player.Run("click OnSkipTutorial");
             // the move that the skipped tutorial's next tip checks for, as a sacrifice
-            Layout(c => "{\"kind\":\"Proto\",\"number\":19}", new Dictionary<string, string> { { "6:3", Particle(5) }, { "5:3", "{\"kind\":\"Void\",\"power\":0}" } });
+            Layout(c => OmegaWhite, new Dictionary<string, string> { { "6:3", Particle(5) }, { "5:3", Void(0) } });
 
             Player.Run("drag 6 3 5 3");
 
